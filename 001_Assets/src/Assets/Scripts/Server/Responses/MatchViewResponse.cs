@@ -1,0 +1,13 @@
+using Assets.Scripts.Server.Requests;
+using System;
+using System.Collections.Generic;
+
+namespace Assets.Scripts.Server.Responses
+{
+    [Serializable]
+    public class MatchViewResponse
+    {
+        public string MatchId;
+        public List<MatchPlayerObject> Players;
+    }
+}

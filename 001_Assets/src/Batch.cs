@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class Batch : MonoBehaviour {
+    [SerializeField] private GameObject[] batchChildren;
+
+	private void Awake () {
+
+        if (batchChildren == null)
+        {
+            StaticBatchingUtility.Combine(this.gameObject);
+        }
+        else
+        {
+            StaticBatchingUtility.Combine(batchChildren,this.gameObject);
+        }
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+[RequireComponent(typeof(Collider))]
+public class BetterRideTrigger : MonoBehaviour
+{
+	private void OnTriggerEnter(Collider other)
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+using System.Collections.Generic;
+
+[Serializable]
+public class DailyChallengeDownloadRaceResponse
+{
+    public List<DailyChallengeRaceData> RaceData = new List<DailyChallengeRaceData>();
+    public int[] RandomId;
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+class DailyChallengeLastRankRequest : BaseRequest
+{
+    public string GuestUserId;
+    public string LeaderboardIdentifier;
+}

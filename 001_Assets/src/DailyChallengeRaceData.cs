@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class DailyChallengeRaceData
+{
+    public string[] RandomizedEndlesTrack;
+    public int WorldNumber;
+}

@@ -1,0 +1,7 @@
+using System;
+
+public class DatasheetDownloadRequest : BaseRequest
+{
+    public string AppVersion = String.Empty;
+    public string LanguageId = String.Empty;
+}

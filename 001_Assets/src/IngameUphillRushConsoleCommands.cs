@@ -1,0 +1,5 @@
+using UnityEngine;
+using Opencoding.CommandHandlerSystem;
+using Opencoding.Console;
+public class IngameUphillRushConsoleCommands : MonoBehaviour {
+}

@@ -1,0 +1,4 @@
+public class LoginRequest : BaseRequest
+{
+    public string access_token;
+}

@@ -1,0 +1,4 @@
+public class PlayerDataUpdateRequest : BaseRequest
+{
+    public string json;
+}

@@ -1,0 +1,11 @@
+using System;
+
+using UnityEngine;
+
+using CodeStage.AntiCheat.ObscuredTypes;
+
+[Serializable]
+public class PlayerExperience
+{
+	public ObscuredInt experience;
+}

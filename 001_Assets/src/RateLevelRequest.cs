@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class RateLevelRequest : BaseRequest
+{
+    public string UCLKey;
+    public bool IsRatedUp;
+}

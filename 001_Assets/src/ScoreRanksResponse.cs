@@ -1,0 +1,8 @@
+using System;
+using System.Collections.Generic;
+
+[Serializable]
+public class ScoreRanksResponse
+{
+    public List<ScoreRankResponse> scores;
+}

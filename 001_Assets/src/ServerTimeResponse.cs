@@ -1,0 +1,9 @@
+using System;
+
+
+[Serializable]
+public class ServerTimeResponse
+{
+    public long CurrentDateTimeUTCNow;
+    public long CurrentDateTimeNow;
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class SubmitScoreRequest : BaseRequest
+{
+    public string leaderboardIdentifier;
+    public float score;
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class UCLDownloadResponse
+{
+    public string data;
+    public UCLViewResponse uclViewData;
+}

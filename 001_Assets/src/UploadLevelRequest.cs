@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public class UploadLevelRequest : BaseRequest
+{
+    public string LevelData;
+    public string CreatorId;
+    public string AppVersion;
+}
