@@ -1,5 +1,4 @@
 using CodeStage.AntiCheat.ObscuredTypes;
-using com.ootii.Messages;
 using System;
 using UnityEngine;
 using UnityEngine.Serialization;

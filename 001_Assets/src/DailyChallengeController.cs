@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using ExtensionMethods;
 using UnityEngine;
+using Pribelor.Event.WebRequest.Response;
 
 // ReSharper disable once CheckNamespace
 internal class DailyChallengeController : Singleton<DailyChallengeController>
@@ -89,7 +90,7 @@ internal class DailyChallengeController : Singleton<DailyChallengeController>
 
     private void GiveDailyChallengeRewardsIfAvailable()
     {
-        var userId = PlayerData.DaltavikUserId;
+        var userId = PlayerData.SpilUserId;
 
         if (SocialWrapper.IsLoggedInToNetwork(TSSocialNetwork.Facebook))
         {
@@ -182,7 +183,7 @@ internal class DailyChallengeController : Singleton<DailyChallengeController>
 
         var req = new DailyChallengeLastRankRequest
         {
-            GuestUserId = PlayerData.DaltavikUserId,
+            GuestUserId = PlayerData.SpilUserId,
             LeaderboardIdentifier = leaderboardIdentifier
         };
 
@@ -335,7 +336,7 @@ internal class DailyChallengeController : Singleton<DailyChallengeController>
         {
             LeaderboardIdentifier = leaderboardIdentifier,
             Score = score,
-            GuestUserId = PlayerData.DaltavikUserId,
+            GuestUserId = PlayerData.SpilUserId,
             CharacterId = PlayerData.CharacterSkinSelections.mainSelectedSkin.identifier,
             RideId = PlayerData.RideSkinSelections.mainSelectedSkin.identifier,
             PlayerLevel = PlayerData.Experience.PlayerLevel
@@ -423,7 +424,7 @@ internal class DailyChallengeController : Singleton<DailyChallengeController>
 
         var request = new DailyChallengeRetrieveScoresRequest();
 
-        request.guestUserId = PlayerData.DaltavikUserId;
+        request.guestUserId = PlayerData.SpilUserId;
 
         request.leaderboardIdentifier = leaderboardIdentifier;
         request.startRange = 0;

@@ -1,12 +1,6 @@
 using System;
 using System.Collections.Generic;
-using DG.Tweening;
 using ExtensionMethods;
-using Ellavio.Ads;
-using Ellavio.Common.Policies;
-using Ellavio.Core.Commodities;
-using Ellavio.Core.Events;
-using Ellavio.Core.Log;
 using SpilGames.Unity.Base.SDK;
 using FENRIREX;
 using UnityEngine;

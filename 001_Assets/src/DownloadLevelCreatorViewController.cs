@@ -1,11 +1,8 @@
 using System.Collections;
-using CompanySpecific;
-using Spil.Base;
-using Spil.Base.Logging;
-using Spil.Event;
 using FENRIREX;
 using UnityEngine;
 using UnityEngine.UI;
+using Pribelor.Event.WebRequest.Response;
 
 public sealed class DownloadLevelCreatorViewController : LevelCreatorViewController
 {

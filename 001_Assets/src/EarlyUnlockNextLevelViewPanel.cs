@@ -1,5 +1,4 @@
 using System;
-using Ellavio.Ads;
 using FENRIREX;
 using UnityEngine;
 using UnityEngine.UI;

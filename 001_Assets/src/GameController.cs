@@ -5,6 +5,7 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 using StringExt;
+using Pribelor.Event.WebRequest.Response;
 
 public class GameController : Singleton<GameController>
 {

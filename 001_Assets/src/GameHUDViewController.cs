@@ -1,11 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using GameData.Scripts;
 using Assets.Scripts;
-using Assets.Scripts.Utilities;
 using System.Collections;
-using Assets.Scripts.Inventory.Models;
 using FENRIREX;
 using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;

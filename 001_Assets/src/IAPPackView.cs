@@ -6,7 +6,6 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using FENRIREX;
 using Opencoding.Console;
-using Stores;
 
 public class IAPPackView : MonoBehaviour {
   private PlayerData PlayerData => GameController.PlayerData;

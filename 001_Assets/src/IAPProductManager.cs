@@ -260,7 +260,7 @@ public class IAPProductManager : IStoreListener
 
             for (int i = 0; i < purchasedProductIds.Count; i++)
             {
-                DaltavikEvents.TrackIAPFailedEvent("invalid_purchase", purchasedProductIds[i]);
+                SpilEvents.TrackIAPFailedEvent("invalid_purchase", purchasedProductIds[i]);
             }
 
             return PurchaseProcessingResult.Complete;
@@ -341,24 +341,24 @@ public class IAPProductManager : IStoreListener
         // Unlock packs
         for (int i = 0; i < unlockablePacks.Count; i++)
         {
-            PlayerData.Packs.PurchasePack(unlockablePacks[i], DateTime.UtcNow, DaltavikWalletUtil.Reason_IAP, "Store", false);
+            PlayerData.Packs.PurchasePack(unlockablePacks[i], DateTime.UtcNow, SpilWalletUtil.Reason_IAP, "Store", false);
         }
 
         // Unlock characters
         for (int i = 0; i < unlockableCharacters.Count; i++)
         {
             var characterData = DataSheet.Characters.GetCharacterById(unlockableCharacters[i]);
-            PlayerData.CharacterUnlocks.UnlockCharacter(characterData.identifier, (int)characterData.group, DaltavikWalletUtil.Reason_IAP, "Character Selection");
+            PlayerData.CharacterUnlocks.UnlockCharacter(characterData.identifier, (int)characterData.group, SpilWalletUtil.Reason_IAP, "Character Selection");
         }
 
         // Unlock rides
         for (int i = 0; i < unlockableRides.Count; i++)
         {
             var rideData = DataSheet.Rides.GetRideById(unlockableRides[i]);
-            PlayerData.RideUnlocks.UnlockRide(rideData.identifier, (int)rideData.group, DaltavikWalletUtil.Reason_IAP, "Ride Selection");
+            PlayerData.RideUnlocks.UnlockRide(rideData.identifier, (int)rideData.group, SpilWalletUtil.Reason_IAP, "Ride Selection");
         }
 
-        PlayerData.Currencies.AddDiamonds(diamondsToGive, DaltavikWalletUtil.Reason_IAP, "Store", saveAfterAdding: false);
+        PlayerData.Currencies.AddDiamonds(diamondsToGive, SpilWalletUtil.Reason_IAP, "Store", saveAfterAdding: false);
         PlayerData.purchasedAnyIAP = true;
 
         // Save to local & online data
@@ -366,7 +366,7 @@ public class IAPProductManager : IStoreListener
 
             if(!success)
             {
-                PlayerData.Currencies.AddDiamonds(-diamondsToGive, DaltavikWalletUtil.Reason_IAP, "Store", saveAfterAdding: false);
+                PlayerData.Currencies.AddDiamonds(-diamondsToGive, SpilWalletUtil.Reason_IAP, "Store", saveAfterAdding: false);
                 if (purchasingCallback != null)
                 {
                     purchasingCallback("save_failed");
@@ -375,10 +375,10 @@ public class IAPProductManager : IStoreListener
                 UnityIAP.ActivePurchasingIAP = null;
                 for (int i = 0; i < purchasedProductIds.Count; i++)
                 {
-                    DaltavikEvents.TrackIAPFailedEvent("save_failed", purchasedProductIds[i]);
+                    SpilEvents.TrackIAPFailedEvent("save_failed", purchasedProductIds[i]);
                 }
 
-                DaltavikWalletUtil.ResetWalletQueue(DaltavikWalletUtil.Reason_IAP);
+                SpilWalletUtil.ResetWalletQueue(SpilWalletUtil.Reason_IAP);
                 return;
             }
 
@@ -389,7 +389,7 @@ public class IAPProductManager : IStoreListener
             {
                 if (UnityIAP.IsPurchasing && purchasedProductIds[i] == UnityIAP.ActivePurchasingIAP)
                 {
-                    DaltavikEvents.TrackIAPPurchasedEvent(purchasedProductIds[i], purchasedProductTransactionIds[i], purchasedPurchaseTokens[i]);
+                    SpilEvents.TrackIAPPurchasedEvent(purchasedProductIds[i], purchasedProductTransactionIds[i], purchasedPurchaseTokens[i]);
                     Debug.Log("sending purchase event because active purchasing IAP is same as purcahsed product: " + UnityIAP.ActivePurchasingIAP);
                 }
                 else
@@ -399,13 +399,13 @@ public class IAPProductManager : IStoreListener
                     {
                         originalPurchaseDate = originalPurchaseDates[i];
                     }
-                    DaltavikEvents.TrackIAPRestoredEvent(purchasedProductIds[i], originalTransactionIds[i], originalPurchaseDate);
+                    SpilEvents.TrackIAPRestoredEvent(purchasedProductIds[i], originalTransactionIds[i], originalPurchaseDate);
                     Debug.Log("Assuming restore purchase event because we are not purchasing OR the activePurchasingIAP not same as purchased product");
                 }
             }
 
             // Send wallet events
-            DaltavikWalletUtil.SendWalletEvent(DaltavikWalletUtil.Reason_IAP);
+            SpilWalletUtil.SendWalletEvent(SpilWalletUtil.Reason_IAP);
 
             // Achievement
             AchievementUtil.SetAchievementProgress(UphillRushAchievement.UR_VIP, 100);

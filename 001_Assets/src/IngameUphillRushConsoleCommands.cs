@@ -1,5 +1,4 @@
 using UnityEngine;
-using Opencoding.CommandHandlerSystem;
 using Opencoding.Console;
 public class IngameUphillRushConsoleCommands : MonoBehaviour {
 }

@@ -2,8 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
-using SpilGames.Unity.Messenger;
 using Assets.Scripts;
+using Pribelor.Event.WebRequest.Response;
 
 public class LevelManager : SingleSceneSingleton<LevelManager>
 {
@@ -314,7 +314,7 @@ public class LevelManager : SingleSceneSingleton<LevelManager>
 
     IEnumerator InitializeRoutine(string[] trackNames, bool isCustomLevel, System.Action<bool> callback = null)
     {
-		Assets.Scripts.ExtensionMethods.RaycastHitExtension.ClearMeshCache();
+		ExtensionMethods.RaycastHitExtension.ClearMeshCache();
         yield return null;
 		if (IsLevelEditor)
 		{

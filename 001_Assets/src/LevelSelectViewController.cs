@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using Assets.Scripts.ApplicationOld.Controllers.Services;
 using CodeStage.AntiCheat.ObscuredTypes;
 using FENRIREX;
-using TSGAudio;
 using UnityEngine;
 using UnityEngine.UI;
 

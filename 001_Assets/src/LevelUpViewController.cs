@@ -3,7 +3,6 @@ using FENRIREX;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using UnityEngine.UI;
-using TSGAudio;
 
 public sealed class LevelUpViewController : MultipleRewardsViewController
 {

@@ -4,10 +4,8 @@ using System.Collections;
 using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;
 using System;
-using GameflowData;
 using SceneManager = UnityEngine.SceneManagement.SceneManager;
 using Scene = UnityEngine.SceneManagement.Scene;
-using SpilGames.Unity.Resources;
 
 public sealed class MainMenuViewController : FENRIREX.TSViewController
 {

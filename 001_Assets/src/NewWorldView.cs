@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using TSWorld;
 
 public class NewWorldView : MonoBehaviour {
   private PlayerData PlayerData => GameController.PlayerData;

@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using FENRIREX;
-using TSParticles;
-using TSSpineAnimation;
 
 public class NumberImage : Image {
   private ImageNumberTimer.SpriteNumber cachedSpriteNumber;

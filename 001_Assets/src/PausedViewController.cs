@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using FENRIREX;
 using UnityEngine;
 using UnityEngine.UI;
+using StringExt;
 
 public sealed class PausedViewController : TSViewController {
 

@@ -112,7 +112,7 @@ public class PlayerAchievementModel
 
             if (achievementData != null && SingleSceneSingleton<RewardManager>.Instance != null)
             {
-                DaltavikEvents.TrackMilestoneAchievedEvent("achievement_" + achievementData.name);
+                SpilEvents.TrackMilestoneAchievedEvent("achievement_" + achievementData.name);
                 SingleSceneSingleton<RewardManager>.Instance.Reward(RewardSource.Achievement, achievementData.rewardData, name, string.Empty, null, 0);
             }
             else

@@ -1,6 +1,6 @@
 using System;
 using CodeStage.AntiCheat.ObscuredTypes;
-using PlayerData = UR.Data.Player.PlayerCurrencyData;
+using UR.Data.Player;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
@@ -11,7 +11,7 @@ using Random = UnityEngine.Random;
 public class PlayerCurrencyModel
 {
     // The code/model handling currency data
-    public PlayerData currencyData = new PlayerData();
+    public PlayerCurrencyData currencyData = new PlayerCurrencyData();
 
     // Data sheet reference
     private ParsedDataSheet DataSheet { get { return GameController.DataSheet; } }

@@ -8,7 +8,6 @@
  * copy has.
  */
 using System.Collections.Generic;
-using PlayerDataModels;
 
 [System.Serializable]
 public class PlayerRideUnlockModel

@@ -4,7 +4,6 @@
  * replaces the main choice, and Merge favours the primary copy.
  */
 using System.Collections.Generic;
-using PlayerDataModels;
 
 [System.Serializable]
 public class PlayerSkinSelectionModel

@@ -5,7 +5,6 @@
  * Merge joins two copies by identifier and reports newly gained pieces as merge events.
  */
 using System.Collections.Generic;
-using PlayerDataModels;
 
 [System.Serializable]
 public class PlayerTrackPieceUnlockModel

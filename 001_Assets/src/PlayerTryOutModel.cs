@@ -7,7 +7,6 @@
  * IsTryOutAvailable refills the count from the settings sheet once the date moves on.
  */
 using System.Collections.Generic;
-using PlayerDataModels;
 using UnityEngine;
 using System;
 

@@ -4,7 +4,6 @@
  * can grow the list. Merge joins copies by level number.
  */
 using System.Collections.Generic;
-using PlayerDataModels;
 
 [System.Serializable]
 public class PlayerWorldmapUnlocksModel

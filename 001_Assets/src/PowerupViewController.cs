@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine.UI;
 using FENRIREX;
-using UI.Buttons;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;

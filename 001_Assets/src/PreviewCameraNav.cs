@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using VelvaTo.UIComponents;
 
 
 public sealed class PreviewCameraNav : Graphic, IDragHandler {

@@ -7,13 +7,9 @@ using UnityEngine.UI;
 using UnityEngine.SocialPlatforms;
 
 using CodeStage.AntiCheat.ObscuredTypes;
-using SpilGames.Unity.Assets.Code;
-using SpilGames.Unity.Assets.Code.Helpers;
-using SpilGames.Unity.Assets.Code.GoalManager.Goals;
-using SpilGames.Unity.Assets.Code.Datasheet;
 using SpilGames.Unity.Base.SDK;
-using Paper;
 using Assets.Scripts;
+using FENRIREX;
 
 public class ResultsViewController : TSViewController
 {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using FENRIREX;
 using UnityEngine;
 using UnityEngine.UI;
-using UphillRush;
 
 public sealed class SelectionViewController : TSViewController
 {

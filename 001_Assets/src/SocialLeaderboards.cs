@@ -80,7 +80,7 @@ public class SocialLeaderboards : Singleton<SocialLeaderboards>
 
             activeLeaderboard = Social.CreateLeaderboard();
             activeLeaderboard.id = cachedIdentifier;
-            activeLeaderboard.range = new Range(0, C_leaderboardSize);
+            activeLeaderboard.range = new UnityEngine.SocialPlatforms.Range(0, C_leaderboardSize);
             activeLeaderboard.timeScope = TimeScope.AllTime;
             activeLeaderboard.userScope = UserScope.Global;
             activeLeaderboard.LoadScores(OnSocialScoresRetrieved);

@@ -12,6 +12,7 @@ using Facebook.Unity;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Pribelor.Event.WebRequest.Response;
 
 public sealed class SocialNetworkFacebook : BaseSocialNetwork
 {

@@ -242,7 +242,7 @@ public class SpilEvents
         Spil.Instance.SendCustomEvent(eventName, strs);
     }
 
-    public static void TrackWalletInventoryEvent(string reason, string location, List<GameData.TrackingCurrency> trackingCurrencies, List<GameData.TrackingItem> trackingItems)
+    public static void TrackWalletInventoryEvent(string reason, string location, List<SpilGames.Unity.Helpers.GameData.TrackingCurrency> trackingCurrencies, List<SpilGames.Unity.Helpers.GameData.TrackingItem> trackingItems)
     {
         Spil.Instance.TrackWalletInventoryEvent(reason, location, trackingCurrencies, trackingItems, null, null);
     }

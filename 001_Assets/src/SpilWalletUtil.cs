@@ -11,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using SpilGames.Unity.Helpers.GameData;
 using SpilGames.Unity.Helpers.PlayerData;
-using SpilGames.Unity.Managers;
 using UnityEngine;
 
 public class SpilWalletUtil {

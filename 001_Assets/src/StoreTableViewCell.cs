@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;
 using SpilGames.Unity.Base.SDK;
-using SpilGames.Unity.Base.Wallet;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;

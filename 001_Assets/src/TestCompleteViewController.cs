@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using FENRIREX;
 using Newtonsoft.Json;
 using StringExt;
+using Pribelor.Event.WebRequest.Response;
 
 public sealed class TestCompleteViewController : TSViewController
 {

@@ -7,7 +7,6 @@
  * coroutine is restarted on Start and whenever the app regains focus.
  */
 using System.Collections;
-using SpilGames.Unity.Core;
 using SpilGames.Unity.Helpers.GameData;
 using UnityEngine;
 using TimeSpan = System.TimeSpan;

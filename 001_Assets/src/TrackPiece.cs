@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TSUtils;
 using UnityEngine;
 using ExtensionMethods;
 

@@ -5,7 +5,6 @@
  * played in player data, and then saves.
  */
 using System.Collections.Generic;
-using SpilGames.Unity.Managers;
 using UnityEngine;
 
 public class TutorialManager : Singleton<TutorialManager> {
@@ -123,4 +122,15 @@ public class TutorialManager : Singleton<TutorialManager> {
 	}
 
 	// ======================================
+
+	/// <summary>
+	/// Values of TutorialState: -1 when no tutorial runs, 13 while the power-up screen's step
+	/// shows, 14 for step_14, the third attempt that gets its power-up for free.
+	/// </summary>
+	public static class TutorialStates {
+		public const int None = -1;
+		public const int NOT_IN_TUTORIAL = -1;
+		public const int TUTORIAL_POWERUP_MODAL = 13;
+		public const int TUTORIAL_LEVEL_ATTEMPT_3 = 14;
+	}
 }

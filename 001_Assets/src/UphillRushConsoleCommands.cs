@@ -1,5 +1,4 @@
 using UnityEngine;
-using Opencoding.CommandHandlerSystem;
 using Opencoding.Console;
 using UnityEngine.UI;
 public class UphillRushConsoleCommands : MonoBehaviour {

@@ -1,0 +1,7 @@
+/*
+ * The input device the game is built for.
+ */
+public enum ControlType
+{
+    Touch
+}

@@ -1,0 +1,10 @@
+/*
+ * Why a race ended without reaching the finish.
+ */
+public enum GameOverReason
+{
+    TimeUp,
+    HitHead,
+    BelowLevel,
+    OutOfLives
+}

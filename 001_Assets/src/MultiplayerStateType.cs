@@ -1,0 +1,11 @@
+/*
+ * Step of the multiplayer match flow.
+ */
+public enum MultiplayerStateType
+{
+    None,
+    FindingRandom,
+    CreatingNewFacebookMatch,
+    RecordingExistingMatch,
+    PlayingMatch
+}

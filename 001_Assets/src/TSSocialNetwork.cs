@@ -1,0 +1,7 @@
+/*
+ * The social networks the game can sign in to.
+ */
+public enum TSSocialNetwork
+{
+    Facebook
+}

@@ -1,0 +1,9 @@
+// Stand-in for Unity IAP (UnityEngine.Purchasing.ProductType): the kinds of products.
+namespace UnityEngine.Purchasing
+{
+    public enum ProductType
+    {
+        Consumable,
+        NonConsumable
+    }
+}

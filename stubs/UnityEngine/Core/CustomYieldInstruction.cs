@@ -1,0 +1,24 @@
+// Stand-in for the Unity engine API (UnityEngine.CustomYieldInstruction), headless; see README.
+using System.Collections;
+
+namespace UnityEngine
+{
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+
+        public object Current
+        {
+            get { return null; }
+        }
+
+        public bool MoveNext()
+        {
+            return keepWaiting;
+        }
+
+        public virtual void Reset()
+        {
+        }
+    }
+}

@@ -1,0 +1,97 @@
+// Stand-in for the Unity engine API (UnityEngine.UI.Slider), headless; see README.
+using System;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    /// Holds a value kept within minValue..maxValue (whole if wholeNumbers); onValueChanged is
+    /// raised when the value changes.
+    public class Slider : Selectable
+    {
+        [Serializable]
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+
+        [SerializeField]
+        private float m_MinValue;
+
+        [SerializeField]
+        private float m_MaxValue = 1f;
+
+        [SerializeField]
+        private bool m_WholeNumbers;
+
+        [SerializeField]
+        private float m_Value;
+
+        [SerializeField]
+        private SliderEvent m_OnValueChanged = new SliderEvent();
+
+        public SliderEvent onValueChanged
+        {
+            get { return m_OnValueChanged; }
+            set { m_OnValueChanged = value; }
+        }
+
+        public float minValue
+        {
+            get { return m_MinValue; }
+            set
+            {
+                m_MinValue = value;
+                Set(m_Value, true);
+            }
+        }
+
+        public float maxValue
+        {
+            get { return m_MaxValue; }
+            set
+            {
+                m_MaxValue = value;
+                Set(m_Value, true);
+            }
+        }
+
+        public bool wholeNumbers
+        {
+            get { return m_WholeNumbers; }
+            set
+            {
+                m_WholeNumbers = value;
+                Set(m_Value, true);
+            }
+        }
+
+        public virtual float value
+        {
+            get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; }
+            set { Set(value, true); }
+        }
+
+        private float ClampValue(float input)
+        {
+            float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
+            if (m_WholeNumbers)
+            {
+                v = Mathf.Round(v);
+            }
+            return v;
+        }
+
+        protected virtual void Set(float input, bool sendCallback)
+        {
+            float newValue = ClampValue(input);
+            if (m_Value == newValue)
+            {
+                return;
+            }
+            m_Value = newValue;
+            if (sendCallback)
+            {
+                m_OnValueChanged.Invoke(newValue);
+            }
+        }
+    }
+}
