@@ -92,7 +92,7 @@ public class EarlyUnlockNextLevelViewPanel : MonoBehaviour
             return;
         }
 
-        PlayerData.Currencies.AddDiamonds(-diamondsAmount, stringType: "Unlock Next Level", stringType2: "Level Select");
+        PlayerData.Currencies.AddDiamonds(-diamondsAmount, "Unlock Next Level", "Level Select");
         SpilWalletUtil.SendWalletEvent("Unlock Next Level");
         OnHasWatchedAd(true);
     }

@@ -427,7 +427,7 @@ public class LevelManager : SingleSceneSingleton<LevelManager>
 		sceneInitializer.Complete(LevelManagerIdentifier);
 	}
 	
-	public void SetLivesToInitialAmount(bool restartFromBeginning, bool refilledWithVideo)
+	public void SetLivesToInitialAmount(bool restartFromBeginning = false, bool refilledWithVideo = false)
 	{
         if(!restartFromBeginning)
         {
@@ -695,7 +695,7 @@ public class LevelManager : SingleSceneSingleton<LevelManager>
 			{
 				if(gameHUDViewController != null)
 				{
-					gameHUDViewController.PlayStartCountdown(callback: OnCountdownFinished);
+					gameHUDViewController.PlayStartCountdown(OnCountdownFinished);
 				}
 				else
 				{
@@ -709,7 +709,7 @@ public class LevelManager : SingleSceneSingleton<LevelManager>
 		}
 		else
 		{
-			gameHUDViewController.PlayStartCountdown(callback: OnCountdownFinished);
+			gameHUDViewController.PlayStartCountdown(OnCountdownFinished);
 		}
 	}
 
@@ -934,7 +934,7 @@ public class LevelManager : SingleSceneSingleton<LevelManager>
 			
 			if(gameHUDViewController != null)
 			{
-				gameHUDViewController.ShowGameResults(newHighScore: newHighScore, didRefuseChest: false, didAwardChest: didAwardChest ,awardedChestType: awardedChestType);
+				gameHUDViewController.ShowGameResults(newHighScore, false, didAwardChest, awardedChestType);
 			}
 		} 
 		else if(gameHUDViewController != null) {
