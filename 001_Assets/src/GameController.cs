@@ -22,6 +22,7 @@ public class GameController : Singleton<GameController>
 
     #region Gameplay
     public GameMode GameMode;
+    public enum WorldIndexes { None, World1, World2, World3 }
     public delegate void SkinReloadHandler();
     public event SkinReloadHandler onSkinShouldReload;
     public bool IsShowingWorldMap { get; private set; } = false;
@@ -437,7 +438,7 @@ public class GameController : Singleton<GameController>
         characterRideMenuContainer.SetActive(true);
         IsShowingWorldMap = false;
     }
-    public void LoadMainMenuScene(bool fromMainMenu, bool showLoadingPopup, bool shouldShowAd)
+    public void LoadMainMenuScene(bool fromMainMenu = false, bool showLoadingPopup = true, bool shouldShowAd = false)
     {
         string time = PlayerData.TryOuts.CurrentTryingOutIdentifier;
         if (!string.IsNullOrEmpty(time) && this.GameMode == GameMode.Normal)

@@ -129,6 +129,11 @@ public class LevelSelectViewController : TSViewController
         base.ViewWillDisappear(animated);
     }
 
+    public void SetValuesEarlyUnlockScreen(bool adsAvailable, int levelId, System.Action onHasWatchedAd)
+    {
+        earlyunlockPanel.SetValues(adsAvailable, levelId, onHasWatchedAd, Back);
+    }
+
     private void ShowEarlyUnlockScreen()
     {
         // Early Unlock Section

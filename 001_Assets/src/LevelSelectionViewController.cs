@@ -486,7 +486,7 @@ public sealed class LevelSelectionViewController : TSViewController
                 }
                 else
                 {
-                    levelSelectViewController.SetValuesEarlyUnlockScreen(isAdAvailable, selectedWorldId, OnHasWatchedAd);
+                    levelSelectViewController.SetValuesEarlyUnlockScreen(isAdAvailable, selectedLevelId, OnHasWatchedAd);
                     NavigationController.PushViewController(levelSelectViewController);
                 }
             }
@@ -519,7 +519,7 @@ public sealed class LevelSelectionViewController : TSViewController
             }
             else
             {
-                levelSelectViewController.SetValuesEarlyUnlockScreen(isAdAvailable, worldId, OnHasWatchedAd);
+                levelSelectViewController.SetValuesEarlyUnlockScreen(isAdAvailable, selectedLevelId, OnHasWatchedAd);
                 NavigationController.PushViewController(levelSelectViewController);
             }
         }

@@ -16,9 +16,22 @@ namespace UnityEngine
             cache.Clear();
         }
 
+        /// `Resources/` beside the build; `001_Assets/Resources/` there when the copy kept the source path.
         private static string Root
         {
-            get { return Path.Combine(AppContext.BaseDirectory, "Resources"); }
+            get
+            {
+                string root = Path.Combine(AppContext.BaseDirectory, "Resources");
+                if (!Directory.Exists(root))
+                {
+                    string kept = Path.Combine(AppContext.BaseDirectory, "001_Assets", "Resources");
+                    if (Directory.Exists(kept))
+                    {
+                        return kept;
+                    }
+                }
+                return root;
+            }
         }
 
         private static string FindFile(string path, string[] extensions)
