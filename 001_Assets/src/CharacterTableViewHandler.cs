@@ -15,7 +15,7 @@ using UnityEngine;
 
 public sealed class CharacterTableViewHandler : MonoBehaviour, IEnhancedScrollerDelegate
 {
-    [SerializeField] private CharacterSelectionViewController characterSelectionViewController;
+    [SerializeField] private SelectionViewController characterSelectionViewController;
     [SerializeField] private CharacterTableViewCell cellPrefab;
     [SerializeField] private CharacterTableViewCell packCellPrefab;
     [SerializeField] private EnhancedScroller enhancedScroller;
@@ -90,7 +90,7 @@ public sealed class CharacterTableViewHandler : MonoBehaviour, IEnhancedScroller
 
         string id = PlayerData.CharacterSkinSelections.mainSelectedSkin.identifier;
         DataCharacter character = DataSheet.Characters.GetCharacterById(id);
-        characterSelectionViewController.DidSelectCharacter(character);
+        characterSelectionViewController.DidSelect(character);
 
         bool legacyFirstShow = TutorialManager.TutorialState == -1 && !PlayerData.didShowStarterPackFirstTime;
 
@@ -208,7 +208,7 @@ public sealed class CharacterTableViewHandler : MonoBehaviour, IEnhancedScroller
         // is what refreshes it.
         JumpToCell(character.identifier, false);
 
-        characterSelectionViewController.DidSelectCharacter(character);
+        characterSelectionViewController.DidSelect(character);
     }
 
     public bool IsSelected(string identifier)

@@ -63,7 +63,7 @@ public sealed class DailyBonusViewController : TSViewController
 
         activeGridCells.Clear();
 
-        DataMonthlyLogin monthlyLoginData = GameController.DataSheet.MonthlyLoginData;
+        DataMonthlyLoginModel monthlyLoginData = GameController.DataSheet.MonthlyLoginData;
         int daysInMonth                   = monthlyLoginData.GetDaysInMonth();
 
         for(int i = 0; i < daysInMonth; i++)

@@ -453,7 +453,7 @@ public class DailyChallengeViewController : TSViewController
 
     public void OnClickedRaceForDiamondsButton()
     {
-        bool successful = PlayerData.Currencies.AddDiamonds(-raceDiamondPrice, stringType: "Start Daily Challenge Race", stringType2:"DailyChallenge");
+        bool successful = PlayerData.Currencies.AddDiamonds(-raceDiamondPrice, reason: "Start Daily Challenge Race", location:"DailyChallenge");
         
         if (!successful)
         {

@@ -3,6 +3,7 @@ using FENRIREX;
 using UnityEngine;
 using UnityEngine.UI;
 using Pribelor.Event.WebRequest.Response;
+using Opencoding.AssetUpgrader;
 
 public sealed class DownloadLevelCreatorViewController : LevelCreatorViewController
 {

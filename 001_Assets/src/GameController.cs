@@ -463,7 +463,7 @@ public class GameController : Singleton<GameController>
                 if (!DataSheet.Settings.GetBool("show_ad_when_returning_to_menu"))
                     shouldShowAd = false;
                 if (shouldShowAd && (bool)PlayerData.canShowAds && !PlayerData.purchasedAnyIAP)
-                    SpilEvents.TrackPlayerDiesEvent(current_level_id: "-1");
+                    SpilEvents.TrackPlayerDiesEvent("-1");
             }
         }
 
@@ -521,8 +521,8 @@ public class GameController : Singleton<GameController>
                 notEnoughTicketsCallback?.Invoke();
                 return;
             }
-            PlayerData.Currencies.AddTickets(-ticketCost, analytic_source: "Start User Created Game", analytic_subsource: "Menu");
-            SpilWalletUtil.SendWalletEvent(analytic_source: "Start User Created Game");
+            PlayerData.Currencies.AddTickets(-ticketCost, "Start User Created Game", "Menu");
+            SpilWalletUtil.SendWalletEvent("Start User Created Game");
         } 
         
         if (TutorialManager.TutorialState == TutorialState.NONE)
@@ -556,8 +556,8 @@ public class GameController : Singleton<GameController>
                 notEnoughTicketsCallback?.Invoke();
                 return;
             }
-            PlayerData.Currencies.AddTickets(-ticketCost, analytic_source: "Start User Created Game", analytic_subsource: "Menu");
-            SpilWalletUtil.SendWalletEvent(analytic_source: "Start User Created Game");
+            PlayerData.Currencies.AddTickets(-ticketCost, "Start User Created Game", "Menu");
+            SpilWalletUtil.SendWalletEvent("Start User Created Game");
         }
 
         Instance.SavePlayerData();
@@ -767,8 +767,8 @@ public class GameController : Singleton<GameController>
                 return;
             }
             
-            PlayerData.Currencies.AddTickets(-ticketCost, analytic_source: "Start Normal Game", analytic_subsource: "Menu");
-            SpilWalletUtil.SendWalletEvent(analytic_source: "Start Normal Game");
+            PlayerData.Currencies.AddTickets(-ticketCost, "Start Normal Game", "Menu");
+            SpilWalletUtil.SendWalletEvent("Start Normal Game");
         }
 
         AudioController.Play("sfx_gui_levelstart", AudioListenerUtil.Get().transform);

@@ -8,9 +8,9 @@ public sealed class IAPPackSelectionViewController : TSViewController
     [SerializeField]
     private IAPPackViewHandler iapPackTableView;
     [SerializeField]
-    private CharacterSelectionViewController characterSelectionViewController;
+    private SelectionViewController characterSelectionViewController;
     [SerializeField]
-    private RideSelectionViewController rideSelectionViewController;
+    private SelectionViewController rideSelectionViewController;
     [SerializeField]
     private StoreViewController storeViewController;
     [SerializeField]
@@ -129,11 +129,13 @@ public sealed class IAPPackSelectionViewController : TSViewController
         {
             case 0:
                 isTransitioningToOtherTab = true;
+                characterSelectionViewController.SetSelection(LevelSelectionType.None, SelectionViewController.SelectionType.Character);
                 NavigationController.PopAndPushViewController(characterSelectionViewController);
                 break;
 
             case 1:
                 isTransitioningToOtherTab = true;
+                rideSelectionViewController.SetSelection(LevelSelectionType.None, SelectionViewController.SelectionType.Ride);
                 NavigationController.PopAndPushViewController(rideSelectionViewController);
                 break;
             default:
@@ -245,6 +247,7 @@ public sealed class IAPPackSelectionViewController : TSViewController
 
     public void OnRideSelectionButtonClick()
     {
+        rideSelectionViewController.SetSelection(LevelSelectionType.None, SelectionViewController.SelectionType.Ride);
         NavigationController.PopAndPushViewController(rideSelectionViewController);
     }
 

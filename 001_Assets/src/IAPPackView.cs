@@ -78,6 +78,8 @@ public class IAPPackView : MonoBehaviour {
   private Action<DataIAPPack> onClickedPreview;
   private Action onClose;
 
+  public event Action OnPackViewCloseRequest;
+
   [Serializable]
   public class PurchaseButton {
     public GameObject gameObject;
@@ -105,6 +107,10 @@ public class IAPPackView : MonoBehaviour {
       gameObject.SetActive(true);
     }
     StartCoroutine(ShowRoutine());
+  }
+
+  public void Show (int cellpackIndex, Action onPurchaseCallback) {
+    ShowPurchaseButton(cellpackIndex, false, true, onPurchaseCallback, null);
   }
 
   public void ShowPreviewButton (int cellpackIndex, Action<DataIAPPack> onClickedPreview, Action onClose) {
@@ -304,6 +310,9 @@ public class IAPPackView : MonoBehaviour {
     }
     if (onClose != null) {
       onClose();
+    }
+    if (OnPackViewCloseRequest != null) {
+      OnPackViewCloseRequest();
     }
   }
 

@@ -358,7 +358,7 @@ public class IAPProductManager : IStoreListener
             PlayerData.RideUnlocks.UnlockRide(rideData.identifier, (int)rideData.group, SpilWalletUtil.Reason_IAP, "Ride Selection");
         }
 
-        PlayerData.Currencies.AddDiamonds(diamondsToGive, SpilWalletUtil.Reason_IAP, "Store", saveAfterAdding: false);
+        PlayerData.Currencies.AddDiamonds(diamondsToGive, SpilWalletUtil.Reason_IAP, "Store", saveAutomatically: false);
         PlayerData.purchasedAnyIAP = true;
 
         // Save to local & online data
@@ -366,7 +366,7 @@ public class IAPProductManager : IStoreListener
 
             if(!success)
             {
-                PlayerData.Currencies.AddDiamonds(-diamondsToGive, SpilWalletUtil.Reason_IAP, "Store", saveAfterAdding: false);
+                PlayerData.Currencies.AddDiamonds(-diamondsToGive, SpilWalletUtil.Reason_IAP, "Store", saveAutomatically: false);
                 if (purchasingCallback != null)
                 {
                     purchasingCallback("save_failed");

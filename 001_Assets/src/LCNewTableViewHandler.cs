@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using FENRIREX;
+using Opencoding.AssetUpgrader;
 using UnityEngine;
 
 public class LCNewTableViewHandler : MonoBehaviour, IEnhancedScrollerDelegate

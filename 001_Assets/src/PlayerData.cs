@@ -26,6 +26,7 @@ public class PlayerData
 	public bool didPlayTutorial;
 	public bool didAttemptAuthentication;
 	public string starterPackGameVersion;
+	public bool didShowStarterPackFirstTime;
 
 	//User Create Levels
 	[System.NonSerialized]

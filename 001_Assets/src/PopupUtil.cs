@@ -4,7 +4,7 @@ using System;
 
 public class PopupUtil
 {
-    public static void Show(string identifier, bool animated, System.Action onClose)
+    public static void Show(string identifier, bool animated = true, System.Action onClose = null)
     {
         if (PopupController.Instance != null)
         {

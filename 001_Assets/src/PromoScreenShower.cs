@@ -52,7 +52,7 @@ public class PromoScreenShower : MonoBehaviour
                     Debug.Log("Showing pack preview!");
                 }
 
-                packpopupViewController.Show(pack, onPackPopupClosedCallback);
+                packpopupViewController.Show(pack, () => { OnClosedPackPreview(); onPackPopupClosedCallback?.Invoke(); });
                 IsShowingPreviewPopup = true;
 
                 PlayerData.PreviewPackToShowIndex = PlayerData.PreviewPackToShowIndex + 1;

@@ -10,7 +10,7 @@ public sealed class RideTableViewHandler : MonoBehaviour, IEnhancedScrollerDeleg
     [SerializeField] private EnhancedScroller enhancedScroller;
     [SerializeField] private float cellViewSize = 100f;
 
-    [SerializeField] private RideSelectionViewController rideSelectionViewController;
+    [SerializeField] private SelectionViewController rideSelectionViewController;
 
     private string playerSelectedRideCell;
 
@@ -85,7 +85,7 @@ public sealed class RideTableViewHandler : MonoBehaviour, IEnhancedScrollerDeleg
 
         string id = this.PlayerData.RideSkinSelections.mainSelectedSkin.identifier;
         var ride = DataSheet.Rides.GetRideById (id);
-        rideSelectionViewController.DidSelectRide (ride);
+        rideSelectionViewController.DidSelect (ride);
 
         bool legacyFirstShow = TutorialManager.TutorialState == -1 &&
             !this.PlayerData.didShowStarterPackFirstTime;
@@ -165,7 +165,7 @@ public sealed class RideTableViewHandler : MonoBehaviour, IEnhancedScrollerDeleg
     public void OnCellClicked (DataRide ride)
     {
         JumpToCell ((string)ride.identifier, false);
-        rideSelectionViewController.DidSelectRide (ride);
+        rideSelectionViewController.DidSelect (ride);
     }
 
 }

@@ -100,7 +100,7 @@ public class SelectWorldViewController : TSViewController
     private void LoadLevelEditor()
     {
         GameController.Instance.InitializeUserCreatedGameMode();
-        GameController.Instance.LoadGameEditorScene();
+        GameController.Instance.LoadGameEditorScene(null, true, true, false);
     }
 
     private void ReloadBackground(int oldWorld, int newWorld)

@@ -1714,7 +1714,7 @@ public sealed class SelectionViewController : TSViewController
             {
                 name = data.name;
             }
-            FabricEvents.LogTryoutCharacter(name, currentViewingSkinIdentifier);
+            FabricEvents.LogTryoutCharacter(currentViewingSkinIdentifier, name);
         }
         else if (selectionType == SelectionType.Ride)
         {
@@ -1723,7 +1723,7 @@ public sealed class SelectionViewController : TSViewController
             {
                 name = data.name;
             }
-            FabricEvents.LogTryoutRide(name, currentViewingSkinIdentifier);
+            FabricEvents.LogTryoutRide(currentViewingSkinIdentifier, name);
         }
 
         selectionStartController.OnStartLevelButtonClicked(false, true, true);

@@ -24,7 +24,7 @@ public class SocialNetworkWrapper : Singleton<SocialNetworkWrapper>
             loadingSocialNetworks[i].OnApplicationFocus(isFocused);
     }
 
-    public void LoginToNetwork(TSSocialNetwork network, System.Action<bool, string> response)
+    public void LoginToNetwork(TSSocialNetwork network, System.Action<bool, string> response = null)
     {
         if (IsLoggedInToNetwork(network))
         {

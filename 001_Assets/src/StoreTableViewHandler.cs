@@ -108,7 +108,7 @@ public sealed class StoreTableViewHandler : MonoBehaviour, IEnhancedScrollerDele
         }
 
         yield return null;
-        List<Product> products = UnityIAP.GetStoreProducts();
+        List<Product> products = UnityIAP.GetStoreProducts(false);
         if (UnityIAP.IsInitialized && products.Count > 0)
         {
             for (int i = 0; i < productsData.Count; i++)

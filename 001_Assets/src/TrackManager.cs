@@ -115,6 +115,7 @@ public class TrackManager : SingleSceneSingleton<TrackManager>
         {
             if (!Piece.Blocks[i].Persistent)
             {
+                tracks[0].RemovePiece(Piece.Blocks[i]);
                 Destroy(Piece.Blocks[i].gameObject);
             }
         }

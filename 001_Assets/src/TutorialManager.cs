@@ -115,7 +115,7 @@ public class TutorialManager : Singleton<TutorialManager> {
         GameController.PlayerData.Packs.showPackForReturningPlayer = false;
         Singleton<GameController>.Instance.CheckIfUserHasNewGameVersion();
 
-        DataSheet.CooldownTimes.StartTimeLimitedOffers(bypassMinimumCooldown: true, forceCooldownForAll: true);
+        DataSheet.CooldownTimes.StartTimeLimitedOffers(ignoreIfHasAlreadyBought: false, onlyResetAfterThreshold: false);
         Singleton<GameController>.Instance.SavePlayerData();
 
         Singleton<UnityIAP>.Instance.ReInitialize();

@@ -216,7 +216,7 @@ namespace FENRIREX
         /// Activates any children with tweens and plays them in sequence if they have bound tween events.
         /// </summary>
         /// <param name="forward">Whether to play the group forwards or in reverse.</param>
-        public void Play(bool forward)
+        public void Play(bool forward = true)
         {
             // Every play resets this counter to zero; OnTweenFinished counts down from it.
             mActive = 0;

@@ -1040,7 +1040,7 @@ namespace FENRIREX
                 return;
             }
 
-            FENRIREXDebug.Log("TSTableView::EnsureCellIsVisible does not (yet) support custom movement. Only vertical OR horizontal is supported.", allowDebug: false);
+            FENRIREXDebug.Log("TSTableView::EnsureCellIsVisible does not (yet) support custom movement. Only vertical OR horizontal is supported.", isNormal: false);
         }
 
         /// <summary>
@@ -1100,7 +1100,7 @@ namespace FENRIREX
                 return;
             }
 
-            FENRIREXDebug.Log("TSTableView::EnsureCellIsVisible does not (yet) support custom movement. Only vertical OR horizontal is supported.", allowDebug: false);
+            FENRIREXDebug.Log("TSTableView::EnsureCellIsVisible does not (yet) support custom movement. Only vertical OR horizontal is supported.", isNormal: false);
         }
 
         private bool isAnimatingCellMovement = false;

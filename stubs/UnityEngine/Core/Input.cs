@@ -13,6 +13,11 @@ namespace UnityEngine
             get { return new Touch[0]; }
         }
 
+        public static Vector3 acceleration
+        {
+            get { return Vector3.zero; }
+        }
+
         public static bool GetKey(KeyCode key)
         {
             return false;

@@ -100,7 +100,9 @@ namespace UnityEngine
                     return null;
                 }
                 ScriptableObject so = ScriptableObject.CreateInstance(type);
-                JsonUtility.FromJsonOverwrite(File.ReadAllText(file), so);
+                string text = File.ReadAllText(file);
+                JsonUtility.FromJsonOverwrite(text, so);
+                LoadAssetReferences(JObject.Parse(text), so);
                 so.name = Path.GetFileName(path);
                 return so;
             }
@@ -114,6 +116,11 @@ namespace UnityEngine
                 if (file.EndsWith(".json") && IsPrefabJson(File.ReadAllText(file)))
                 {
                     return LoadPrefab(path);
+                }
+                Type script = file.EndsWith(".json") ? ScriptType(File.ReadAllText(file)) : null;
+                if (script != null)
+                {
+                    return Load(path, script);
                 }
                 return LoadText(path);
             }
@@ -130,6 +137,34 @@ namespace UnityEngine
             TextAsset asset = new TextAsset(File.ReadAllBytes(file));
             asset.name = Path.GetFileName(path);
             return asset;
+        }
+
+        /// A ScriptableObject file loaded without a type names its class in "m_Script".
+        private static Type ScriptType(string json)
+        {
+            try
+            {
+                string name = (string)JObject.Parse(json)["m_Script"];
+                Type type = name == null ? null : TypeLookup.Find(name);
+                return type != null && typeof(ScriptableObject).IsAssignableFrom(type) ? type : null;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        /// A field that refers to another asset holds that asset's Resources path in the file.
+        private static void LoadAssetReferences(JObject json, object target)
+        {
+            foreach (var field in FieldRules.SerializedFields(target.GetType()))
+            {
+                JToken value = json[field.Name];
+                if (value != null && value.Type == JTokenType.String && typeof(Object).IsAssignableFrom(field.FieldType))
+                {
+                    field.SetValue(target, Load((string)value, field.FieldType));
+                }
+            }
         }
 
         private static bool IsPrefabJson(string json)
@@ -244,6 +279,7 @@ namespace UnityEngine
                     if (component != null && fields != null)
                     {
                         JsonUtility.FromJsonOverwrite(fields.ToString(), component);
+                        LoadAssetReferences((JObject)fields, component);
                     }
                 }
             }
