@@ -8,7 +8,8 @@ public static class Program
     public static int Main(string[] args)
     {
         Application.logMessageReceived += (condition, stackTrace, type) =>
-            Console.WriteLine(type == LogType.Log ? condition : "[" + type + "] " + condition);
+            Console.WriteLine(type == LogType.Log ? condition
+                : "[" + type + "] " + condition + (type == LogType.Exception ? "\n" + stackTrace : ""));
         GameStart.Boot();
         string line;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)

@@ -56,6 +56,9 @@ public class RewardManager : SingleSceneSingleton<RewardManager>
     private readonly List<QueuedScreen> screenQueue = new List<QueuedScreen>();
     private bool isShowingScreens;
 
+    // Wallet reasons with changes queued by the grants, sent by Save.
+    private readonly List<string> pendingWalletReasons = new List<string>();
+
     /// <summary>
     /// Spun prize wheels waiting for PrizeWheelViewController, in order.
     /// </summary>
@@ -122,7 +125,7 @@ public class RewardManager : SingleSceneSingleton<RewardManager>
             case RewardSource.SpinAgainPrizeWheel:
                 LastPrizeWheelWasSpinAgainSpinner = true;
                 SpinPrizeWheel(source, generalId, location);
-                Save(source, location);
+                Save();
                 QueueScreen(null, onShown, 0);
                 return;
             case RewardSource.TeaseRateApp:
@@ -202,7 +205,7 @@ public class RewardManager : SingleSceneSingleton<RewardManager>
         {
             // Wheels are spun after the main screen is queued, so their screens follow it.
             GrantAll(source, rewards, location);
-            Save(source, location);
+            Save();
         }
     }
 
@@ -259,7 +262,7 @@ public class RewardManager : SingleSceneSingleton<RewardManager>
         {
             GrantAll(RewardSource.DailyBonus, dayData.rewardData.CreateRewardCollection(), location);
         }
-        Save(RewardSource.DailyBonus, location);
+        Save();
     }
 
     private void RewardLevelUp(string location, Action onShown)
@@ -288,7 +291,7 @@ public class RewardManager : SingleSceneSingleton<RewardManager>
         }, onShown, 0);
 
         GrantAll(RewardSource.LevelUp, rewards, location);
-        Save(RewardSource.LevelUp, location);
+        Save();
     }
 
     #endregion
@@ -314,6 +317,7 @@ public class RewardManager : SingleSceneSingleton<RewardManager>
         string value = reward.rewardValue;
         int amount;
         int.TryParse(value, out amount);
+        bool queuesWalletEvent = true;
 
         switch (reward.rewardType)
         {
@@ -332,9 +336,11 @@ public class RewardManager : SingleSceneSingleton<RewardManager>
                 {
                     PlayerData.Currencies.AddTickets(missing, reason, location, true, false);
                 }
+                queuesWalletEvent = missing > 0;
                 break;
             case DataReward.C_XP:
                 PlayerData.Experience.AddExperience(amount, true, true);
+                queuesWalletEvent = false;
                 break;
             case DataReward.C_CHARACTER:
                 if (value == "CH_ALL")
@@ -344,6 +350,7 @@ public class RewardManager : SingleSceneSingleton<RewardManager>
                 else
                 {
                     DataCharacter character = DataSheet.Characters.GetCharacterById(value);
+                    queuesWalletEvent = character != null;
                     if (character != null)
                     {
                         PlayerData.CharacterUnlocks.UnlockCharacter(character.identifier, character.group, reason, location);
@@ -358,6 +365,7 @@ public class RewardManager : SingleSceneSingleton<RewardManager>
                 else
                 {
                     DataRide ride = DataSheet.Rides.GetRideById(value);
+                    queuesWalletEvent = ride != null;
                     if (ride != null)
                     {
                         PlayerData.RideUnlocks.UnlockRide(ride.identifier, ride.group, reason, location);
@@ -369,21 +377,31 @@ public class RewardManager : SingleSceneSingleton<RewardManager>
                 {
                     PlayerData.TrackPieces.UnlockAllPieces(reason, location);
                 }
-                else if (!PlayerData.TrackPieces.IsPieceUnlocked(value))
+                else
                 {
-                    PlayerData.TrackPieces.UnlockPiece(value, reason, location);
+                    queuesWalletEvent = !PlayerData.TrackPieces.IsPieceUnlocked(value) && PlayerData.TrackPieces.UnlockPiece(value, reason, location);
                 }
                 break;
             case DataReward.C_PACK:
-                int packId;
-                if (value.Length > 5 && int.TryParse(value.Substring(5), out packId))
+                int packId = 0;
+                queuesWalletEvent = value.Length > 5 && int.TryParse(value.Substring(5), out packId) && DataSheet.IAPPacks.GetById(packId) != null;
+                if (queuesWalletEvent)
                 {
                     PlayerData.Packs.PurchasePack(packId, DateTime.UtcNow, reason, location, false);
                 }
                 break;
             case DataReward.C_PRIZEWHEEL:
                 SpinPrizeWheel(source == RewardSource.SpinAgainPrizeWheel ? source : RewardSource.PrizeWheel, value, location);
+                queuesWalletEvent = false;
                 break;
+            default:
+                queuesWalletEvent = false;
+                break;
+        }
+
+        if (queuesWalletEvent && !pendingWalletReasons.Contains(reason))
+        {
+            pendingWalletReasons.Add(reason);
         }
     }
 
@@ -428,9 +446,13 @@ public class RewardManager : SingleSceneSingleton<RewardManager>
         GrantAll(source, prize, location);
     }
 
-    private void Save(RewardSource source, string location)
+    private void Save()
     {
-        SpilWalletUtil.SendWalletEvent(SpilWalletUtil.GetRewardReasonString(source, location));
+        for (int i = 0; i < pendingWalletReasons.Count; i++)
+        {
+            SpilWalletUtil.SendWalletEvent(pendingWalletReasons[i]);
+        }
+        pendingWalletReasons.Clear();
         Singleton<GameController>.Instance.SavePlayerData(true);
         PlayerData.Currencies.RaiseUpdateCurrencyEventManually();
     }

@@ -55,7 +55,7 @@ public sealed class SelectionRecommendedBoostView : BoostView
 
         for (int stat = 1; stat <= 3; stat++)
         {
-            if (!onlyUseRide)
+            if (!onlyUseRide && IsOwned(true))
             {
                 DataCharacter character = SelectedCharacter;
                 int target = GetRecommended(true, stat);
@@ -66,7 +66,7 @@ public sealed class SelectionRecommendedBoostView : BoostView
             }
             DataRide ride = SelectedRide;
             int rideTarget = GetRecommended(false, stat);
-            if (ride != null && GetLevel(false, stat) < rideTarget)
+            if (ride != null && IsOwned(false) && GetLevel(false, stat) < rideTarget)
             {
                 PlayerData.RideUnlocks.UnlockStatTo(ride.identifier, stat, rideTarget - GetStarting(ride, stat), SpilWalletUtil.Reason_ItemUpgrade, Location);
             }
@@ -104,6 +104,17 @@ public sealed class SelectionRecommendedBoostView : BoostView
     private DataRide SelectedRide
     {
         get { return DataSheet.Rides.GetRideById(PlayerData.RideSkinSelections.mainSelectedSkin.identifier); }
+    }
+
+    private bool IsOwned(bool isCharacter)
+    {
+        if (isCharacter)
+        {
+            DataCharacter character = SelectedCharacter;
+            return character != null && PlayerData.CharacterUnlocks.GetCharacterById(character.identifier) != null;
+        }
+        DataRide ride = SelectedRide;
+        return ride != null && PlayerData.RideUnlocks.GetRideById(ride.identifier) != null;
     }
 
     private int GetLevel(bool isCharacter, int stat)
@@ -159,11 +170,14 @@ public sealed class SelectionRecommendedBoostView : BoostView
         int cost = 0;
         for (int stat = 1; stat <= 3; stat++)
         {
-            if (!onlyUseRide)
+            if (!onlyUseRide && IsOwned(true))
             {
                 cost += GetCostToReach(GetLevel(true, stat), GetRecommended(true, stat));
             }
-            cost += GetCostToReach(GetLevel(false, stat), GetRecommended(false, stat));
+            if (IsOwned(false))
+            {
+                cost += GetCostToReach(GetLevel(false, stat), GetRecommended(false, stat));
+            }
         }
         return cost;
     }

@@ -162,9 +162,13 @@ public sealed class SelectionStartController : MonoBehaviour
 
     private bool MeetsRecommendedStats()
     {
+        // A selectable the player does not own (a try-out) cannot be upgraded, so it is not asked
+        // to meet the recommendation.
         int level = PlayerData.selectedLevelIndex;
-        bool rideIsEnough = DataSheet.Rides.CheckRecommendedStats(PlayerData.RideSkinSelections.mainSelectedSkin.identifier, level);
-        bool characterIsEnough = DataSheet.Characters.CheckRecommendedStats(PlayerData.CharacterSkinSelections.mainSelectedSkin.identifier, level);
+        string rideId = PlayerData.RideSkinSelections.mainSelectedSkin.identifier;
+        string characterId = PlayerData.CharacterSkinSelections.mainSelectedSkin.identifier;
+        bool rideIsEnough = PlayerData.RideUnlocks.GetRideById(rideId) == null || DataSheet.Rides.CheckRecommendedStats(rideId, level);
+        bool characterIsEnough = PlayerData.CharacterUnlocks.GetCharacterById(characterId) == null || DataSheet.Characters.CheckRecommendedStats(characterId, level);
         return rideIsEnough && characterIsEnough;
     }
 

@@ -35,6 +35,13 @@ namespace UnityEngine
             SceneManager.builders[name] = build;
         }
 
+        /// Inside a scene builder: gives the objects made so far their placeholder references now, so that
+        /// the builder can reach them (they are given after the builder returns otherwise).
+        public static void FillPlaceholders()
+        {
+            Lifecycle.FillDeferredPlaceholders();
+        }
+
         /// Destroys everything without messages, unloads the scenes, sets time to 0 and reseeds Random with 0;
         /// scene registrations and subscriptions to Application.logMessageReceived and the SceneManager events stay.
         public static void Reset()

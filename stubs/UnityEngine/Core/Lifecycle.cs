@@ -594,7 +594,8 @@ namespace UnityEngine
             Object asset;
             if (typeof(ScriptableObject).IsAssignableFrom(type))
             {
-                asset = ScriptableObject.CreateInstance(type);
+                // A scene wires the project's one asset of that type, where it ships one; else none.
+                return Resources.Load("ScriptableObjects/" + type.Name, type);
             }
             else
             {
