@@ -14,5 +14,12 @@ public static class SceneBuilders
             new GameObject("SplashScreenShower", typeof(SplashScreenShower));
         });
         MenuScenes.Register();
+        WorldScenes.Register();
+        PopupScenes.Register();
+        EditorScenes.Register();
+        StoreWiring.Register();
+        OnlineWiring.Register();
+        MultiplayerWiring.Register();
+        RewardsWiring.Register();
     }
 }

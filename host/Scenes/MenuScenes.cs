@@ -1,5 +1,5 @@
-// The menu scenes: MainMenu (the menu screens under one navigation controller) and the scenes its
-// loader adds: PopupScene, CharacterRideInMenu and the world map (Level_selection and its worlds).
+// The MainMenu scene: the menu screens under one navigation controller, and the loader of the
+// scenes it adds (PopupScene, CharacterRideInMenu and the world map).
 using System.Collections.Generic;
 using FENRIREX;
 using UnityEngine;
@@ -18,30 +18,11 @@ public static class MenuScenes
     public static void Register()
     {
         Engine.RegisterScene("MainMenu", BuildMainMenu);
-        Engine.RegisterScene("PopupScene", () => Make<PopupController>());
-        Engine.RegisterScene("CharacterRideInMenu", BuildCharacterRideInMenu);
-        Engine.RegisterScene("Level_selection", () => Container("Level_selection"));
-        for (int world = 1; world <= 3; world++)
-        {
-            string name = "Level_selection_world" + world;
-            Engine.RegisterScene(name, () => Container(name));
-        }
+        MainMenuBuilt = null;
     }
 
-    static GameObject Container(string sceneName)
-    {
-        return Make<SceneContainerObject>(sceneName).Set("startingSceneName", sceneName).gameObject;
-    }
-
-    static void BuildCharacterRideInMenu()
-    {
-        var initializer = Make<SceneInitializer>("CharacterRideInMenuInitializer");
-        initializer.SceneName = "CharacterRideInMenu";
-        var container = Container("CharacterRideInMenu");
-        Make<MenuCharacterRideInitialization>(null, container.transform)
-            .Set("sceneInitializer", initializer)
-            .Set("playerInstance", PlayerRig.Build(container.transform, true));
-    }
+    /// Where the other areas wire what the main menu's screens need (run before the screens are hidden).
+    public static event System.Action<TSNavigationController, MainMenuViewController> MainMenuBuilt;
 
     static void BuildMainMenu()
     {
@@ -79,6 +60,8 @@ public static class MenuScenes
 
         Make<LevelSelectionLoader>().Set("SceneNames", new List<string>(MenuSceneLoads)).Set("sceneInitializer", initializer);
         Make<RewardManager>().Set("navigationController", navigation);
+        Engine.FillPlaceholders();
+        MainMenuBuilt?.Invoke(navigation, mainMenu);
         HideScreens(navigation);
     }
 
