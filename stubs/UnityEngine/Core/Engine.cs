@@ -56,7 +56,6 @@ namespace UnityEngine
             Time.Reset();
             Application.Reset();
             Random.InitState(0);
-            PlayerPrefs.ResetCache();
             Resources.ResetCache();
         }
 
