@@ -867,7 +867,7 @@ public class LevelManager : SingleSceneSingleton<LevelManager>
 				
 			// Check stuntbonus
 			ObscuredFloat score = 0; 
-			if(GameController.IsEndlessMode())
+			if(GameController.GameMode == GameMode.Normal)
 			{
 				score = LevelManager.Instance.GameTime;
 			} else if(GameController.GameMode == GameMode.UserCreated) {
@@ -912,6 +912,8 @@ public class LevelManager : SingleSceneSingleton<LevelManager>
 			// determine if chest was awarded
 			bool didAwardChest = false;
 			ChestType awardedChestType = ChestType.Unknown;
+			if (GameController.GameMode != GameMode.UserCreated)
+				didAwardChest = PlayerData.Chests.TryGetWinningChest(PlayerData.selectedLevelIndex, starCount, out awardedChestType);
 			
 			int levelIndexToStartShowingAds = 4;
 			string unlockString = DataSheet.Settings.Get("ads_unlock_on_level_complete");

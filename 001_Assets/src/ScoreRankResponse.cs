@@ -17,5 +17,6 @@ public class ScoreRankResponse
 		Rank = score.rank - 1;
         Score = (float)score.value;
         Name = userName;
+        IsUser = isUser;
 	}
 }

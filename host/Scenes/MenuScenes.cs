@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using FENRIREX;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using static SceneKit;
 using Object = UnityEngine.Object;
 
@@ -15,10 +16,25 @@ public static class MenuScenes
         "Level_selection_world1", "Level_selection_world2", "Level_selection_world3"
     };
 
+    static bool popupsWithRaces;
+
     public static void Register()
     {
         Engine.RegisterScene("MainMenu", BuildMainMenu);
         MainMenuBuilt = null;
+        if (!popupsWithRaces)
+        {
+            // A race's popups (the pause screen's skip-tutorial question among them) come with it.
+            popupsWithRaces = true;
+            SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                if ((scene.name == "GameTest" || scene.name == "GameEndless" || scene.name == "GameUserCreated")
+                    && !SceneManager.GetSceneByName("PopupScene").isLoaded)
+                {
+                    SceneManager.LoadScene("PopupScene", LoadSceneMode.Additive);
+                }
+            };
+        }
     }
 
     /// Where the other areas wire what the main menu's screens need (run before the screens are hidden).
@@ -54,15 +70,56 @@ public static class MenuScenes
                     .Set("levelCreatorCreateViewController", create);
             }
         }
-        mainMenu.Set("settingsViewController", Make<SettingsViewController>("SettingsViewController", navigation))
+        var settings = Make<SettingsViewController>("SettingsViewController", navigation);
+        var tutorial = Make<TutorialViewController>("TutorialViewController", navigation)
+            .Set("maleCharacterIdentifier", "CH_Boy")
+            .Set("femaleCharacterIdentifier", "CH_Girl");
+        mainMenu.Set("settingsViewController", settings)
             .Set("missionsViewController", Make<MissionsViewController>("MissionsViewController", navigation))
-            .Set("tutorialCharacterSelectViewController", Make<TutorialViewController>("TutorialViewController", navigation));
+            .Set("tutorialCharacterSelectViewController", tutorial);
+        Make<PlayerAudioSettingApplier>("PlayerAudioSettingApplier", initializer)
+            .Set("musicAudioMixer", new UnityEngine.Audio.AudioMixer { name = "MusicMixer" })
+            .Set("sfxAudioMixer", new UnityEngine.Audio.AudioMixer { name = "SfxMixer" });
 
         Make<LevelSelectionLoader>().Set("SceneNames", new List<string>(MenuSceneLoads)).Set("sceneInitializer", initializer);
         Make<RewardManager>().Set("navigationController", navigation);
         Engine.FillPlaceholders();
+        WireSettings(settings);
+        Make<UnityEngine.UI.Text>("TextMultiplayer", mainMenu).gameObject.AddComponent<TSLabelLocalization>().key = "menu_multiplayermode_btn";
+        AddSteps(tutorial, "step_1", "step_2");
+        var worldMap = mainMenu.Get<LevelSelectionViewController>("levelSelectionViewController");
+        AddSteps(worldMap, "step_7");
+        AddSteps(worldMap.Get<LevelSelectViewController>("levelSelectViewController"), "step_8");
+        AddSteps(mainMenu.Get<SelectionViewController>("selectionViewController"), "step_9", "step_10", "step_11", "step_12", "step_13");
         MainMenuBuilt?.Invoke(navigation, mainMenu);
         HideScreens(navigation);
+    }
+
+    /// The sliders and the control-scheme radio buttons call the settings screen's handlers.
+    static void WireSettings(SettingsViewController settings)
+    {
+        settings.Get<UnityEngine.UI.Slider>("sliderMusic").onValueChanged.AddListener(settings.OnMusicVolumeSliderValueChanged);
+        settings.Get<UnityEngine.UI.Slider>("sliderSoundFX").onValueChanged.AddListener(settings.OnSFXVolumeSliderValueChanged);
+        var controls = settings.Get<TSRadioButtonGroup>("radioGroupControls");
+        var group = controls.gameObject.AddComponent<UnityEngine.UI.ToggleGroup>();
+        foreach (string option in new[] { "ButtonsControl", "TiltControl" })
+        {
+            var radio = Make<UnityEngine.UI.Toggle>(option, controls).gameObject.AddComponent<TSRadioButton>();
+            radio.toggle = radio.GetComponent<UnityEngine.UI.Toggle>();
+            radio.toggle.group = group;
+            radio.buttonGroup = controls;
+            radio.toggle.onValueChanged.AddListener(radio.OnValueChanged);
+            controls.radioButtons.Add(radio);
+        }
+    }
+
+    /// The tutorial's guide steps shown over a screen, each under its identifier (the ShowStep key).
+    public static void AddSteps(Component screen, params string[] identifiers)
+    {
+        foreach (string identifier in identifiers)
+        {
+            Make<TutorialStep>(identifier, screen).Set("identifier", identifier);
+        }
     }
 
     /// A scene holds its screens inactive until they are pushed; the navigation's root stays shown.

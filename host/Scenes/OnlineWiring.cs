@@ -6,5 +6,21 @@ public static class OnlineWiring
 {
     public static void Register()
     {
+        MenuScenes.MainMenuBuilt += (navigation, mainMenu) =>
+        {
+            // The daily challenge screen and its prizes popup are screens of the navigation, not
+            // parts of the main menu that hides when they are pushed.
+            var dailyChallenge = mainMenu.Get<DailyChallengeViewController>("dailyChallengeViewController");
+            dailyChallenge.transform.SetParent(navigation.transform, false);
+            dailyChallenge.Get<DailyChallengeRewardsPopupViewController>("dailychallengeRewardViewController")
+                .transform.SetParent(navigation.transform, false);
+
+            // Signs a player with a stored login token back in to Facebook at start; it outlives
+            // the scene, so the menu makes it only when none is left from an earlier load.
+            if (Object.FindObjectOfType<SocialLoginTrigger>() == null)
+            {
+                Make<SocialLoginTrigger>();
+            }
+        };
     }
 }

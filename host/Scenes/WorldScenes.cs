@@ -1,18 +1,77 @@
 // The 3D scenes: the menu's character and ride (CharacterRideInMenu), the world map
 // (Level_selection and its worlds) and the race scenes with their backgrounds.
+using System;
+using System.Reflection;
+using FENRIREX;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using static SceneKit;
 
 public static class WorldScenes
 {
+    public const int LevelsPerWorld = 20;
+
     public static void Register()
     {
         Engine.RegisterScene("CharacterRideInMenu", BuildCharacterRideInMenu);
-        Engine.RegisterScene("Level_selection", () => Container("Level_selection"));
+        Engine.RegisterScene("Level_selection", BuildLevelSelection);
         for (int world = 1; world <= 3; world++)
         {
-            string name = "Level_selection_world" + world;
-            Engine.RegisterScene(name, () => Container(name));
+            int w = world;
+            Engine.RegisterScene("Level_selection_world" + w, () => BuildWorld(w));
+            Engine.RegisterScene("GameBackground_World_" + w, () => BuildBackground("GameBackground_World_" + w));
+            Engine.RegisterScene("GameBackground_World_" + w + "_lowend", () => BuildBackground("GameBackground_World_" + w + "_lowend"));
+        }
+        foreach (string race in new[] { "GameTest", "GameEndless", "GameUserCreated" })
+        {
+            string name = race;
+            Engine.RegisterScene(name, () => BuildRace(name));
+        }
+        MenuScenes.MainMenuBuilt += (navigation, mainMenu) =>
+        {
+            // The world map finds the level popup's screen by this name.
+            var levelSelection = mainMenu.Get<LevelSelectionViewController>("levelSelectionViewController");
+            levelSelection.gameObject.AddComponent<SceneContainerObject>().Set("startingSceneName", "LevelSelectionViewController");
+            // The world map's screens sit beside the main menu under the navigation, not inside another screen.
+            var levelPopup = levelSelection.Get<LevelSelectViewController>("levelSelectViewController");
+            levelSelection.transform.SetParent(navigation.transform, false);
+            levelPopup.transform.SetParent(navigation.transform, false);
+            levelPopup.Set("earlyunlockPanel", Make<EarlyUnlockNextLevelViewPanel>("EarlyUnlockPanel", levelPopup));
+            // The world map's own limited-time offer buttons and their popups.
+            var offers = Make<LimitedTimeOfferView>("LimitedTimeOfferView", levelSelection);
+            levelSelection.Set("timedPackView", offers.Set("packButtonView1", Make<IAPPackView>("PackOfferButton1", offers))
+                .Set("packButtonView2", Make<IAPPackView>("PackOfferButton2", offers))
+                .Set("storeButtonView", Make<IAPStoreView>("StoreOfferButton", offers))
+                .Set("fallbackPackbuttonView", Make<IAPPackView>("FallbackPackButton", offers))
+                .Set("packItemPopup", Make<IAPPackView>("PackOfferPopup", offers))
+                .Set("storeItemPopup", Make<IAPStoreView>("StoreOfferPopup", offers)));
+        };
+    }
+
+    /// Serialized groups of a screen's parts (nested classes): each object field of a group gets
+    /// its own child object.
+    public static void FillParts(Component screen, params string[] fields)
+    {
+        foreach (string name in fields)
+        {
+            FieldInfo field = null;
+            for (Type t = screen.GetType(); field == null && t != null; t = t.BaseType)
+            {
+                field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            }
+            object parts = Activator.CreateInstance(field.FieldType, true);
+            var root = new GameObject(name, typeof(RectTransform));
+            root.transform.SetParent(screen.transform, false);
+            foreach (var part in field.FieldType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (part.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(part.FieldType))
+                {
+                    var child = new GameObject(part.Name, typeof(RectTransform));
+                    child.transform.SetParent(root.transform, false);
+                    part.SetValue(parts, part.FieldType == typeof(GameObject) ? (object)child : child.AddComponent(part.FieldType));
+                }
+            }
+            field.SetValue(screen, parts);
         }
     }
 
@@ -21,13 +80,142 @@ public static class WorldScenes
         return Make<SceneContainerObject>(sceneName).Set("startingSceneName", sceneName).gameObject;
     }
 
+    /// A race's background: the camera that follows the race camera.
+    static void BuildBackground(string sceneName)
+    {
+        var container = Container(sceneName);
+        Make<BackgroundCamera>("BackgroundCamera", container.transform).gameObject.AddComponent<Camera>();
+    }
+
     static void BuildCharacterRideInMenu()
     {
         var initializer = Make<SceneInitializer>("CharacterRideInMenuInitializer");
         initializer.SceneName = "CharacterRideInMenu";
         var container = Container("CharacterRideInMenu");
+        // The menu player's camera is the menu scene's LevelManager's; its "Menu" track keeps it from racing.
+        var level = Make<LevelManager>("LevelManager", container.transform);
+        level.TrackNames = new[] { "Menu" };
+        var camera = Make<MainCamera>("MainCamera", container.transform).gameObject;
+        camera.AddComponent<Camera>();
+        camera.AddComponent<AudioListenerUtil>();
         Make<MenuCharacterRideInitialization>(null, container.transform)
             .Set("sceneInitializer", initializer)
             .Set("playerInstance", PlayerRig.Build(container.transform, true));
+    }
+
+    static void BuildLevelSelection()
+    {
+        var container = Container("Level_selection");
+        Make<WorldController>("WorldController", container.transform);
+        Make<WorldCamera>("WorldCamera", container.transform).gameObject.AddComponent<Camera>();
+        Make<WorldAvatar>("WorldAvatar", container.transform);
+    }
+
+    /// The world's level nodes, named "Level N", linked left and right.
+    static void BuildWorld(int world)
+    {
+        var container = Container("Level_selection_world" + world);
+        var nodes = container.AddComponent<LevelNodesContainer>();
+        WorldLevelNode previous = null;
+        for (int i = 1; i <= LevelsPerWorld; i++)
+        {
+            var node = Make<WorldLevelNode>("Level " + ((world - 1) * LevelsPerWorld + i), container.transform);
+            node.Neighbors = new WorldLevelNode[4];
+            node.Set("SelectedScale", 1.2f)
+                .Set("IndexText", Make<UnityEngine.UI.Text>("IndexText", node))
+                .Set("StarsObject", Make<WorldLevelNodeStars>("Stars", node))
+                .Set("LevelRequirement", Make<LevelRequirement>("LevelRequirement", node))
+                .Set("GeometryObject", Make<WorldLevelNodeGeometry>("Geometry", node))
+                .Set("NewLevelEffect", Make<GlowRingAnimation>("NewLevelEffect", node));
+            if (previous != null)
+            {
+                node.Neighbors[0] = previous;
+                previous.Neighbors[2] = node;
+            }
+            nodes.levelNodes.Add(node);
+            previous = node;
+        }
+        Engine.FillPlaceholders();
+        foreach (var node in nodes.levelNodes)
+        {
+            // Found at run time.
+            node.Set("WorldController", null);
+        }
+    }
+
+    /// A race scene: the level and track managers, the player and ghost templates, the camera and
+    /// the HUD with its screens under the in-game navigation.
+    static void BuildRace(string sceneName)
+    {
+        var initializer = Make<SceneInitializer>(sceneName);
+        initializer.SceneName = sceneName;
+        if (EventSystem.current == null)
+        {
+            Make<EventSystem>();
+        }
+        var level = Make<LevelManager>("LevelManager");
+        // The scene's own track, replaced by the player's selection when loaded from the menu.
+        level.TrackNames = new[] { "Level_1_1" };
+        level.CurrentLevelType = sceneName == "GameEndless" ? GameMode.Multiplayer : sceneName == "GameUserCreated" ? GameMode.UserCreated : GameMode.Normal;
+        level.Set("sceneInitializer", initializer);
+        level.scoreManager = Make<ScoreManager>("ScoreManager");
+        Make<TrackManager>("TrackManager");
+        var camera = Make<MainCamera>("MainCamera").gameObject;
+        camera.AddComponent<Camera>();
+        camera.AddComponent<AudioListenerUtil>();
+
+        // Templates the level manager instantiates: kept inactive in the scene.
+        var player = PlayerRig.Build(null, false);
+        player.gameObject.SetActive(false);
+        level.PlayerPrefab = player;
+        var ghost = Make<GhostPlayer>("GhostPlayer");
+        Make<GhostPlayerTrigger>("GhostPlayerTrigger", ghost).gameObject.AddComponent<BoxCollider>();
+        ghost.gameObject.SetActive(false);
+        level.GhostPlayerPrefab = ghost;
+
+        var navigation = Make<TSNavigationController>("IngameGUI", initializer);
+        navigation.gameObject.AddComponent<Canvas>();
+        var hud = Make<GameHUDViewController>("GameHUDViewController", navigation);
+        navigation.rootViewController = hud;
+        hud.Set("pauseViewController", Make<PausedViewController>("PausedViewController", navigation))
+            .Set("gameOverViewController", Make<GameFailedViewController>("GameFailedViewController", navigation))
+            .Set("outOfLivesViewController", Make<OutOfLivesViewController>("OutOfLivesViewController", navigation))
+            .Set("gameOverNoLivesViewController", Make<GameOverNoLivesViewController>("GameOverNoLivesViewController", navigation))
+            .Set("resultsNormalViewController", Make<ResultsViewController>("ResultsNormalViewController", navigation))
+            .Set("resultsOtherViewController", Make<ResultsViewController>("ResultsOtherViewController", navigation))
+            .Set("resultsMultiplayerViewController", Make<ResultsViewController>("ResultsMultiplayerViewController", navigation))
+            .Set("resultsDailyChallengeViewController", Make<ResultsViewController>("ResultsDailyChallengeViewController", navigation))
+            .Set("powerupViewController", Make<PowerupViewController>("PowerupViewController", navigation));
+        var powerups = hud.Get<PowerupViewController>("powerupViewController");
+        FillParts(powerups, "powerupOne", "powerupTwo", "powerupThree");
+        var timer = Make<ImageNumberTimer>("ImageGameTime", hud);
+        timer.quoteSprite = new ImageNumberTimer.SpriteNumber { sprite = Resources.Load<Sprite>("quote") };
+        timer.dotSprite = new ImageNumberTimer.SpriteNumber { sprite = Resources.Load<Sprite>("dot") };
+        timer.spriteNumbers = new ImageNumberTimer.SpriteNumber[10];
+        for (int i = 0; i < 10; i++)
+        {
+            timer.spriteNumbers[i] = new ImageNumberTimer.SpriteNumber { sprite = Resources.Load<Sprite>("number" + i) };
+        }
+        timer.timerNumbers = new NumberImage[8];
+        for (int i = 0; i < 8; i++)
+        {
+            timer.timerNumbers[i] = Make<NumberImage>("Digit" + i, timer);
+        }
+        hud.Set("imageGameTime", timer);
+        // The time and distance texts each sit in a panel the HUD shows or hides.
+        hud.Set("textGameTime", Make<UnityEngine.UI.Text>("TextGameTime", Make<RectTransform>("TimePanel", hud)))
+            .Set("textGameDistance", Make<UnityEngine.UI.Text>("TextGameDistance", Make<RectTransform>("DistancePanel", hud)));
+        Make<UpdatableManager>("UpdatableManager");
+        var rewards = Make<RewardManager>("RewardManager", navigation).Set("navigationController", navigation);
+        Make<IngameBackgroundLoader>("IngameBackgroundLoader")
+            .Set("sceneInitializer", initializer)
+            .Set("LoadSceneMode", UnityEngine.SceneManagement.LoadSceneMode.Additive)
+            .Set("startingSceneName", sceneName);
+        Engine.FillPlaceholders();
+        // Loaded into the ghost at run time.
+        ghost.CharInstance = null;
+        ghost.RideInstance = null;
+        FillParts(rewards.Get<RewardViewController>("rewardViewController"), "rewardPanelOne", "rewardPanelTwo", "buttonSpinAgain");
+        MenuScenes.HideScreens(navigation);
     }
 }

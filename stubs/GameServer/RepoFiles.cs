@@ -8,12 +8,14 @@ namespace GameServer
     {
         /// <summary>
         /// The game's Resources folder, found by walking up from the working directory, then from
-        /// the program's own folder; null if neither lies inside the repository.
+        /// the program's own folder, else the copy beside the program (a build outside the
+        /// repository); null if none is found.
         /// </summary>
         public static string ResourcesFolder()
         {
-            string found = WalkUp(Directory.GetCurrentDirectory());
-            return found ?? WalkUp(AppContext.BaseDirectory);
+            string found = WalkUp(Directory.GetCurrentDirectory()) ?? WalkUp(AppContext.BaseDirectory);
+            string copy = Path.Combine(AppContext.BaseDirectory, "Resources");
+            return found ?? (Directory.Exists(copy) ? copy : null);
         }
 
         private static string WalkUp(string start)

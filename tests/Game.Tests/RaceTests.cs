@@ -1,0 +1,445 @@
+using System.Linq;
+using FENRIREX;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// Jobs 8 to 11: the world map and its level popup, the campaign race, the endless race and the ghost.
+public class RaceTests : System.IDisposable
+{
+    /// What a new process would start with: the scene containers' static register (cleared by their
+    /// OnDestroy, which a reset skips) empty and no tutorial state.
+    static void ClearStatics()
+    {
+        ((System.Collections.IDictionary)typeof(SceneContainerObject)
+            .GetField("ContainerReferences", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+            .GetValue(null)).Clear();
+        TutorialManager.TutorialState = -1;
+    }
+
+    public void Dispose()
+    {
+        Engine.Reset();
+        ClearStatics();
+    }
+
+    /// A started game past its tutorial, with the world map loaded.
+    static GameSession StartPastTutorial(string dataDir = null)
+    {
+        ClearStatics();
+        // A new player's tutorial: its first step shows, then the tutorial's end is reached.
+        var game = GameSession.Start(dataDir);
+        if (TutorialManager.ShouldPlayTutorial)
+        {
+            game.RunUntil(() => TutorialManager.TutorialState == 1);
+        }
+        TutorialManager.Instance.EndTutorial();
+        game.RunUntil(() => WorldController.Instance != null && WorldController.Instance.IsInitialised);
+        return game;
+    }
+
+    static T Find<T>(string name = null) where T : Component
+    {
+        return Object.FindObjectsOfType<T>().LastOrDefault(c => name == null || c.name == name);
+    }
+
+    static PlayerData Player
+    {
+        get { return GameController.PlayerData; }
+    }
+
+    static TSNavigationController RaceNavigation
+    {
+        get { return LevelManager.Instance.gameHUDViewController.NavigationController; }
+    }
+
+    /// What the ride screen's start does for a campaign level picked on the world map.
+    static void StartLevel(int level, System.Action notEnoughTickets = null)
+    {
+        Player.selectedLevelIndex = level;
+        Player.selectedWorldIndex = GameController.DataSheet.Levels.GetWorldIndexForLevelIndex(level);
+        GameController.Instance.InitializeNormalGameMode();
+        GameController.Instance.StartCampaignGameFromMenu(notEnoughTickets, true);
+    }
+
+    /// The race's power-up screen comes first; its start button begins the countdown.
+    static void RunUntilRacing(GameSession game)
+    {
+        game.RunUntil(() => SceneManager.GetActiveScene().name == "GameTest" && Find<PowerupViewController>() != null
+            && !RaceNavigation.IsInTransition);
+        Find<PowerupViewController>().OnStartLevelButtonClicked();
+        game.RunUntil(() => LevelManager.Instance.GameState == GameState.Playing);
+    }
+
+    /// Races for the given seconds and crosses the finish line; returns the results screen.
+    static ResultsViewController Finish(GameSession game, int seconds)
+    {
+        game.Frames(60 * seconds);
+        Assert.True(HostCommands.Send("FinishLine", "OnTriggerEnter", "PhysicalPlayer"));
+        game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is ResultsViewController);
+        return (ResultsViewController)RaceNavigation.TopViewController;
+    }
+
+    /// The results screen's retry (a ticket), once its flow lets it.
+    static void RetryFromResults(GameSession game, ResultsViewController results)
+    {
+        game.RunUntil(() => results.Get<bool>("didCheckLevelUp"));
+        results.OnRetryButtonClick();
+        game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is PowerupViewController);
+        Find<PowerupViewController>().OnStartLevelButtonClicked();
+        game.RunUntil(() => LevelManager.Instance.GameState == GameState.Playing);
+    }
+
+    [Fact]
+    public void A_campaign_level_finished_in_time_saves_best_time_stars_xp_gold_and_a_chest()
+    {
+        var game = StartPastTutorial();
+        string dataDir = game.DataDir;
+        int tickets = Player.Currencies.currencyData.ticketAmount;
+        long gold = Player.Currencies.currencyData.goldAmount;
+        int xp = Player.Experience.data.experience;
+
+        StartLevel(1);
+        RunUntilRacing(game);
+        Assert.Equal(tickets - 1, (int)Player.Currencies.currencyData.ticketAmount);
+        Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "BB:Finish");
+        Finish(game, 30);
+
+        float time = Player.LevelScores.GetLevelFastestTimeById(1);
+        Assert.InRange(time, 29.5f, 30.5f);
+        Assert.Equal(3, GameController.DataSheet.Levels.GetLevelStarCountByTime(1, time));
+        Assert.True(Player.Experience.data.experience >= xp + GameController.DataSheet.General.GetTotalXPRewardForStars(3, GameMode.Normal));
+        Assert.True(Player.Currencies.currencyData.goldAmount >= gold + GameController.DataSheet.General.GetTotalGoldRewardForStars(3, GameMode.Normal));
+        Assert.Equal(ChestType.Gold, Player.Chests.Slot0.chestType);
+        Assert.Equal(PlayerChestDataModel.SlotState.TapToUnlock, Player.Chests.Slot0.slotState);
+
+        game.Dispose();
+        using (StartPastTutorial(dataDir))
+        {
+            Assert.InRange((float)Player.LevelScores.GetLevelFastestTimeById(1), 29.5f, 30.5f);
+            Assert.Equal(ChestType.Gold, Player.Chests.Slot0.chestType);
+        }
+    }
+
+    [Fact]
+    public void The_best_time_is_kept_only_when_better_and_the_stars_follow_the_time()
+    {
+        using (var game = StartPastTutorial())
+        {
+            StartLevel(1);
+            RunUntilRacing(game);
+            long gold = Player.Currencies.currencyData.goldAmount;
+            var results = Finish(game, 60);
+            Assert.InRange((float)Player.LevelScores.GetLevelFastestTimeById(1), 59.5f, 60.5f);
+            Assert.Equal(1, GameController.DataSheet.Levels.GetLevelStarCountByTime(1, Player.LevelScores.GetLevelFastestTimeById(1)));
+            Assert.True(Player.Currencies.currencyData.goldAmount >= gold + GameController.DataSheet.General.GetTotalGoldRewardForStars(1, GameMode.Normal));
+            Assert.Equal(ChestType.Bronze, Player.Chests.Slot0.chestType);
+
+            int tickets = Player.Currencies.currencyData.ticketAmount;
+            RetryFromResults(game, results);
+            Assert.Equal(tickets - 1, (int)Player.Currencies.currencyData.ticketAmount);
+            results = Finish(game, 50);
+            Assert.InRange((float)Player.LevelScores.GetLevelFastestTimeById(1), 49.5f, 50.5f);
+            Assert.Equal(2, GameController.DataSheet.Levels.GetLevelStarCountByTime(1, Player.LevelScores.GetLevelFastestTimeById(1)));
+            // A better chest replaces nothing in the slots: it goes into the next free one.
+            Assert.Equal(ChestType.Silver, Player.Chests.Slot1.chestType);
+
+            RetryFromResults(game, results);
+            Finish(game, 65);
+            Assert.InRange((float)Player.LevelScores.GetLevelFastestTimeById(1), 49.5f, 50.5f);
+            Assert.Equal(PlayerChestDataModel.SlotState.Empty, Player.Chests.Slot2.slotState);
+        }
+    }
+
+    [Fact]
+    public void A_race_without_tickets_takes_the_not_enough_tickets_path()
+    {
+        using (var game = StartPastTutorial())
+        {
+            Player.Currencies.AddTickets(-(int)Player.Currencies.currencyData.ticketAmount, "test", "test");
+            bool notEnough = false;
+            StartLevel(1, () => notEnough = true);
+            game.Frames(30);
+            Assert.True(notEnough);
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            Assert.Equal(0, (int)Player.Currencies.currencyData.ticketAmount);
+        }
+    }
+
+    [Fact]
+    public void Falls_use_up_the_lives_and_out_of_lives_retries_only_for_a_ticket()
+    {
+        using (var game = StartPastTutorial())
+        {
+            StartLevel(1);
+            RunUntilRacing(game);
+            game.Frames(60);
+            int lives = int.Parse(LevelManager.Instance.VisualPlayerLivesRemaining);
+            Assert.True(lives >= 1);
+
+            // A fall or a hit on the head with lives left: the game-over screen, whose retry races on.
+            for (int i = lives; i > 1; i--)
+            {
+                Assert.True(HostCommands.Send("LevelManager", "OnGameOver", i % 2 == 0 ? "BelowLevel" : "HitHead"));
+                game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is GameFailedViewController);
+                Assert.Equal((i - 1).ToString(), LevelManager.Instance.VisualPlayerLivesRemaining);
+                Find<GameFailedViewController>().OnRetryButtonClick();
+                game.RunUntil(() => LevelManager.Instance.GameState == GameState.Playing);
+            }
+
+            // The last life: out of lives; without tickets its retry takes the not-enough-tickets path.
+            Assert.True(HostCommands.Send("LevelManager", "OnGameOver", "BelowLevel"));
+            game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is GameOverNoLivesViewController);
+            Assert.Equal("0", LevelManager.Instance.VisualPlayerLivesRemaining);
+            var outOfLives = Find<GameOverNoLivesViewController>();
+            Player.Currencies.AddTickets(-(int)Player.Currencies.currencyData.ticketAmount, "test", "test");
+            outOfLives.OnRetryButtonClick();
+            game.Frames(10);
+            Assert.Same(outOfLives, RaceNavigation.TopViewController);
+            Assert.Equal("0", LevelManager.Instance.VisualPlayerLivesRemaining);
+
+            // With a ticket it starts over with full lives.
+            Player.Currencies.AddTickets(1, "test", "test");
+            outOfLives.OnRetryButtonClick();
+            game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is PowerupViewController);
+            Assert.Equal(0, (int)Player.Currencies.currencyData.ticketAmount);
+            Assert.Equal(lives.ToString(), LevelManager.Instance.VisualPlayerLivesRemaining);
+        }
+    }
+
+    static TSNavigationController MenuNavigation
+    {
+        get { return Find<TSNavigationController>("GUI"); }
+    }
+
+    [Fact]
+    public void The_world_map_shows_locks_and_stars_unlocks_a_level_early_by_video_and_opens_the_ride_screen()
+    {
+        using (var game = StartPastTutorial())
+        {
+            var first = Find<WorldLevelNode>("Level 1");
+            var third = Find<WorldLevelNode>("Level 3");
+            Assert.False(first.Locked);
+            Assert.True(third.Locked);
+            Assert.Equal(-1, first.Get<WorldLevelNodeStars>("StarsObject").Stars);
+
+            ((MainMenuViewController)MenuNavigation.rootViewController).OnPlayButtonClick();
+            // The tutorial's achievement reward shows over it first; its OK closes it.
+            game.RunUntil(() =>
+            {
+                var reward = MenuNavigation.TopViewController as RewardViewController;
+                if (reward != null && !MenuNavigation.IsInTransition)
+                {
+                    reward.OnOkButtonClick();
+                }
+                return !MenuNavigation.IsInTransition && MenuNavigation.TopViewController is LevelSelectionViewController;
+            });
+            game.Frames(60);
+
+            // A locked level: the early-unlock popup; its video unlocks the level.
+            Assert.True(HostCommands.Tap("Level 3"));
+            game.RunUntil(() => !MenuNavigation.IsInTransition && MenuNavigation.TopViewController is LevelSelectViewController);
+            Find<EarlyUnlockNextLevelViewPanel>().OnUnlockLevelButtonClicked();
+            game.RunUntil(() => !third.Locked);
+            Assert.True(Player.WorldmapUnlocks.GetIsUnlocked(3));
+            game.RunUntil(() => !MenuNavigation.IsInTransition && MenuNavigation.TopViewController is LevelSelectionViewController);
+
+            // An open level: the ride screen for that level.
+            game.Frames(60);
+            Assert.True(HostCommands.Tap("Level 1"));
+            game.RunUntil(() => !MenuNavigation.IsInTransition && MenuNavigation.TopViewController is SelectionViewController);
+            Assert.Equal(1, (int)Player.selectedLevelIndex);
+        }
+    }
+
+    [Fact]
+    public void An_endless_race_draws_its_tracks_from_the_pool_and_ends_with_its_results_at_the_time_limit()
+    {
+        using (var game = StartPastTutorial())
+        {
+            int tickets = Player.Currencies.currencyData.ticketAmount;
+            GameController.Instance.InitializeMultiplayerGameMode();
+            GameController.Instance.StartCampaignGameFromMenu(null, true);
+            game.RunUntil(() => SceneManager.GetActiveScene().name == "GameEndless" && LevelManager.Instance != null
+                && LevelManager.Instance.GameState == GameState.Playing, 6000);
+            Assert.Equal(tickets - GameController.DataSheet.General.GetTicketCostByIdentifier("multiplayer_level"), (int)Player.Currencies.currencyData.ticketAmount);
+            var pool = Resources.Load<SOEndlessLevelTracks>("Track Data/Endless/Endless_Level_" + (int)Player.selectedLevelIndex)
+                ?? Resources.Load<SOEndlessLevelTracks>("Track Data/Endless/Endless_Level_0");
+            var pooled = pool.pools.SelectMany(p => p.tracks).ToList();
+            Assert.NotEmpty(LevelManager.Instance.TrackNames);
+            Assert.All(LevelManager.Instance.TrackNames, track => Assert.Contains(track, pooled));
+
+            game.Frames(60 * (LevelManager.Instance.MaxSecondsForMultiplayer - 2));
+            Assert.Equal(GameState.Playing, LevelManager.Instance.GameState);
+            game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is ResultsViewController, 600);
+            Assert.Equal("ResultsMultiplayerViewController", RaceNavigation.TopViewController.name);
+        }
+    }
+
+    [Fact]
+    public void A_campaign_level_plays_its_recorded_ghost_beside_the_player()
+    {
+        using (var game = StartPastTutorial())
+        {
+            StartLevel(1);
+            RunUntilRacing(game);
+            var ghost = LevelManager.Instance.GhostPlayer;
+            Assert.NotNull(ghost);
+            Assert.True(ghost.IsFullyInitialized);
+            Assert.NotNull(ghost.CharInstance);
+            Assert.NotNull(ghost.RideInstance);
+            Vector3 start = ghost.transform.position;
+
+            // The shipped recording (made by the game's recorder) climbs to the right as time runs.
+            game.Frames(60 * 10);
+            float at10 = ghost.transform.position.x;
+            Assert.True(at10 > start.x + 5f, "ghost at " + at10);
+            game.Frames(60 * 10);
+            Assert.True(ghost.transform.position.x > at10 + 5f);
+            Assert.True(ghost.transform.position.y > start.y);
+        }
+    }
+
+    static PausedViewController Pause(GameSession game)
+    {
+        // The HUD's menu button, pressed for a frame.
+        Assert.True(HostCommands.Send("GameHUDViewController", "OnButtonMenuPress", "true"));
+        game.Frames(1);
+        Assert.True(HostCommands.Send("GameHUDViewController", "OnButtonMenuPress", "false"));
+        game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is PausedViewController);
+        Assert.Equal(GameState.Paused, LevelManager.Instance.GameState);
+        return (PausedViewController)RaceNavigation.TopViewController;
+    }
+
+    [Fact]
+    public void Pause_continues_the_race_retries_for_a_ticket_or_returns_to_the_world_map()
+    {
+        using (var game = StartPastTutorial())
+        {
+            StartLevel(1);
+            RunUntilRacing(game);
+            game.Frames(120);
+            float time = LevelManager.Instance.GameTime;
+
+            Pause(game).OnContinueButtonClick();
+            game.RunUntil(() => LevelManager.Instance.GameState == GameState.Playing);
+            Assert.InRange(LevelManager.Instance.GameTime, time - 0.1f, time + 0.1f);
+
+            int tickets = Player.Currencies.currencyData.ticketAmount;
+            Pause(game).OnRetryButtonClick();
+            game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is PowerupViewController);
+            Assert.Equal(tickets - 1, (int)Player.Currencies.currencyData.ticketAmount);
+            Find<PowerupViewController>().OnStartLevelButtonClicked();
+            game.RunUntil(() => LevelManager.Instance.GameState == GameState.Playing);
+            Assert.True(LevelManager.Instance.GameTime < 1f);
+
+            Pause(game).OnMenuButtonClick();
+            game.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && !LoadSceneLoader.IsLoading);
+            Assert.Equal(NavigateToType.Worldmap, Player.navigateToToken);
+        }
+    }
+
+    [Fact]
+    public void A_power_up_bought_before_the_race_costs_diamonds_and_is_selected_for_it()
+    {
+        using (var game = StartPastTutorial())
+        {
+            Player.Currencies.AddDiamonds(20, "test", "test");
+            int diamonds = Player.Currencies.currencyData.diamondAmount;
+            StartLevel(1);
+            game.RunUntil(() => SceneManager.GetActiveScene().name == "GameTest" && Find<PowerupViewController>() != null
+                && !RaceNavigation.IsInTransition);
+            var screen = Find<PowerupViewController>();
+            game.Frames(120);
+            var offered = screen.Get<System.Collections.Generic.List<DataPowerup>>("activePowerupData")[0];
+            int owned = Player.Powerups.GetById(offered.type) == null ? 0 : (int)Player.Powerups.GetById(offered.type).powerupAmount;
+            screen.OnBuyDiamondsButtonClicked(0);
+            Assert.Equal(diamonds - offered.diamondCost, (int)Player.Currencies.currencyData.diamondAmount);
+            Assert.Equal(owned + 1, (int)Player.Powerups.GetById(offered.type).powerupAmount);
+            Assert.Equal(offered.type, (string)Player.selectedPowerupIdentifier);
+
+            screen.OnStartLevelButtonClicked();
+            game.RunUntil(() => LevelManager.Instance.GameState == GameState.Playing);
+            Assert.True(Find<GameHUDViewController>().Get<GameObject>("buttonPowerup").activeSelf);
+
+            // Too few diamonds: nothing is bought.
+            Player.Currencies.AddDiamonds(-(int)Player.Currencies.currencyData.diamondAmount, "test", "test");
+            Pause(game).OnRetryButtonClick();
+            game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is PowerupViewController);
+            game.Frames(120);
+            int ownedNow = (int)Player.Powerups.GetById(offered.type).powerupAmount;
+            screen.OnBuyDiamondsButtonClicked(0);
+            Assert.Equal(0, (int)Player.Currencies.currencyData.diamondAmount);
+            Assert.Equal(ownedNow, (int)Player.Powerups.GetById(offered.type).powerupAmount);
+        }
+    }
+
+    [Fact]
+    public void After_a_finish_double_coins_by_video_pays_the_race_gold_again_and_next_returns_to_the_world_map_with_the_next_level_open()
+    {
+        using (var game = StartPastTutorial())
+        {
+            StartLevel(1);
+            RunUntilRacing(game);
+            var results = Finish(game, 30);
+            game.RunUntil(() => results.Get<bool>("didCheckLevelUp") && results.Get<bool>("isAdAvailable"));
+            long gold = Player.Currencies.currencyData.goldAmount;
+            results.OnDoubleCoinButtonClick();
+            game.Frames(10);
+            Assert.True(results.Get<bool>("userHasReceivedDoubleCoinsReward"));
+            Assert.True(Player.Currencies.currencyData.goldAmount >= gold + GameController.DataSheet.General.GetTotalGoldRewardForStars(3, GameMode.Normal));
+
+            // Close the reward screen the doubled gold shows, then Next.
+            game.RunUntil(() =>
+            {
+                var reward = RaceNavigation.TopViewController as RewardViewController;
+                if (reward != null && !RaceNavigation.IsInTransition)
+                {
+                    reward.OnOkButtonClick();
+                }
+                return !RaceNavigation.IsInTransition && RaceNavigation.TopViewController == results;
+            });
+            results.OnNextButtonClick();
+            game.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && WorldController.Instance != null
+                && WorldController.Instance.IsInitialised);
+            Assert.True(Player.WorldmapUnlocks.GetIsUnlocked(2));
+            Assert.False(Find<WorldLevelNode>("Level 2").Locked);
+            Assert.Equal(3, Find<WorldLevelNode>("Level 1").Get<WorldLevelNodeStars>("StarsObject").Stars);
+        }
+    }
+
+    /// The level's fastest time on the server's leaderboard, or null when it has none.
+    static float? ServerBestTime(TestServer server, int level)
+    {
+        var body = Newtonsoft.Json.JsonConvert.SerializeObject(new { leaderboardIdentifier = "campaign_level_" + level, startRange = 0, endRange = 5 });
+        using (var http = new System.Net.Http.HttpClient())
+        {
+            string answer = http.PostAsync(server.Url + "leaderboard/list", new System.Net.Http.StringContent(body, System.Text.Encoding.UTF8, "application/json"))
+                .Result.Content.ReadAsStringAsync().Result;
+            var scores = Newtonsoft.Json.Linq.JObject.Parse(answer)["content"]["scores"];
+            return scores.HasValues ? (float)scores[0]["Score"] : (float?)null;
+        }
+    }
+
+    [Fact]
+    public void A_signed_in_finish_submits_the_best_time_to_the_levels_leaderboard()
+    {
+        using (var server = TestServer.Start())
+        using (var game = StartPastTutorial())
+        {
+            Player.SetLoginToken("race-player");
+            StartLevel(1);
+            RunUntilRacing(game);
+            Finish(game, 30);
+            float? best = null;
+            game.RunUntil(() =>
+            {
+                System.Threading.Thread.Sleep(2);
+                best = ServerBestTime(server, 1);
+                return best != null;
+            }, 2000);
+            Assert.InRange(best.Value, 29.5f, 30.5f);
+        }
+    }
+}

@@ -1,0 +1,511 @@
+// Jobs 3, 14, 15, 16 and 17: daily login reward, chests, prize wheel, level up, tickets, run from the start.
+using System;
+using System.Linq;
+using FENRIREX;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class RewardTests
+{
+    static PlayerData Player => GameController.PlayerData;
+
+    static ParsedDataSheet Sheet => GameController.DataSheet;
+
+    static TSNavigationController Navigation => Object.FindObjectsOfType<TSNavigationController>().First(n => n.name == "GUI");
+
+    static MainMenuViewController Menu => (MainMenuViewController)Navigation.rootViewController;
+
+    static int Diamonds => (int)Player.Currencies.currencyData.diamondAmount;
+
+    static int Gold => (int)Player.Currencies.currencyData.goldAmount;
+
+    static int Tickets => (int)Player.Currencies.currencyData.ticketAmount;
+
+    /// The player's gold when the first start of StartAfterTutorial ended.
+    static int goldAfterTutorial;
+
+    static T Find<T>() where T : Component
+    {
+        return Object.FindObjectsOfType<T>().LastOrDefault();
+    }
+
+    /// A start; the scene containers' static register, which their OnDestroy clears and a reset
+    /// skips, is emptied first as a new process would have it.
+    static GameSession Start(string dataDir = null)
+    {
+        ContainerRegister.Clear();
+        return GameSession.Start(dataDir);
+    }
+
+    /// A new player who has finished the tutorial (as the game stores it), started again.
+    static GameSession StartAfterTutorial()
+    {
+        var first = Start();
+        Singleton<TutorialManager>.Instance.EndTutorial();
+        goldAfterTutorial = Gold;
+        End(first);
+        string dataDir = first.DataDir;
+        return Start(dataDir);
+    }
+
+    /// The same player at the main menu, the day's login reward shown and closed.
+    static GameSession StartAtMenu()
+    {
+        var game = StartAfterTutorial();
+        game.RunUntil(() => Navigation.TopViewController is DailyBonusViewController && !Navigation.IsInTransition);
+        game.RunUntil(() =>
+        {
+            Find<DailyBonusViewController>()?.OnContinueClick();
+            return Navigation.TopViewController == Menu && !Navigation.IsInTransition;
+        });
+        return game;
+    }
+
+    static GameSession Restart(GameSession game)
+    {
+        End(game);
+        return Start(game.DataDir);
+    }
+
+    static void End(GameSession game)
+    {
+        game.Dispose();
+        ContainerRegister.Clear();
+    }
+
+    static System.Collections.IDictionary ContainerRegister => (System.Collections.IDictionary)typeof(SceneContainerObject)
+        .GetField("ContainerReferences", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+
+    static void RunUntilTop<T>(GameSession game) where T : TSViewController
+    {
+        game.RunUntil(() => Navigation.TopViewController is T && !Navigation.IsInTransition);
+    }
+
+    [Fact]
+    public void Daily_login_grants_the_days_reward_once_a_day_and_saves_it()
+    {
+        var game = StartAfterTutorial();
+        try
+        {
+            RunUntilTop<DailyBonusViewController>(game);
+            Assert.Equal(1, Player.DailyLogins.DailyLoginCount);
+            int dayOneGold = (int)Sheet.MonthlyLoginData.GetMonthlyLoginDataForDay(1).rewardData.goldAmount;
+            Assert.True(dayOneGold > 0);
+            Assert.Equal(goldAfterTutorial + dayOneGold, Gold);
+            int gold = Gold;
+
+            // A second start the same day: no reward, no screen; the first one was saved.
+            game = Restart(game);
+            game.Frames(120);
+            Assert.Equal(1, Player.DailyLogins.DailyLoginCount);
+            Assert.Equal(gold, Gold);
+            Assert.False(Navigation.TopViewController is DailyBonusViewController);
+
+            // The next day, on return to the app: the second day's reward.
+            Player.CooldownTimes.SetCooldown("dailylogin", DateTime.Now.AddDays(-1));
+            int dayTwoGold = (int)Sheet.MonthlyLoginData.GetMonthlyLoginDataForDay(2).rewardData.goldAmount;
+            Assert.True(HostCommands.Send("MainMenuViewController", "OnApplicationFocus", "true"));
+            RunUntilTop<DailyBonusViewController>(game);
+            Assert.Equal(2, Player.DailyLogins.DailyLoginCount);
+            Assert.Equal(gold + dayTwoGold, Gold);
+        }
+        finally
+        {
+            End(game);
+        }
+    }
+
+    /// The world map from the main menu's play button, with the chest slots shown.
+    static LevelSelectionViewController OpenWorldMap(GameSession game)
+    {
+        Menu.OnPlayButtonClick();
+        RunUntilTop<LevelSelectionViewController>(game);
+        game.Frames(2);
+        return (LevelSelectionViewController)Navigation.TopViewController;
+    }
+
+    [Fact]
+    public void A_gold_chest_in_a_slot_is_timed_skipped_for_diamonds_and_its_ride_saved()
+    {
+        var game = StartAtMenu();
+        try
+        {
+            // A chest won in a race, stored the way the game stores it.
+            Player.Chests.SetSlot(0, ChestType.Gold, PlayerChestDataModel.SlotState.TapToUnlock);
+            Player.Currencies.AddDiamonds(200, "test", "test", true, true);
+            string ride = Sheet.Rides.GetNextLockedRideIdentifier();
+            Assert.NotNull(ride);
+            OpenWorldMap(game);
+
+            Assert.True(HostCommands.Send("ChestSlot0", "OnTapToUnlockClick", null));
+            Assert.Equal(PlayerChestDataModel.SlotState.Timer, Player.Chests.GetSlot(0).slotState);
+            Assert.Equal(1, Player.Chests.GetNumberOfGoldChestsOpened());
+            game.Frames(2);
+
+            // An hour's timer at 600 seconds a diamond.
+            int diamonds = Diamonds;
+            Assert.True(HostCommands.Send("ChestSlot0", "OnTimerClick", null));
+            Assert.Equal(diamonds - 6, Diamonds);
+            Assert.Equal(PlayerChestDataModel.SlotState.Empty, Player.Chests.GetSlot(0).slotState);
+            Assert.NotNull(Player.RideUnlocks.GetRideById(ride));
+
+            RunUntilTop<ChestRewardViewController>(game);
+            var chestScreen = (ChestRewardViewController)Navigation.TopViewController;
+            chestScreen.OnOpenChestClick();
+            game.RunUntil(() =>
+            {
+                chestScreen.OnContinueClick();
+                return Navigation.TopViewController is LevelSelectionViewController && !Navigation.IsInTransition;
+            });
+
+            game = Restart(game);
+            Assert.NotNull(Player.RideUnlocks.GetRideById(ride));
+            Assert.Equal(ChestType.Unknown, Player.Chests.GetSlot(0).chestType);
+        }
+        finally
+        {
+            End(game);
+        }
+    }
+
+    [Fact]
+    public void A_chest_skip_without_enough_diamonds_offers_diamonds_and_one_timer_runs_at_a_time()
+    {
+        var game = StartAtMenu();
+        try
+        {
+            Player.Chests.SetSlot(0, ChestType.Bronze, PlayerChestDataModel.SlotState.TapToUnlock);
+            Player.Chests.SetSlot(1, ChestType.Silver, PlayerChestDataModel.SlotState.TapToUnlock);
+            Player.Currencies.AddDiamonds(-Diamonds, "test", "test", true, true);
+            var worldMap = OpenWorldMap(game);
+
+            Assert.True(HostCommands.Send("ChestSlot0", "OnTapToUnlockClick", null));
+            Assert.Equal(PlayerChestDataModel.SlotState.Timer, Player.Chests.GetSlot(0).slotState);
+            // A second slot waits while the first one's timer runs.
+            Assert.True(HostCommands.Send("ChestSlot1", "OnTapToUnlockClick", null));
+            Assert.Equal(PlayerChestDataModel.SlotState.TapToUnlock, Player.Chests.GetSlot(1).slotState);
+
+            // No diamonds: the skip opens the buy-diamonds popup and changes nothing.
+            Assert.True(HostCommands.Send("ChestSlot0", "OnTimerClick", null));
+            Assert.Equal(0, Diamonds);
+            Assert.Equal(PlayerChestDataModel.SlotState.Timer, Player.Chests.GetSlot(0).slotState);
+            game.Frames(30);
+            Assert.True(worldMap.Get<IAPInstantBuyCurrencyPopupView>("buyDiamondPopupView").IsShowing
+                || worldMap.Get<IAPStoreView>("storeIAPPopupView").IsShowing);
+        }
+        finally
+        {
+            End(game);
+        }
+    }
+
+    [Fact]
+    public void The_free_timed_chest_opens_once_per_cooldown_and_its_reward_doubles_by_video()
+    {
+        var game = StartAtMenu();
+        try
+        {
+            // At the start of level 2, so that the chest's XP (doubled too) brings no level-up gold.
+            Player.Experience.AddExperience(Sheet.UserLevels.data.First(l => l.level == 2).requiredXp - Player.Experience.data.experience, false);
+            OpenWorldMap(game);
+            int gold = Gold;
+            Assert.True(HostCommands.Send("TimeChestView", "OnReadyClick", null));
+            Assert.True(Player.CooldownTimes.IsOnCooldown(TimeChestView.C_TIMECHEST_COOLDOWN_KEY));
+            RunUntilTop<ChestRewardViewController>(game);
+            var chestScreen = (ChestRewardViewController)Navigation.TopViewController;
+            int goldAfterChest = Gold;
+            chestScreen.OnOpenChestClick();
+            game.Frames(300);
+            // The doubler grants the chest's gold again (its XP too).
+            Assert.Equal(goldAfterChest - gold, (int)chestScreen.Get<DataReward>("rewardDoublerDataObject").goldAmount);
+            chestScreen.OnDoubleRewardsButtonClick();
+            game.RunUntil(() => Gold != goldAfterChest || goldAfterChest == gold);
+            Assert.Equal(gold + 2 * (goldAfterChest - gold), Gold);
+            game.RunUntil(() =>
+            {
+                (Navigation.TopViewController as ChestRewardViewController)?.OnContinueClick();
+                (Navigation.TopViewController as RewardViewController)?.OnOkButtonClick();
+                return Navigation.TopViewController is LevelSelectionViewController && !Navigation.IsInTransition
+                    && !SingleSceneSingleton<RewardManager>.Instance.RewardScreenIsShowing;
+            });
+
+            // On cooldown: a second tap gives nothing.
+            int goldNow = Gold;
+            Assert.True(HostCommands.Send("TimeChestView", "OnReadyClick", null));
+            game.Frames(30);
+            Assert.Equal(goldNow, Gold);
+            Assert.True(Navigation.TopViewController is LevelSelectionViewController);
+        }
+        finally
+        {
+            End(game);
+        }
+    }
+
+    [Fact]
+    public void Experience_across_two_levels_grants_both_levels_rewards_on_the_level_up_screen()
+    {
+        var game = StartAtMenu();
+        try
+        {
+            Assert.Equal(1, Player.Experience.PlayerLevel);
+            int gold = Gold, diamonds = Diamonds;
+            var levels = Sheet.UserLevels.data.Where(l => l.level == 2 || l.level == 3).ToList();
+            // The XP a race's finish adds (LevelManager), enough for level 3.
+            Player.Experience.AddExperience(levels[1].requiredXp - Player.Experience.data.experience);
+            Assert.Equal(3, Player.Experience.PlayerLevel);
+            Assert.Equal(gold + levels.Sum(l => (int)l.rewardData.goldAmount), Gold);
+            Assert.Equal(diamonds + levels.Sum(l => (int)l.rewardData.diamondAmount), Diamonds);
+            // Tickets are granted up to the level's maximum only.
+            Assert.Equal(Player.Experience.PlayerMaxTickets, Tickets);
+            RunUntilTop<LevelUpViewController>(game);
+
+            game = Restart(game);
+            Assert.Equal(3, Player.Experience.PlayerLevel);
+            Assert.Equal(gold + levels.Sum(l => (int)l.rewardData.goldAmount), Gold);
+        }
+        finally
+        {
+            End(game);
+        }
+    }
+
+    [Fact]
+    public void Level_five_spins_its_prize_wheel_and_grants_the_prize_the_wheel_stops_on()
+    {
+        var game = StartAtMenu();
+        try
+        {
+            var level5 = Sheet.UserLevels.data.First(l => l.level == 5);
+            Assert.Equal("PW_LevelUp", (string)level5.rewardData.otherPrizes);
+            Player.Experience.AddExperience(level5.requiredXp - 1 - Player.Experience.data.experience, false);
+            game.Frames(2);
+            int gold = Gold, diamonds = Diamonds;
+            Player.Experience.AddExperience(1);
+            Assert.Equal(5, Player.Experience.PlayerLevel);
+
+            RunUntilTop<LevelUpViewController>(game);
+            ((LevelUpViewController)Navigation.TopViewController).OnContinueClick();
+            RunUntilTop<PrizeWheelViewController>(game);
+            var wheel = Find<PrizeWheelInteractionController>();
+            Assert.Equal("PW_LevelUp", SingleSceneSingleton<RewardManager>.Instance.LastPrizeWheelIdentifer);
+            var prize = Sheet.PrizeWheel.GetById("PW_LevelUp").options[wheel.DesiredResult];
+            string prizeType = prize.type;
+
+            // The player flicks the wheel; it spins down to the winning piece.
+            ExecuteEvents.Execute(wheel.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.endDragHandler);
+            game.RunUntil(() => wheel.IsDoneSpinning);
+            float stop = Mathf.DeltaAngle(0, wheel.Get<RectTransform>("Wheel").rotation.eulerAngles.z);
+            Assert.InRange(stop, ((wheel.DesiredResult + 4) % 8 - 3.5f - 0.45f) * 45f, ((wheel.DesiredResult + 4) % 8 - 3.5f + 0.45f) * 45f);
+
+            game.RunUntil(() =>
+            {
+                (Navigation.TopViewController as PrizeWheelViewController)?.OnContinueClick();
+                return Navigation.TopViewController is RewardViewController && !Navigation.IsInTransition;
+            });
+            int prizeGold = prizeType == "gold" ? (int)prize.amount : 0;
+            int prizeDiamonds = prizeType == "diamond" ? (int)prize.amount : 0;
+            Assert.Equal(gold + (int)level5.rewardData.goldAmount + prizeGold, Gold);
+            Assert.Equal(diamonds + (int)level5.rewardData.diamondAmount + prizeDiamonds, Diamonds);
+            if (prizeType.StartsWith("RI_"))
+            {
+                Assert.NotNull(Player.RideUnlocks.GetRideById(prizeType));
+            }
+            if (prizeType.StartsWith("CH_"))
+            {
+                Assert.NotNull(Player.CharacterUnlocks.GetCharacterById(prizeType));
+            }
+
+            // The prize screen offers one more spin for a video; that spin's prize offers none.
+            var prizeScreen = (RewardViewController)Navigation.TopViewController;
+            GameObject spinAgain = prizeScreen.Get<object>("buttonSpinAgain").Get<GameObject>("parentGameObject");
+            game.RunUntil(() => spinAgain.activeSelf);
+            prizeScreen.OnSpinAgainButtonClick();
+            RunUntilTop<PrizeWheelViewController>(game);
+            Assert.True(SingleSceneSingleton<RewardManager>.Instance.LastPrizeWheelWasSpinAgainSpinner);
+            ExecuteEvents.Execute(wheel.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.endDragHandler);
+            game.RunUntil(() => wheel.IsDoneSpinning);
+            game.RunUntil(() =>
+            {
+                (Navigation.TopViewController as PrizeWheelViewController)?.OnContinueClick();
+                return Navigation.TopViewController is RewardViewController && !Navigation.IsInTransition;
+            });
+            game.Frames(30);
+            Assert.False(spinAgain.activeSelf);
+        }
+        finally
+        {
+            End(game);
+        }
+    }
+
+    [Fact]
+    public void Tickets_refill_on_their_timer_up_to_the_maximum()
+    {
+        var game = StartAtMenu();
+        try
+        {
+            // The refresher starts with the menu's stats bar (PlayerStatsViewController.Update), which
+            // the menu scene builder still hides.
+            Singleton<TicketRefresher>.Init();
+            int max = Player.Experience.PlayerMaxTickets;
+            // Empty, the interval just run out: one ticket, and one for the partial interval overdue.
+            Player.Currencies.AddTickets(-Tickets, "test", "test", true, true);
+            Player.CooldownTimes.SetCooldown(TicketRefresher.C_ticket_timed_refresh, DateTime.UtcNow.AddSeconds(-601));
+            game.RunUntil(() => Tickets > 0);
+            game.Frames(5);
+            Assert.Equal(2, Tickets);
+
+            // Long overdue: capped at the maximum.
+            Player.CooldownTimes.SetCooldown(TicketRefresher.C_ticket_timed_refresh, DateTime.UtcNow.AddHours(-5));
+            game.RunUntil(() => Tickets > 2);
+            Assert.Equal(max, Tickets);
+            game.Frames(120);
+            Assert.Equal(max, Tickets);
+        }
+        finally
+        {
+            End(game);
+        }
+    }
+
+    /// From the world map, a tap on level 1's node and the ride screen's start, with no tickets.
+    static PopupViewController StartLevelWithoutTickets(GameSession game)
+    {
+        // The timed refill just happened, so none comes during the test.
+        Player.CooldownTimes.SetCooldown(TicketRefresher.C_ticket_timed_refresh, DateTime.UtcNow);
+        Player.Currencies.AddTickets(-Tickets, "test", "test", true, true);
+        // The menu's own popups first (the Facebook connect tease on a later start of the day).
+        game.Frames(30);
+        game.RunUntil(() =>
+        {
+            foreach (var shown in Object.FindObjectsOfType<PopupViewController>())
+            {
+                shown.Back();
+            }
+            return !PopupUtil.IsShowingAnyPopup;
+        });
+        OpenWorldMap(game);
+        game.RunUntil(() => WorldController.Instance != null && WorldController.Instance.IsInitialised);
+        game.Frames(5);
+        Assert.True(HostCommands.Tap("Level 1"));
+        RunUntilTop<SelectionViewController>(game);
+        Find<SelectionStartController>().OnStartLevelButtonClicked(false, true, true);
+        game.RunUntil(() => HostCommands.Find(TicketUtil.C_POPUP_MORE_TICKETS) != null);
+        return HostCommands.Find(TicketUtil.C_POPUP_MORE_TICKETS).GetComponent<PopupViewController>();
+    }
+
+    [Fact]
+    public void Without_tickets_the_more_tickets_popup_leads_to_the_store_or_to_a_race_for_a_video()
+    {
+        var game = StartAtMenu();
+        try
+        {
+            var popup = StartLevelWithoutTickets(game);
+            Assert.IsType<MoreTicketsPopupController>(popup);
+            game.Frames(30);
+            Assert.True(HostCommands.Send(TicketUtil.C_POPUP_MORE_TICKETS, "OnNo", null));
+            RunUntilTop<StoreViewController>(game);
+            game.RunUntil(() => !popup.gameObject.activeSelf);
+
+            game = Restart(game);
+            StartLevelWithoutTickets(game);
+            game.Frames(30);
+            // Yes: the video stand-in is watched to the end and the race starts without a ticket.
+            Assert.True(HostCommands.Send(TicketUtil.C_POPUP_MORE_TICKETS, "OnYes", null));
+            game.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "GameTest");
+            Assert.Equal(0, Tickets);
+        }
+        finally
+        {
+            End(game);
+        }
+    }
+
+    [Fact]
+    public void The_race_chest_opens_after_its_races_and_the_ad_chest_after_a_video()
+    {
+        var game = StartAtMenu();
+        try
+        {
+            // Two races of three: not ready, a tap gives nothing.
+            Player.Chests.IncrementRaceCount();
+            Player.Chests.IncrementRaceCount();
+            OpenWorldMap(game);
+            int gold = Gold, diamonds = Diamonds;
+            Assert.True(HostCommands.Send("RaceChestView", "OnReadyClick", null));
+            game.Frames(30);
+            Assert.Equal(2, (int)Player.Chests.racesCount);
+            Assert.Equal(gold, Gold);
+            Assert.Equal(diamonds, Diamonds);
+            Assert.False(SingleSceneSingleton<RewardManager>.Instance.RewardScreenIsShowing);
+
+            Player.Chests.IncrementRaceCount();
+            Assert.True(HostCommands.Send("RaceChestView", "OnReadyClick", null));
+            Assert.Equal(0, (int)Player.Chests.racesCount);
+            RunUntilTop<ChestRewardViewController>(game);
+            CloseChestScreen(game);
+
+            // The ad chest: ready once the world map has found a video; the video opens it.
+            game.RunUntil(() => HostCommands.Find("AdChestView") != null
+                && HostCommands.Find("AdChestView").GetComponent<TimeAdChestView>().Get<GameObject>("chestReadyButton").activeSelf);
+            Assert.True(HostCommands.Send("AdChestView", "OnReadyClick", null));
+            game.RunUntil(() => Player.CooldownTimes.IsOnCooldown(TimeAdChestView.C_TIME_AD_CHEST_COOLDOWN_KEY));
+            RunUntilTop<ChestRewardViewController>(game);
+        }
+        finally
+        {
+            End(game);
+        }
+    }
+
+    static void CloseChestScreen(GameSession game)
+    {
+        var chestScreen = (ChestRewardViewController)Navigation.TopViewController;
+        chestScreen.OnOpenChestClick();
+        game.RunUntil(() =>
+        {
+            (Navigation.TopViewController as ChestRewardViewController)?.OnContinueClick();
+            (Navigation.TopViewController as RewardViewController)?.OnOkButtonClick();
+            return Navigation.TopViewController is LevelSelectionViewController && !Navigation.IsInTransition
+                && !SingleSceneSingleton<RewardManager>.Instance.RewardScreenIsShowing;
+        });
+    }
+
+    [Fact]
+    public void An_achievement_pays_its_reward_once_and_the_missions_screen_opens_from_the_menu()
+    {
+        var game = StartAtMenu();
+        try
+        {
+            var achievement = Sheet.Achievements.GetById((int)UphillRushAchievement.UR_PimpedMyRide);
+            int diamonds = Diamonds;
+            // What the selection screen reports on a first stat upgrade.
+            AchievementUtil.SetAchievementProgress(UphillRushAchievement.UR_PimpedMyRide, 100);
+            Assert.True(Player.Achievements.DidCompleteAchievement((int)UphillRushAchievement.UR_PimpedMyRide));
+            Assert.Equal(diamonds + (int)achievement.rewardData.diamondAmount, Diamonds);
+            AchievementUtil.SetAchievementProgress(UphillRushAchievement.UR_PimpedMyRide, 100);
+            Assert.Equal(diamonds + (int)achievement.rewardData.diamondAmount, Diamonds);
+            game.RunUntil(() =>
+            {
+                (Navigation.TopViewController as RewardViewController)?.OnOkButtonClick();
+                return Navigation.TopViewController == Menu && !Navigation.IsInTransition
+                    && !SingleSceneSingleton<RewardManager>.Instance.RewardScreenIsShowing;
+            });
+
+            Menu.OnMissionsButtonClick();
+            RunUntilTop<MissionsViewController>(game);
+            Assert.False(Player.Achievements.completedNewAchievement);
+
+            game = Restart(game);
+            Assert.True(Player.Achievements.DidCompleteAchievement((int)UphillRushAchievement.UR_PimpedMyRide));
+            Assert.Equal(diamonds + (int)achievement.rewardData.diamondAmount, Diamonds);
+        }
+        finally
+        {
+            End(game);
+        }
+    }
+}
