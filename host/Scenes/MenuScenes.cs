@@ -50,6 +50,9 @@ public static class MenuScenes
         var mainMenu = Make<MainMenuViewController>("MainMenuViewController", navigation);
         navigation.rootViewController = mainMenu;
         mainMenu.Set("sceneInitializer", initializer);
+        // The stats bar (currencies, tickets and their refill) stands above the screens, shown with each.
+        mainMenu.Set("playerStatsViewController", Make<PlayerStatsViewController>("PlayerStatsViewController", navigation)
+            .Set("navController", navigation));
 
         var topRated = Make<LevelCreatorViewController>("LevelCreatorTopRatedViewController", navigation);
         topRated.gameObject.AddComponent<LCTopRatedTableViewHandler>();
@@ -122,13 +125,14 @@ public static class MenuScenes
         }
     }
 
-    /// A scene holds its screens inactive until they are pushed; the navigation's root stays shown.
+    /// A scene holds its screens inactive until they are pushed; the navigation's root and the stats
+    /// bar stay shown.
     public static void HideScreens(TSNavigationController navigation)
     {
         Engine.FillPlaceholders();
         foreach (var screen in Object.FindObjectsOfType<TSBaseViewController>())
         {
-            if (screen != navigation.rootViewController && screen != navigation)
+            if (screen != navigation.rootViewController && screen != navigation && !(screen is PlayerStatsViewController))
             {
                 screen.gameObject.SetActive(false);
             }

@@ -347,9 +347,6 @@ public class RewardTests
         var game = StartAtMenu();
         try
         {
-            // The refresher starts with the menu's stats bar (PlayerStatsViewController.Update), which
-            // the menu scene builder still hides.
-            Singleton<TicketRefresher>.Init();
             int max = Player.Experience.PlayerMaxTickets;
             // Empty, the interval just run out: one ticket, and one for the partial interval overdue.
             Player.Currencies.AddTickets(-Tickets, "test", "test", true, true);
