@@ -376,6 +376,28 @@ public class RaceTests : System.IDisposable
     }
 
     [Fact]
+    public void A_power_up_pressed_in_the_race_is_used_once()
+    {
+        using (var game = StartPastTutorial())
+        {
+            Player.Powerups.AddPowerupCount("PU_SuperTurbo", 1, "test", "test");
+            StartLevel(1);
+            game.RunUntil(() => SceneManager.GetActiveScene().name == "GameTest" && Find<PowerupViewController>() != null
+                && !RaceNavigation.IsInTransition);
+            game.Frames(120);
+            Player.selectedPowerupIdentifier = "PU_SuperTurbo";
+            Find<PowerupViewController>().OnStartLevelButtonClicked();
+            game.RunUntil(() => LevelManager.Instance.GameState == GameState.Playing);
+            int owned = Player.Powerups.GetById("PU_SuperTurbo").powerupAmount;
+            Find<GameHUDViewController>().OnButtonPowerupPress(true);
+            game.RunUntil(() => (int)Player.Powerups.GetById("PU_SuperTurbo").powerupAmount == owned - 1);
+            Find<GameHUDViewController>().OnButtonPowerupPress(false);
+            game.Frames(60);
+            Assert.Equal(owned - 1, (int)Player.Powerups.GetById("PU_SuperTurbo").powerupAmount);
+        }
+    }
+
+    [Fact]
     public void After_a_finish_double_coins_by_video_pays_the_race_gold_again_and_next_returns_to_the_world_map_with_the_next_level_open()
     {
         using (var game = StartPastTutorial())
