@@ -1090,6 +1090,7 @@ public class LevelManager : SingleSceneSingleton<LevelManager>
 				Debug.Log("Finished daily challenge!");
 			}
 			DailyChallengeController.FinishedRace();
+			DailyChallengeController.SubmitLeaderboardScore(FurthestDistance);
 		}
 		else if(MultiplayerController.MultiplayerState == MultiplayerStateType.None || MultiplayerController.MultiplayerState == MultiplayerStateType.CreatingNewFacebookMatch)
 		{

@@ -463,9 +463,8 @@ public class OnlineTests : IDisposable
             Until(game, () => !navigation.IsInTransition && navigation.TopViewController is ResultsViewController);
             Assert.Equal("ResultsDailyChallengeViewController", navigation.TopViewController.name);
 
-            // The race's distance goes to the day's board, then the results' menu button leads back.
+            // The race's end sent its distance to the day's board; the results' menu button leads back.
             float distance = LevelManager.Instance.FurthestDistance;
-            HostCommands.Send("DailyChallengeController", "SubmitLeaderboardScore", distance.ToString(System.Globalization.CultureInfo.InvariantCulture));
             Until(game, () => ServerDailyScore(server) != null);
             ((ResultsViewController)navigation.TopViewController).OnMenuButtonClick();
             Assert.Equal(NavigateToType.DailyChallenge, Player.navigateToToken);
