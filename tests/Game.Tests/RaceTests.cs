@@ -376,6 +376,19 @@ public class RaceTests : System.IDisposable
     }
 
     [Fact]
+    public void A_checkpoint_passed_in_a_campaign_race_is_where_the_player_starts_again()
+    {
+        using (var game = StartPastTutorial())
+        {
+            StartLevel(1);
+            RunUntilRacing(game);
+            Assert.True(HostCommands.Send("CheckPointTrigger", "OnTriggerEnter", "PhysicalPlayer"));
+            var piece = HostCommands.Find("CheckPointTrigger").GetComponent<CheckPoint>().owner;
+            Assert.Equal(piece.trackContainer.Index + "-" + piece.Data.ID, LevelManager.Instance.currentCheckpointIdentifier);
+        }
+    }
+
+    [Fact]
     public void A_power_up_pressed_in_the_race_is_used_once()
     {
         using (var game = StartPastTutorial())

@@ -154,7 +154,8 @@ namespace UnityEngine
             }
         }
 
-        /// A field that refers to another asset holds that asset's Resources path in the file.
+        /// A field that refers to another asset holds that asset's Resources path in the file; one that
+        /// refers to a component of the same prefab holds "#" and that component's type.
         private static void LoadAssetReferences(JObject json, object target)
         {
             foreach (var field in FieldRules.SerializedFields(target.GetType()))
@@ -162,7 +163,11 @@ namespace UnityEngine
                 JToken value = json[field.Name];
                 if (value != null && value.Type == JTokenType.String && typeof(Object).IsAssignableFrom(field.FieldType))
                 {
-                    field.SetValue(target, Load((string)value, field.FieldType));
+                    string text = (string)value;
+                    Component owner = target as Component;
+                    field.SetValue(target, text.StartsWith("#") && owner != null
+                        ? owner.transform.root.gameObject.GetComponentInChildren(TypeLookup.Find(text.Substring(1)), true)
+                        : Load(text, field.FieldType));
                 }
             }
         }
