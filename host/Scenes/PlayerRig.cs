@@ -11,6 +11,9 @@ public static class PlayerRig
         player.IsMenuPlayer = menu;
         var physical = Make<PhysicalPlayer>("PhysicalPlayer", player);
         physical.rigidbody = physical.gameObject.AddComponent<Rigidbody>();
+        // The body that touches the track's triggers: the ride's layer and a collider.
+        physical.gameObject.layer = LayerMask.NameToLayer("Ride");
+        physical.gameObject.AddComponent<BoxCollider>();
         player.PhysicalPlayer = physical;
         Engine.FillPlaceholders();
         player.CharInstance = null;

@@ -389,6 +389,19 @@ public class RaceTests : System.IDisposable
     }
 
     [Fact]
+    public void A_coin_picked_up_in_a_campaign_race_adds_to_its_score()
+    {
+        using (var game = StartPastTutorial())
+        {
+            StartLevel(1);
+            RunUntilRacing(game);
+            long score = Find<ScoreManager>().NormalScore;
+            Assert.True(HostCommands.Send("Pickup", "OnTriggerEnter", "PhysicalPlayer"));
+            Assert.True(Find<ScoreManager>().NormalScore > score);
+        }
+    }
+
+    [Fact]
     public void A_power_up_pressed_in_the_race_is_used_once()
     {
         using (var game = StartPastTutorial())
