@@ -29,6 +29,15 @@ public static class StoreWiring
         FillNested(selection.tryOutOfferPopup, "buttonContainerGoldDiamondBuySkin");
         FillNested(selection, "buttonContainerGoldDiamondBuySkin");
         FillNested(selection, "buttonContainerOnlyDiamondBuySkin");
+        // The ride screen's Start, a button as the scene wires it. A menu built again finds the
+        // selection screen of the one before, its Start already wired.
+        var start = selection.Get<SelectionStartController>("selectionStartController");
+        var buttonStart = start.Get<GameObject>("buttonStart");
+        if (buttonStart.GetComponent<UnityEngine.UI.Button>() == null)
+        {
+            buttonStart.name = "ButtonSelectionStart";
+            buttonStart.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(start.OnStartButtonClick);
+        }
         // Beside the menu, not in it: the menu hides itself while the pack preview shows.
         mainMenu.Set("timedPackView", BuildTimedOffers(navigation));
         mainMenu.Set("promoscreenShower", BuildPromoShower(navigation));

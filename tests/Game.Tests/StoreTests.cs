@@ -457,7 +457,7 @@ public class StoreTests
             // Level 3 recommends the Quad.
             var selection = OpenRideSelectionForLevel(game, 3);
 
-            selection.Get<SelectionStartController>("selectionStartController").OnStartButtonClick();
+            Assert.True(HostCommands.Tap("ButtonSelectionStart"));
             var offer = selection.Get<TryOutRecommandedRideOrCharacterPopup>("tryOutRecommandedRideOrCharacterPopup");
             Assert.True(offer.IsShowing);
             offer.OnTryOutButtonClicked();
@@ -465,6 +465,31 @@ public class StoreTests
             Assert.Equal("RI_Quad", (string)Player.TryOuts.CurrentTryingOutIdentifier);
             Assert.Equal("RI_Quad", (string)Player.RideSkinSelections.mainSelectedSkin.identifier);
             Assert.Null(Player.RideUnlocks.GetRideById("RI_Quad"));
+        }
+    }
+    [Fact]
+    public void Starting_a_level_below_its_recommended_stats_offers_the_boost_whose_purchase_raises_them_and_races()
+    {
+        using (var game = StartAfterTutorial())
+        {
+            // Level 25 recommends 4 in every stat; the Bike and the Boy start at 3.
+            var selection = OpenRideSelectionForLevel(game, 25);
+            Assert.True(HostCommands.Tap("ButtonSelectionStart"));
+            game.Frames(10);
+            var boost = selection.Get<SelectionRecommendedBoostView>("recommendedBoostView");
+            Assert.True(boost.IsShowing);
+            Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+
+            Player.Currencies.AddDiamonds(1000, "test", "test");
+            int diamonds = Diamonds;
+            boost.OnBuyButtonClick();
+            game.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "GameTest");
+            Assert.True(Diamonds < diamonds);
+            for (int stat = 1; stat <= 3; stat++)
+            {
+                Assert.Equal(4, Player.RideUnlocks.GetCurrentStatLevel("RI_Bike", stat));
+                Assert.Equal(4, Player.CharacterUnlocks.GetCurrentStatLevel("CH_Boy", stat));
+            }
         }
     }
 }
