@@ -389,6 +389,41 @@ public class RaceTests : System.IDisposable
     }
 
     [Fact]
+    public void Out_of_lives_after_a_checkpoint_refills_the_lives_for_diamonds_or_offers_diamonds()
+    {
+        using (var game = StartPastTutorial())
+        {
+            StartLevel(1);
+            RunUntilRacing(game);
+            Assert.True(HostCommands.Send("CheckPointTrigger", "OnTriggerEnter", "PhysicalPlayer"));
+            int lives = int.Parse(LevelManager.Instance.VisualPlayerLivesRemaining);
+            for (int i = lives; i > 1; i--)
+            {
+                Assert.True(HostCommands.Send("LevelManager", "OnGameOver", "BelowLevel"));
+                game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is GameFailedViewController);
+                Find<GameFailedViewController>().OnRetryButtonClick();
+                game.RunUntil(() => LevelManager.Instance.GameState == GameState.Playing);
+            }
+            Assert.True(HostCommands.Send("LevelManager", "OnGameOver", "BelowLevel"));
+            game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is OutOfLivesViewController);
+            var outOfLives = Find<OutOfLivesViewController>();
+            int cost = GameController.DataSheet.Settings.GetInt("lives_refill_diamondcost");
+
+            // Too few diamonds: nothing is taken and the lives stay spent.
+            Player.Currencies.AddDiamonds(-(int)Player.Currencies.currencyData.diamondAmount, "test", "test");
+            outOfLives.OnRefillByDiamondsClick();
+            game.Frames(10);
+            Assert.Equal("0", LevelManager.Instance.VisualPlayerLivesRemaining);
+
+            Player.Currencies.AddDiamonds(cost, "test", "test");
+            outOfLives.OnRefillByDiamondsClick();
+            game.RunUntil(() => LevelManager.Instance.GameState == GameState.Playing);
+            Assert.Equal(0, (int)Player.Currencies.currencyData.diamondAmount);
+            Assert.Equal(lives.ToString(), LevelManager.Instance.VisualPlayerLivesRemaining);
+        }
+    }
+
+    [Fact]
     public void A_coin_picked_up_in_a_campaign_race_adds_to_its_score()
     {
         using (var game = StartPastTutorial())
