@@ -1,8 +1,10 @@
 // Starts the game as host/ does (its scene builders and frame loop), with the data folder in a
 // temporary directory, and steps frames until a condition holds.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -24,6 +26,10 @@ public sealed class GameSession : IDisposable
     public static GameSession Start(string dataDir = null)
     {
         Engine.Reset();
+        // A new process starts with the scene containers' static register empty (their OnDestroy
+        // empties it; a reset skips OnDestroy).
+        ((IDictionary)typeof(SceneContainerObject).GetField("ContainerReferences", BindingFlags.NonPublic | BindingFlags.Static)
+            .GetValue(null)).Clear();
         dataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
         var session = new GameSession(dataDir);

@@ -61,13 +61,10 @@ public class OnlineTests : IDisposable
         }, 5000);
     }
 
-    /// A start as GameSession's, with the static state a new process would start with: the scene
-    /// containers' register (their OnDestroy clears it, a reset skips it), no tutorial state and a
-    /// social platform nobody signed in to.
+    /// A start as GameSession's, with the static state a new process would start with: no tutorial
+    /// state and a social platform nobody signed in to.
     static GameSession Start(string dataDir = null)
     {
-        ((IDictionary)typeof(SceneContainerObject).GetField("ContainerReferences", BindingFlags.NonPublic | BindingFlags.Static)
-            .GetValue(null)).Clear();
         TutorialManager.TutorialState = -1;
         Social.Active = new Local();
         return GameSession.Start(dataDir);

@@ -8,13 +8,9 @@ using Object = UnityEngine.Object;
 /// Jobs 8 to 11: the world map and its level popup, the campaign race, the endless race and the ghost.
 public class RaceTests : System.IDisposable
 {
-    /// What a new process would start with: the scene containers' static register (cleared by their
-    /// OnDestroy, which a reset skips) empty and no tutorial state.
+    /// What a new process would start with: no tutorial state.
     static void ClearStatics()
     {
-        ((System.Collections.IDictionary)typeof(SceneContainerObject)
-            .GetField("ContainerReferences", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-            .GetValue(null)).Clear();
         TutorialManager.TutorialState = -1;
     }
 

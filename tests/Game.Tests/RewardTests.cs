@@ -31,23 +31,15 @@ public class RewardTests
         return Object.FindObjectsOfType<T>().LastOrDefault();
     }
 
-    /// A start; the scene containers' static register, which their OnDestroy clears and a reset
-    /// skips, is emptied first as a new process would have it.
-    static GameSession Start(string dataDir = null)
-    {
-        ContainerRegister.Clear();
-        return GameSession.Start(dataDir);
-    }
-
     /// A new player who has finished the tutorial (as the game stores it), started again.
     static GameSession StartAfterTutorial()
     {
-        var first = Start();
+        var first = GameSession.Start();
         Singleton<TutorialManager>.Instance.EndTutorial();
         goldAfterTutorial = Gold;
         End(first);
         string dataDir = first.DataDir;
-        return Start(dataDir);
+        return GameSession.Start(dataDir);
     }
 
     /// The same player at the main menu, the day's login reward shown and closed.
@@ -66,17 +58,13 @@ public class RewardTests
     static GameSession Restart(GameSession game)
     {
         End(game);
-        return Start(game.DataDir);
+        return GameSession.Start(game.DataDir);
     }
 
     static void End(GameSession game)
     {
         game.Dispose();
-        ContainerRegister.Clear();
     }
-
-    static System.Collections.IDictionary ContainerRegister => (System.Collections.IDictionary)typeof(SceneContainerObject)
-        .GetField("ContainerReferences", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
 
     static void RunUntilTop<T>(GameSession game) where T : TSViewController
     {
