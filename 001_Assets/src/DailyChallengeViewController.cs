@@ -402,6 +402,25 @@ public class DailyChallengeViewController : TSViewController
         timeleftText.text = TimeToStringUtil.SecondsToStringHHMMSS(secondsLeftUntilTomorrow);
     }
     
+    public override void ViewWillAppear(bool animated)
+    {
+        base.ViewWillAppear(animated);
+
+        if (externalBackButtonAction == null)
+        {
+            externalBackButtonAction = OnExternalBackButtonClick;
+        }
+        PlayerStatsViewController.CurrentBackAction = externalBackButtonAction;
+
+        DailyChallengeController.InitializeDailyChallengeMode();
+        OpenMatchList();
+    }
+
+    private void OnExternalBackButtonClick()
+    {
+        NavigationController.PopViewController(true);
+    }
+
     public override void ViewWillDisappear(bool animated)
     {
         if (PlayerStatsViewController.CurrentBackAction == externalBackButtonAction)

@@ -941,6 +941,11 @@ public class DataManager : Singleton<DataManager>
         }
         else if (response != null && response.Error == "no_data")
         {
+            // The local data becomes the online copy, so no currency change is ahead of it any more.
+            PlayerData.Currencies.currencyData.diffGoldSinceUpdate = 0;
+            PlayerData.Currencies.currencyData.diffDiamondsSinceUpdate = 0;
+            PlayerData.Currencies.currencyData.diffTicketsSinceUpdate = 0;
+            this.SavePlayerDataLocally();
             yield return this.UploadPlayerData((success) =>
             {
                 Debug.Log("upload merged playerdata result = " + success);

@@ -49,7 +49,8 @@ public class TrackManager : SingleSceneSingleton<TrackManager>
     [SerializeField] private int endlessRepeatQueueSize = 3;
     [SerializeField] private float endlessStartingHeight = 50;
     [SerializeField] private List<TrackSegmentSet> segmentSets;
-    private bool hasInsertedEndlessPool = false;
+    private static bool hasInsertedEndlessPool = false;
+    private static int[] insertedEndlessPool;
     public int[] EndlessPool { get; private set; }
 
     private float[] endlessOffsets;
@@ -319,9 +320,9 @@ public class TrackManager : SingleSceneSingleton<TrackManager>
         return null;
     }
 
-    public void InsertEndlessPoolOrder(int[] newEndlessPoolOrder)
+    public static void InsertEndlessPoolOrder(int[] newEndlessPoolOrder)
     {
-        EndlessPool = newEndlessPoolOrder;
+        insertedEndlessPool = newEndlessPoolOrder;
         hasInsertedEndlessPool = true;
     }
 
@@ -335,8 +336,7 @@ public class TrackManager : SingleSceneSingleton<TrackManager>
     {
         activeEndlessContainers = new TrackContainer[2];
 
-        if (!hasInsertedEndlessPool)
-            EndlessPool = new int[endlessPoolSize];
+        EndlessPool = hasInsertedEndlessPool ? insertedEndlessPool : new int[endlessPoolSize];
 
         int maxFirstOrder = Mathf.Min(tracks.Count, endlessPoolSize);
         int addToQeueuThreshold = maxFirstOrder - endlessRepeatQueueSize;

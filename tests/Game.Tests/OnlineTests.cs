@@ -85,7 +85,7 @@ public class OnlineTests : IDisposable
     static MonoBehaviour DailyChallenge()
     {
         var controller = HostCommands.Find("DailyChallengeController");
-        return controller.GetComponents<MonoBehaviour>().First(c => c.GetType().Name == "DailyChallengeController");
+        return controller?.GetComponents<MonoBehaviour>().First(c => c.GetType().Name == "DailyChallengeController");
     }
 
     static T Property<T>(object target, string name)
@@ -95,35 +95,8 @@ public class OnlineTests : IDisposable
 
     static IList DailyChallengeRows()
     {
-        var handler = Object.FindObjectOfType<DailyChallengeTableViewHandler>();
+        var handler = MainMenu().Get<DailyChallengeViewController>("dailyChallengeViewController").Get<DailyChallengeTableViewHandler>("dailychallengeTableviewHandler");
         return handler.Get<IList>("cellData");
-    }
-
-    [Fact]
-    public void A_daily_challenge_score_submitted_shows_in_the_leaderboard_that_follows()
-    {
-        using (var server = TestServer.Start())
-        using (var game = Start())
-        {
-            MainMenu().OnDailyChallengeModeButtonClick();
-            game.Frames(30);
-            var screen = Object.FindObjectOfType<DailyChallengeViewController>();
-            Assert.True(screen.gameObject.activeInHierarchy);
-
-            HostCommands.Send("DailyChallengeController", "InitializeDailyChallengeMode", null);
-            var controller = DailyChallenge();
-            Until(game, () => Property<object>(controller, "DailyChallengeState").ToString() == "NotYetStarted");
-
-            HostCommands.Send("DailyChallengeController", "SubmitLeaderboardScore", "1234.5");
-            Until(game, () => ServerDailyScore(server) != null);
-            HostCommands.Send("dailyChallengeViewController", "OpenMatchList", null);
-            Until(game, () => DailyChallengeRows().Count > 0);
-
-            var row = DailyChallengeRows().Cast<DailyChallengeCellData>().Single();
-            Assert.True(row.IsUser);
-            Assert.Equal(1234.5f, row.Score);
-            Assert.Equal(1, row.Rank);
-        }
     }
 
     [Fact]
@@ -208,10 +181,18 @@ public class OnlineTests : IDisposable
         }
     }
 
+    /// Opens the daily challenge screen from the main menu, closing it first if it is open, and
+    /// reads the player's score in its list.
     static float DailyChallengeScoreShown(GameSession game)
     {
-        HostCommands.Send("dailyChallengeViewController", "OpenMatchList", null);
-        Until(game, () => DailyChallengeRows().Count > 0);
+        var navigation = MainMenu().NavigationController;
+        if (navigation.TopViewController is DailyChallengeViewController)
+        {
+            navigation.PopViewController(true);
+            Until(game, () => !navigation.IsInTransition);
+        }
+        MainMenu().OnDailyChallengeModeButtonClick();
+        Until(game, () => DailyChallengeRows().Cast<DailyChallengeCellData>().Any(row => row.IsUser));
         return DailyChallengeRows().Cast<DailyChallengeCellData>().Single(row => row.IsUser).Score;
     }
 
@@ -221,11 +202,8 @@ public class OnlineTests : IDisposable
         using (var server = TestServer.Start())
         using (var game = Start())
         {
-            MainMenu().OnDailyChallengeModeButtonClick();
-            game.Frames(30);
-            HostCommands.Send("DailyChallengeController", "InitializeDailyChallengeMode", null);
+            OpenDailyChallenge(game);
             var controller = DailyChallenge();
-            Until(game, () => Property<object>(controller, "DailyChallengeState").ToString() == "NotYetStarted");
             game.Frames(60);
             // No race yesterday: the server answers no_last_rank_available and nothing is given.
             Assert.Equal(0, Property<int>(controller, "LastRank"));
@@ -245,7 +223,8 @@ public class OnlineTests : IDisposable
             int experience = Player.Experience.data.experience;
             HostCommands.Send("DailyChallengeController", "SimulateANewDayCheat", null);
             Until(game, () => Player.NumberOfTimesDailyChallengeRacedToday == 0);
-            HostCommands.Send("DailyChallengeController", "InitializeDailyChallengeMode", null);
+            // The screen opened again on the new day asks for yesterday's rank.
+            DailyChallengeScoreShown(game);
             Until(game, () => Property<int>(controller, "LastRank") == 1);
             // Rank 1 of the bronze league: 200 XP among its prizes.
             Assert.Equal(experience + 200, (int)Player.Experience.data.experience);
@@ -273,11 +252,8 @@ public class OnlineTests : IDisposable
                 Assert.Equal(diamonds, (int)Player.Currencies.currencyData.diamondAmount);
 
                 MainMenu().OnDailyChallengeModeButtonClick();
-                game.Frames(30);
-                HostCommands.Send("DailyChallengeController", "InitializeDailyChallengeMode", null);
                 Until(game, () => game.Log.Any(l => l.Contains("Downloading of endless tracks for daily challenge failed")));
                 Assert.Equal("LoadingRace", Property<object>(DailyChallenge(), "DailyChallengeState").ToString());
-                HostCommands.Send("dailyChallengeViewController", "OpenMatchList", null);
                 var table = Object.FindObjectOfType<DailyChallengeTableViewHandler>();
                 Until(game, () => !table.Get<GameObject>("blackOverlayObject").activeSelf);
                 Assert.Empty(DailyChallengeRows());
@@ -338,6 +314,7 @@ public class OnlineTests : IDisposable
         {
             string dataDir;
             string token;
+            int diamonds;
             using (var game = Start())
             {
                 dataDir = game.DataDir;
@@ -345,12 +322,19 @@ public class OnlineTests : IDisposable
                 Settings().OnConnectWithFacebookButtonClick();
                 Until(game, () => SocialNetworkWrapper.Instance.IsLoggedInToNetwork(TSSocialNetwork.Facebook));
                 token = Player.LoginToken;
+                Until(game, () => Call(server, "playerdata?LoginToken=" + token)["error"] == null);
+                diamonds = Player.Currencies.currencyData.diamondAmount;
             }
             using (var game = Start(dataDir))
             {
                 Until(game, () => SocialNetworkWrapper.Instance.IsLoggedInToNetwork(TSSocialNetwork.Facebook));
                 Until(game, () => Object.FindObjectOfType<SocialLoginTrigger>() == null);
                 Assert.Equal(token, Player.LoginToken);
+                // The data merged with the online copy counts the diamonds once.
+                bool? saved = null;
+                Singleton<GameController>.Instance.SavePlayerData(true, ok => saved = ok);
+                Until(game, () => saved != null);
+                Assert.Equal(diamonds, (int)Player.Currencies.currencyData.diamondAmount);
             }
         }
     }
@@ -382,10 +366,7 @@ public class OnlineTests : IDisposable
     {
         Until(game, () => !MainMenu().NavigationController.IsInTransition);
         MainMenu().OnDailyChallengeModeButtonClick();
-        Until(game, () => Object.FindObjectOfType<DailyChallengeViewController>() != null);
-        game.Frames(30);
-        HostCommands.Send("DailyChallengeController", "InitializeDailyChallengeMode", null);
-        Until(game, () => Property<object>(DailyChallenge(), "DailyChallengeState").ToString() == "NotYetStarted");
+        Until(game, () => DailyChallenge() != null && Property<object>(DailyChallenge(), "DailyChallengeState").ToString() == "NotYetStarted");
         return MainMenu().Get<DailyChallengeViewController>("dailyChallengeViewController");
     }
 
@@ -419,7 +400,6 @@ public class OnlineTests : IDisposable
         using (var game = Start())
         {
             var screen = OpenDailyChallenge(game);
-            HostCommands.Send("dailyChallengeViewController", "OpenMatchList", null);
             game.Frames(30);
             Assert.False(screen.Get<GameObject>("notificationContainerObject").activeSelf);
 
@@ -443,16 +423,17 @@ public class OnlineTests : IDisposable
         {
             EndTutorial(game);
             var screen = OpenDailyChallenge(game);
-            // The race button's push of the ride screen (its first call, the insert of the day's
-            // track order, needs the race scene's TrackManager), then the ride screen's start.
             var selection = screen.Get<SelectionViewController>("selectionViewController");
-            selection.SetSelection(LevelSelectionType.DailyChallenge, SelectionViewController.SelectionType.Ride);
-            screen.NavigationController.PushViewController(selection);
+            screen.OnClickedRaceButton();
             Until(game, () => !screen.NavigationController.IsInTransition && screen.NavigationController.TopViewController == selection);
             selection.GetComponentInChildren<SelectionStartController>().OnStartLevelButtonClicked(false, true, true);
             Until(game, () => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "GameEndless" && LevelManager.Instance != null
                 && LevelManager.Instance.GameState == GameState.Playing);
             Assert.Equal(1, (int)Player.NumberOfTimesDailyChallengeRacedToday);
+            // The race runs on the day's track order from the server (its first places are the tracks in turn).
+            var order = Call(server, "dailychallenge/download")["content"]["RandomId"].ToObject<int[]>();
+            int tracks = LevelManager.Instance.TrackNames.Length;
+            Assert.Equal(order.Skip(tracks), SingleSceneSingleton<TrackManager>.Instance.EndlessPool.Skip(tracks));
 
             game.Frames(60 * (LevelManager.Instance.MaxSecondsForMultiplayer + 2));
             Until(game, () => Property<object>(DailyChallenge(), "DailyChallengeState").ToString() == "CompletedRace");
@@ -467,10 +448,7 @@ public class OnlineTests : IDisposable
             Assert.Equal(NavigateToType.DailyChallenge, Player.navigateToToken);
             Until(game, () => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MainMenu"
                 && Object.FindObjectsOfType<TSNavigationController>().Any(n => n.name == "GUI"));
-            // (The menu's routing on the token is job 2's; the daily challenge is opened from the menu here.)
             game.Frames(60);
-            MainMenu().OnDailyChallengeModeButtonClick();
-            Until(game, () => Object.FindObjectOfType<DailyChallengeViewController>() != null);
             Assert.Equal(distance, DailyChallengeScoreShown(game));
         }
     }

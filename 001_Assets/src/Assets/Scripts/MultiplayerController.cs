@@ -111,7 +111,7 @@ namespace Assets.Scripts
             }
             if (opponentMatchData.EndlessPool != null && opponentMatchData.EndlessPool.Length > 0 && SingleSceneSingleton<TrackManager>.Exists)
             {
-                SingleSceneSingleton<TrackManager>.Instance.InsertEndlessPoolOrder(opponentMatchData.EndlessPool);
+                TrackManager.InsertEndlessPoolOrder(opponentMatchData.EndlessPool);
             }
         }
 
