@@ -109,7 +109,7 @@ namespace Assets.Scripts
             {
                 Singleton<GameController>.Instance.SetEndlessTrackData(opponentMatchData.TrackNames);
             }
-            if (opponentMatchData.EndlessPool != null && opponentMatchData.EndlessPool.Length > 0 && SingleSceneSingleton<TrackManager>.Exists)
+            if (opponentMatchData.EndlessPool != null && opponentMatchData.EndlessPool.Length > 0)
             {
                 TrackManager.InsertEndlessPoolOrder(opponentMatchData.EndlessPool);
             }
