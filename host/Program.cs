@@ -1,5 +1,6 @@
 // The start: does Unity's part for the game (scene builders, frame loop, log) and reads a player's
-// input lines from standard input: frames N, tap NAME, send NAME METHOD [ARG], quit.
+// input lines from standard input: frames N, tap NAME, send NAME METHOD [ARG], drag NAME X1 Y1 X2 Y2, focus false|true,
+// look, quit (NAME#N: the N-th object of that name).
 using System;
 using UnityEngine;
 
@@ -16,7 +17,7 @@ public static class Program
         {
             if (!HostCommands.Run(line))
             {
-                Console.WriteLine("commands: frames N | tap NAME | send NAME METHOD [ARG] | quit");
+                Console.WriteLine("commands: frames N | tap NAME | send NAME METHOD [ARG] | drag NAME X1 Y1 X2 Y2 | focus false|true | look | quit");
             }
         }
         if (!Engine.QuitRequested)

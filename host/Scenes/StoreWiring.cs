@@ -29,6 +29,10 @@ public static class StoreWiring
         FillNested(selection.tryOutOfferPopup, "buttonContainerGoldDiamondBuySkin");
         FillNested(selection, "buttonContainerGoldDiamondBuySkin");
         FillNested(selection, "buttonContainerOnlyDiamondBuySkin");
+        // The cells are prefabs: only their copies in the scroller show.
+        var table = selection.Get<SelectableTableViewHandler>("tableView");
+        table.Get<SelectableTableViewCell>("cellPrefab").gameObject.SetActive(false);
+        table.Get<SelectableTableViewCell>("packCellPrefab").gameObject.SetActive(false);
         // The ride screen's Start, a button as the scene wires it. A menu built again finds the
         // selection screen of the one before, its Start already wired.
         var start = selection.Get<SelectionStartController>("selectionStartController");
