@@ -204,9 +204,9 @@ public class MenuTests
     }
 
     [Theory]
-    [InlineData("German", "de-DE", false, "dede")]
-    [InlineData("French", "en-US", true, "enus")]
-    public void Labels_follow_the_device_language_or_fall_back_to_the_first_one(string device, string language, bool fallback, string file)
+    [InlineData("German", "de-DE", false, "MEHRSPIELER")]
+    [InlineData("French", "en-US", true, "MULTIPLAYER")]
+    public void Labels_follow_the_device_language_or_fall_back_to_the_first_one(string device, string language, bool fallback, string label)
     {
         // The language chosen last is kept for the app's run only: each start here is a new run.
         var chosen = typeof(TSLocalization).GetField("currentLocalizationIdentifier", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
