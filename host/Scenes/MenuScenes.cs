@@ -98,9 +98,10 @@ public static class MenuScenes
         HideScreens(navigation);
     }
 
-    /// The sliders and the control-scheme radio buttons call the settings screen's handlers.
+    /// The sliders, the control-scheme radio buttons and the restore button call the settings screen's handlers.
     static void WireSettings(SettingsViewController settings)
     {
+        settings.Get<UnityEngine.UI.Button>("buttonRestorePurchases").onClick.AddListener(settings.OnRestorePurchasesButtonClick);
         settings.Get<UnityEngine.UI.Slider>("sliderMusic").onValueChanged.AddListener(settings.OnMusicVolumeSliderValueChanged);
         settings.Get<UnityEngine.UI.Slider>("sliderSoundFX").onValueChanged.AddListener(settings.OnSFXVolumeSliderValueChanged);
         var controls = settings.Get<TSRadioButtonGroup>("radioGroupControls");

@@ -50,6 +50,7 @@ namespace UnityEngine.Purchasing
 
         public void RestoreTransactions(Action<bool> callback)
         {
+            Debug.Log("Store (stand-in): restore: nothing to restore");
             if (callback != null)
             {
                 callback(true);

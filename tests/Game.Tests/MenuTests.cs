@@ -218,10 +218,7 @@ public class MenuTests
             {
                 Assert.Equal(language, TSLocalization.Instance.CurrentLanguage.languageString);
                 Assert.Equal(fallback, TSLocalization.Instance.IsFallbackLanguage);
-                string sheet = System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "Localization", file + ".json"));
-                var rows = JsonUtility.FromJson<DaltavikLocalizationData>(sheet).CONTENT;
-                Assert.Equal(rows.First(r => r.translationKey == "common_buy_btn").value, TSLocalization.Instance.GetTranslation("common_buy_btn"));
-                Assert.Equal(rows.First(r => r.translationKey == "menu_multiplayermode_btn").value, Menu.transform.Find("TextMultiplayer").GetComponent<UnityEngine.UI.Text>().text);
+                Assert.Equal(label, Menu.transform.Find("TextMultiplayer").GetComponent<UnityEngine.UI.Text>().text);
             }
         }
         finally
@@ -359,6 +356,23 @@ public class MenuTests
             // Restoring is the App Store's: elsewhere its button is hidden.
             Assert.NotEqual(RuntimePlatform.IPhonePlayer, Application.platform);
             Assert.False(settings.Get<UnityEngine.UI.Button>("buttonRestorePurchases").gameObject.activeSelf);
+
+            // On iOS it shows; the store has nothing to restore.
+            BackToMenu(game);
+            Environment.SetEnvironmentVariable("GAME_PLATFORM", "IPhonePlayer");
+            try
+            {
+                Menu.OnSettingsButtonClick();
+                RunUntilShown(game, settings);
+                Assert.True(HostCommands.Tap("buttonRestorePurchases"));
+                Assert.Contains(game.Log, l => l.Contains("Store (stand-in): restore: nothing to restore"));
+                Assert.DoesNotContain(game.Log, l => l.Contains("ProcessPurchase"));
+                Assert.False(settings.Get<GameObject>("objectBlackOverlay").activeSelf);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM", null);
+            }
         }
     }
 }

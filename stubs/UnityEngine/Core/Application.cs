@@ -53,7 +53,16 @@ namespace UnityEngine
 
         public static RuntimePlatform platform
         {
-            get { return RuntimePlatform.Android; }
+            get
+            {
+                string name = Environment.GetEnvironmentVariable("GAME_PLATFORM");
+                RuntimePlatform result;
+                if (!string.IsNullOrEmpty(name) && Enum.TryParse(name, true, out result))
+                {
+                    return result;
+                }
+                return RuntimePlatform.Android;
+            }
         }
 
         public static bool isEditor
