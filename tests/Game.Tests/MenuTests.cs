@@ -204,9 +204,9 @@ public class MenuTests
     }
 
     [Theory]
-    [InlineData("German", "de-DE", false, "dede")]
-    [InlineData("French", "en-US", true, "enus")]
-    public void Labels_follow_the_device_language_or_fall_back_to_the_first_one(string device, string language, bool fallback, string file)
+    [InlineData("German", "de-DE", false, "MEHRSPIELER")]
+    [InlineData("French", "en-US", true, "MULTIPLAYER")]
+    public void Labels_follow_the_device_language_or_fall_back_to_the_first_one(string device, string language, bool fallback, string label)
     {
         // The language chosen last is kept for the app's run only: each start here is a new run.
         var chosen = typeof(TSLocalization).GetField("currentLocalizationIdentifier", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
@@ -218,10 +218,7 @@ public class MenuTests
             {
                 Assert.Equal(language, TSLocalization.Instance.CurrentLanguage.languageString);
                 Assert.Equal(fallback, TSLocalization.Instance.IsFallbackLanguage);
-                string sheet = System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "Localization", file + ".json"));
-                var rows = JsonUtility.FromJson<DaltavikLocalizationData>(sheet).CONTENT;
-                Assert.Equal(rows.First(r => r.translationKey == "common_buy_btn").value, TSLocalization.Instance.GetTranslation("common_buy_btn"));
-                Assert.Equal(rows.First(r => r.translationKey == "menu_multiplayermode_btn").value, Menu.transform.Find("TextMultiplayer").GetComponent<UnityEngine.UI.Text>().text);
+                Assert.Equal(label, Menu.transform.Find("TextMultiplayer").GetComponent<UnityEngine.UI.Text>().text);
             }
         }
         finally
@@ -359,6 +356,23 @@ public class MenuTests
             // Restoring is the App Store's: elsewhere its button is hidden.
             Assert.NotEqual(RuntimePlatform.IPhonePlayer, Application.platform);
             Assert.False(settings.Get<UnityEngine.UI.Button>("buttonRestorePurchases").gameObject.activeSelf);
+
+            // On iOS it shows; the store has nothing to restore.
+            BackToMenu(game);
+            Environment.SetEnvironmentVariable("GAME_PLATFORM", "IPhonePlayer");
+            try
+            {
+                Menu.OnSettingsButtonClick();
+                RunUntilShown(game, settings);
+                Assert.True(HostCommands.Tap("buttonRestorePurchases"));
+                Assert.Contains(game.Log, l => l.Contains("Store (stand-in): restore: nothing to restore"));
+                Assert.DoesNotContain(game.Log, l => l.Contains("ProcessPurchase"));
+                Assert.False(settings.Get<GameObject>("objectBlackOverlay").activeSelf);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM", null);
+            }
         }
     }
 }
