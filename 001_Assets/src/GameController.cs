@@ -440,6 +440,7 @@ public class GameController : Singleton<GameController>
     }
     public void LoadMainMenuScene(bool fromMainMenu = false, bool showLoadingPopup = true, bool shouldShowAd = false)
     {
+        ResetTimeScale();
         string time = PlayerData.TryOuts.CurrentTryingOutIdentifier;
         if (!string.IsNullOrEmpty(time) && this.GameMode == GameMode.Normal)
         {

@@ -86,6 +86,13 @@ public class LevelSelectViewController : TSViewController
 
         isGoingBack = false;
 
+        currentPanel = normalPanel;
+        UpdateValues();
+        if (!string.IsNullOrEmpty(PlayerData.LoginToken))
+        {
+            UpdateScores();
+        }
+
         if (needToShowEarlyUnlockScreen)
         {
             ShowEarlyUnlockScreen();

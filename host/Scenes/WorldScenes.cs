@@ -37,6 +37,16 @@ public static class WorldScenes
             levelSelection.transform.SetParent(navigation.transform, false);
             levelPopup.transform.SetParent(navigation.transform, false);
             levelPopup.Set("earlyunlockPanel", Make<EarlyUnlockNextLevelViewPanel>("EarlyUnlockPanel", levelPopup));
+            // The popup's panel, with the level's top 5, a row of texts each.
+            var panel = Make<LevelSelectViewPanel>("NormalPanel", levelPopup);
+            levelPopup.Set("normalPanel", panel);
+            panel.rankingGroup = new VisualRankingGroup { ranksInGroup = new VisualRankingGroup.Rank[5] };
+            for (int i = 0; i < 5; i++)
+            {
+                var row = Make<RectTransform>("Rank" + (i + 1), panel);
+                panel.rankingGroup.ranksInGroup[i] = new VisualRankingGroup.Rank().Set("rankText", Make<UnityEngine.UI.Text>("TextRank", row))
+                    .Set("nameText", Make<UnityEngine.UI.Text>("TextName", row)).Set("scoreText", Make<UnityEngine.UI.Text>("TextScore", row));
+            }
             // The world map's own limited-time offer buttons and their popups.
             var offers = Make<LimitedTimeOfferView>("LimitedTimeOfferView", levelSelection);
             levelSelection.Set("timedPackView", offers.Set("packButtonView1", Make<IAPPackView>("PackOfferButton1", offers))

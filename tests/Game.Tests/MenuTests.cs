@@ -138,6 +138,15 @@ public class MenuTests
             game.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MainMenu" && Navigation != null);
             Assert.Equal(-1, TutorialManager.TutorialState);
             Assert.True(Player.didPlayTutorial);
+
+            // The day's login reward shows; its Continue closes it once its days have come in.
+            game.RunUntil(() => Navigation.TopViewController is DailyBonusViewController && !Navigation.IsInTransition);
+            var daily = (DailyBonusViewController)Navigation.TopViewController;
+            game.RunUntil(() =>
+            {
+                daily.OnContinueClick();
+                return Navigation.TopViewController != daily;
+            });
         }
         using (var game = GameSession.Start(dataDir))
         {

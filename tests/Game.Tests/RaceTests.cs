@@ -100,7 +100,7 @@ public class RaceTests : System.IDisposable
         RunUntilRacing(game);
         Assert.Equal(tickets - 1, (int)Player.Currencies.currencyData.ticketAmount);
         Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "BB:Finish");
-        Finish(game, 30);
+        var results = Finish(game, 30);
 
         float time = Player.LevelScores.GetLevelFastestTimeById(1);
         Assert.InRange(time, 29.5f, 30.5f);
@@ -109,6 +109,19 @@ public class RaceTests : System.IDisposable
         Assert.True(Player.Currencies.currencyData.goldAmount >= gold + GameController.DataSheet.General.GetTotalGoldRewardForStars(3, GameMode.Normal));
         Assert.Equal(ChestType.Gold, Player.Chests.Slot0.chestType);
         Assert.Equal(PlayerChestDataModel.SlotState.TapToUnlock, Player.Chests.Slot0.slotState);
+
+        // Next, back on the world map: a tap on a locked level opens its popup, with the selected
+        // level's best time and stars; once closed, a tap on the next level opens its ride screen.
+        NextToWorldMap(game, results);
+        Assert.True(HostCommands.Tap("Level 3"));
+        game.RunUntil(() => !MenuNavigation.IsInTransition && MenuNavigation.TopViewController is LevelSelectViewController);
+        var panel = Find<LevelSelectViewController>().Get<LevelSelectViewPanel>("normalPanel");
+        Assert.Equal(TimeToStringUtil.SecondsToStringMMSSZZ(time), panel.textLevelScore.text);
+        Assert.True(panel.starThreeImage.gameObject.activeSelf);
+        Find<LevelSelectViewController>().OnClosebuttonClicked();
+        game.RunUntil(() => !MenuNavigation.IsInTransition && MenuNavigation.TopViewController is LevelSelectionViewController);
+        Assert.True(HostCommands.Tap("Level 2"));
+        game.RunUntil(() => !MenuNavigation.IsInTransition && MenuNavigation.TopViewController is SelectionViewController);
 
         game.Dispose();
         using (StartPastTutorial(dataDir))
@@ -209,9 +222,23 @@ public class RaceTests : System.IDisposable
         get { return Find<TSNavigationController>("GUI"); }
     }
 
+    /// Next on the results: the menu stands aside for its promo pack preview first; once the player
+    /// closes it, the world map is on top and shown.
+    static void NextToWorldMap(GameSession game, ResultsViewController results)
+    {
+        game.RunUntil(() => results.Get<bool>("didCheckLevelUp"));
+        results.OnNextButtonClick();
+        game.RunUntil(() => Find<IAPPackView>("PackPopupPackView") != null && Find<IAPPackView>("PackPopupPackView").IsShowing);
+        Assert.True(HostCommands.Send("PackPopupPackView", "OnCloseRequest", null));
+        game.RunUntil(() => !MenuNavigation.IsInTransition && MenuNavigation.TopViewController is LevelSelectionViewController
+            && GameController.Instance.IsShowingWorldMap);
+        game.Frames(60);
+    }
+
     [Fact]
     public void The_world_map_shows_locks_and_stars_unlocks_a_level_early_by_video_and_opens_the_ride_screen()
     {
+        using (var server = TestServer.Start())
         using (var game = StartPastTutorial())
         {
             var first = Find<WorldLevelNode>("Level 1");
@@ -233,9 +260,16 @@ public class RaceTests : System.IDisposable
             });
             game.Frames(60);
 
-            // A locked level: the early-unlock popup; its video unlocks the level.
+            // Signed in, with a time on the selected level's leaderboard.
+            Player.SetLoginToken("map-player");
+            LeaderboardController.Instance.SubmitScore(Player.selectedLevelIndex, 42f, _ => { });
+            game.RunUntil(() => { System.Threading.Thread.Sleep(2); return ServerBestTime(server, Player.selectedLevelIndex) != null; }, 2000);
+
+            // A locked level: the early-unlock popup, over the selected level's top 5; its video unlocks the level.
             Assert.True(HostCommands.Tap("Level 3"));
             game.RunUntil(() => !MenuNavigation.IsInTransition && MenuNavigation.TopViewController is LevelSelectViewController);
+            var top = Find<LevelSelectViewController>().Get<LevelSelectViewPanel>("normalPanel").rankingGroup.ranksInGroup[0];
+            game.RunUntil(() => { System.Threading.Thread.Sleep(2); return top.Get<UnityEngine.UI.Text>("scoreText").text == "00:42.00"; }, 2000);
             Find<EarlyUnlockNextLevelViewPanel>().OnUnlockLevelButtonClicked();
             game.RunUntil(() => !third.Locked);
             Assert.True(Player.WorldmapUnlocks.GetIsUnlocked(3));
@@ -479,9 +513,7 @@ public class RaceTests : System.IDisposable
                 }
                 return !RaceNavigation.IsInTransition && RaceNavigation.TopViewController == results;
             });
-            results.OnNextButtonClick();
-            game.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && WorldController.Instance != null
-                && WorldController.Instance.IsInitialised);
+            NextToWorldMap(game, results);
             Assert.True(Player.WorldmapUnlocks.GetIsUnlocked(2));
             Assert.False(Find<WorldLevelNode>("Level 2").Locked);
             Assert.Equal(3, Find<WorldLevelNode>("Level 1").Get<WorldLevelNodeStars>("StarsObject").Stars);
@@ -507,9 +539,10 @@ public class RaceTests : System.IDisposable
         using (var server = TestServer.Start())
         using (var game = StartPastTutorial())
         {
-            Player.SetLoginToken("race-player");
             StartLevel(1);
             RunUntilRacing(game);
+            // Signed in once racing: the start's sign-in check is over, so no sign-in reward comes in mid-race.
+            Player.SetLoginToken("race-player");
             Finish(game, 30);
             float? best = null;
             game.RunUntil(() =>
