@@ -111,7 +111,7 @@ public class DataLevelModel
 
     /// <summary>
     /// A level is locked until it has a time of its own (played or unlocked early) or the level
-    /// before it in the sheet has one. The first level is never locked.
+    /// before it in the sheet has a played one. The first level is never locked.
     /// </summary>
     public bool LevelShouldBeLocked( int identifier )
     {
@@ -131,17 +131,17 @@ public class DataLevelModel
             return false;
         }
 
-        return !this.HasTime( this.levels[index - 1].id );
+        return !this.HasTime( this.levels[index - 1].id, true );
     }
 
-    private bool HasTime( int identifier )
+    private bool HasTime( int identifier, bool played = false )
     {
         if ( this.PlayerData == null )
         {
             return false;
         }
         float time = this.PlayerData.LevelScores.GetLevelFastestTimeById( identifier );
-        return time > 0f && time != float.MaxValue;
+        return time > 0f && time != float.MaxValue && !( played && time == Constants.C_MAX_FASTESTTIME_FOR_UNLOCK );
     }
 
     public int GetWorldIndexForLevelIndex( int identifier )

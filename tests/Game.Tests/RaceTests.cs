@@ -265,7 +265,7 @@ public class RaceTests : System.IDisposable
             LeaderboardController.Instance.SubmitScore(Player.selectedLevelIndex, 42f, _ => { });
             game.RunUntil(() => { System.Threading.Thread.Sleep(2); return ServerBestTime(server, Player.selectedLevelIndex) != null; }, 2000);
 
-            // A locked level: the early-unlock popup, over the selected level's top 5; its video unlocks the level.
+            // A locked level: the early-unlock popup, over the selected level's top 5; its video unlocks that level alone.
             Assert.True(HostCommands.Tap("Level 3"));
             game.RunUntil(() => !MenuNavigation.IsInTransition && MenuNavigation.TopViewController is LevelSelectViewController);
             var top = Find<LevelSelectViewController>().Get<LevelSelectViewPanel>("normalPanel").rankingGroup.ranksInGroup[0];
@@ -273,6 +273,7 @@ public class RaceTests : System.IDisposable
             Find<EarlyUnlockNextLevelViewPanel>().OnUnlockLevelButtonClicked();
             game.RunUntil(() => !third.Locked);
             Assert.True(Player.WorldmapUnlocks.GetIsUnlocked(3));
+            Assert.True(Find<WorldLevelNode>("Level 4").Locked);
             game.RunUntil(() => !MenuNavigation.IsInTransition && MenuNavigation.TopViewController is LevelSelectionViewController);
 
             // An open level: the ride screen for that level.
