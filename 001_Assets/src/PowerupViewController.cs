@@ -305,7 +305,7 @@ public sealed class PowerupViewController : TSViewController
             return;
         }
 
-		SingleSceneSingleton<LevelManager>.Instance.OnPowerupUsed(powerup.identifier, false);
+		SingleSceneSingleton<LevelManager>.Instance.OnPowerupUsed(powerup.type, false);
 	}
 
 	private void DetermineRandomFreePowerup() {

@@ -383,16 +383,25 @@ public class RaceTests : System.IDisposable
                 && !RaceNavigation.IsInTransition);
             var screen = Find<PowerupViewController>();
             game.Frames(120);
-            var offered = screen.Get<System.Collections.Generic.List<DataPowerup>>("activePowerupData")[0];
+            // On offer: a turbo (for the race's button), a shield and a coin doubler (in effect from the start).
+            var offers = screen.Get<System.Collections.Generic.List<DataPowerup>>("activePowerupData");
+            offers.Clear();
+            offers.AddRange(new[] { "PU_SuperTurbo", "PU_Shield", "PU_CoinDoubler" }.Select(type => GameController.DataSheet.Powerups.data.First(p => p.type == type)));
+            var offered = offers[0];
             int owned = Player.Powerups.GetById(offered.type) == null ? 0 : (int)Player.Powerups.GetById(offered.type).powerupAmount;
             screen.OnBuyDiamondsButtonClicked(0);
             Assert.Equal(diamonds - offered.diamondCost, (int)Player.Currencies.currencyData.diamondAmount);
             Assert.Equal(owned + 1, (int)Player.Powerups.GetById(offered.type).powerupAmount);
             Assert.Equal(offered.type, (string)Player.selectedPowerupIdentifier);
+            screen.OnBuyDiamondsButtonClicked(1);
+            screen.OnBuyDiamondsButtonClicked(2);
 
             screen.OnStartLevelButtonClicked();
             game.RunUntil(() => LevelManager.Instance.GameState == GameState.Playing);
             Assert.True(Find<GameHUDViewController>().Get<GameObject>("buttonPowerup").activeSelf);
+            Assert.True(LevelManager.Instance.Get<bool>("shieldIsActive"));
+            Assert.True(LevelManager.Instance.CoinDoublerIsActive);
+            Assert.Equal(0, (int)Player.Powerups.GetById("PU_Shield").powerupAmount);
 
             // Too few diamonds: nothing is bought.
             Player.Currencies.AddDiamonds(-(int)Player.Currencies.currencyData.diamondAmount, "test", "test");
