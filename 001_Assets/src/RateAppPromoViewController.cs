@@ -120,6 +120,8 @@ public sealed class RateAppPromoViewController : TSViewController
             return;
 
         Back();
+        PlayerData.DidUserRateApp = true;
+        Singleton<GameController>.Instance.SavePlayerData();
         RateAppView.OpenRateAppView();
     }
     public void OnNoThanksClicked()

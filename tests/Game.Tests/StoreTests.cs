@@ -143,10 +143,20 @@ public class StoreTests
             Assert.Equal(NavigateToType.None, Player.navigateToToken);
 
             ReturnToMenu(game);
-            game.RunUntil(() => Object.FindObjectOfType<RateAppPromoViewController>() != null);
+            RateAppPromoViewController rate = null;
+            game.RunUntil(() => (rate = Object.FindObjectOfType<RateAppPromoViewController>()) != null && !rate.NavigationController.IsInTransition);
             Assert.False(PromoScreenShower.IsShowingPreviewPopup);
             Assert.True(Player.HasSeenUserRateAppToday);
             Assert.Equal(2, Player.PromotypeToShowIndex);
+
+            // The player rates; at the rate promo's next turn, on a later day, the pack preview shows in its place.
+            rate.OnPlayClicked();
+            game.Frames(60);
+            Player.HasSeenUserRateAppToday = false;
+            Player.PromotypeToShowIndex = 1;
+            ReturnToMenu(game);
+            ClosePackPreview(game);
+            Assert.Null(Object.FindObjectOfType<RateAppPromoViewController>());
         }
     }
 
