@@ -88,17 +88,6 @@ public class EditorTests
         game.Frames(5);
     }
 
-    static void Drag(string name, Vector2 from, Vector2 to)
-    {
-        GameObject target = HostCommands.Find(name);
-        var pointer = new PointerEventData(EventSystem.current) { pressPosition = from, position = from };
-        ExecuteEvents.Execute(target, pointer, ExecuteEvents.beginDragHandler);
-        pointer.position = to;
-        pointer.dragging = true;
-        ExecuteEvents.Execute(target, pointer, ExecuteEvents.dragHandler);
-        ExecuteEvents.Execute(target, pointer, ExecuteEvents.endDragHandler);
-    }
-
     static string[] LiveBlocks()
     {
         return Piece.Blocks.Where(b => b != null).Select(b => b.name).ToArray();
@@ -176,14 +165,14 @@ public class EditorTests
 
             // Move: a drag of the move handle moves the selected piece and keeps its new place.
             Vector3 before = placed.transform.position;
-            Drag("MoveHandle", new Vector2(400, 300), new Vector2(300, 250));
+            Assert.True(HostCommands.Drag("MoveHandle", new Vector2(400, 300), new Vector2(300, 250)));
             Assert.NotEqual(before, placed.transform.position);
             Assert.Equal(placed.transform.localPosition, placed.Data.Position);
 
             // Rotate: a quarter turn around the handle, snapped.
             game.Frames(1);
             Vector2 pivot = HostCommands.Find("RotateHandle").transform.position;
-            Drag("RotateHandle", pivot + new Vector2(100, 0), pivot + new Vector2(0, 100));
+            Assert.True(HostCommands.Drag("RotateHandle", pivot + new Vector2(100, 0), pivot + new Vector2(0, 100)));
             Assert.Equal(90f, placed.transform.rotation.eulerAngles.z, 3);
             Assert.Equal(placed.transform.localRotation, placed.Data.Rotation);
 
@@ -196,9 +185,10 @@ public class EditorTests
             editor.OnDeletePieceButtonClick();
             Assert.Contains("BB:Start", LiveBlocks());
 
-            // Clear: every piece but Start and Finish goes.
-            HostCommands.Tap("Palette Button");
-            HostCommands.Tap("Palette Button");
+            // Clear: every piece but Start and Finish goes; two kinds from the palette's first two buttons.
+            Assert.True(HostCommands.Tap("Palette Button#1"));
+            Assert.True(HostCommands.Tap("Palette Button#2"));
+            Assert.Equal(2, LiveBlocks().Skip(2).Distinct().Count());
             Assert.Equal(4, tracks.GetTotalBlocksUsed());
             Assert.True(HostCommands.Tap("ClearLevelButton"));
             game.Frames(1);

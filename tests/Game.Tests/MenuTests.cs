@@ -180,13 +180,13 @@ public class MenuTests
             RunUntilDateDataLoaded(game);
             rideId = SingleSceneSingleton<RewardManager>.Instance.GetNextAvailableFreeRideReward().identifier;
 
-            Engine.SetFocus(false);
+            Assert.True(HostCommands.Run("focus false"));
             game.Frames(2);
             Assert.Contains(game.Log, l => l.Contains("AndroidJavaObject.Call ScheduleNotification(5,") && l.EndsWith(", 86400)"));
             Assert.Contains(rideId, System.IO.File.ReadAllText(NotificationFile(game)));
 
             // Back a moment later, long before the day is over: no ride.
-            Engine.SetFocus(true);
+            Assert.True(HostCommands.Run("focus true"));
             game.Frames(2);
             Assert.Null(Player.RideUnlocks.GetRideById(rideId));
             Assert.Contains(game.Log, l => l.Contains("AndroidJavaObject.Call CancelScheduledNotification(5)"));
@@ -200,9 +200,9 @@ public class MenuTests
         using (var game = GameSession.Start(dataDir))
         {
             RunUntilDateDataLoaded(game);
-            Engine.SetFocus(false);
+            Assert.True(HostCommands.Run("focus false"));
             game.Frames(2);
-            Engine.SetFocus(true);
+            Assert.True(HostCommands.Run("focus true"));
             game.Frames(2);
             Assert.NotNull(Player.RideUnlocks.GetRideById(rideId));
         }
@@ -329,7 +329,7 @@ public class MenuTests
         {
             dataDir = game.DataDir;
             RunUntilDateDataLoaded(game);
-            Engine.SetFocus(false);
+            Assert.True(HostCommands.Run("focus false"));
             game.Frames(2);
             rideId = JsonUtility.FromJson<NotificationRewardDateData>(System.IO.File.ReadAllText(NotificationFile(game))).rewardRideIdentifier;
             Assert.False(string.IsNullOrEmpty(rideId));

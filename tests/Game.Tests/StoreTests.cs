@@ -59,10 +59,11 @@ public class StoreTests
             Player.Currencies.AddDiamonds(25, "test", "test");
             gold = Gold;
             diamonds = Diamonds;
-            var cell = StoreCell("gold");
-            var item = cell.Get<StoreProductData>("cachedData");
+            // The fifth of the store's cells, as `look` lists them, sells gold for diamonds.
+            var item = HostCommands.Find("StoreTableViewCell#5").GetComponent<StoreTableViewCell>().Get<StoreProductData>("cachedData");
+            Assert.Equal("gold", item.category);
             Assert.Equal(10, (int)item.diamondCost);
-            cell.OnPurchaseClicked();
+            Assert.True(HostCommands.Send("StoreTableViewCell#5", "OnPurchaseClicked", null));
             game.Frames(120);
             Assert.Equal(diamonds - 10, Diamonds);
             Assert.Equal(gold + 1000, Gold);
@@ -94,8 +95,12 @@ public class StoreTests
             var selection = OpenRideSelection(game);
             Player.Currencies.AddGold(2000, "test", "test");
             gold = Gold;
-            selection.DidSelect(GameController.DataSheet.Rides.GetRideById("RI_Quad"));
-            game.Frames(5);
+            // The second ride's cell selects it; the third is the Quad, not owned yet.
+            Assert.True(HostCommands.Send("cellPrefab#2", "OnCellClicked", null));
+            game.Frames(15);
+            Assert.Equal("RI_Kart", (string)Player.RideSkinSelections.mainSelectedSkin.identifier);
+            Assert.True(HostCommands.Send("cellPrefab#3", "OnCellClicked", null));
+            game.Frames(15);
             Assert.Null(Player.RideUnlocks.GetRideById("RI_Quad"));
             selection.OnPurchaseSkinButtonClick("gold");
             game.Frames(5);
