@@ -206,7 +206,7 @@ public static class WorldScenes
         hud.Set("textGameTime", Make<UnityEngine.UI.Text>("TextGameTime", Make<RectTransform>("TimePanel", hud)))
             .Set("textGameDistance", Make<UnityEngine.UI.Text>("TextGameDistance", Make<RectTransform>("DistancePanel", hud)));
         Make<UpdatableManager>("UpdatableManager");
-        var rewards = Make<RewardManager>("RewardManager", navigation).Set("navigationController", navigation);
+        RewardsWiring.WireScreens(Make<RewardManager>("RewardManager", navigation).Set("navigationController", navigation), navigation);
         Make<IngameBackgroundLoader>("IngameBackgroundLoader")
             .Set("sceneInitializer", initializer)
             .Set("LoadSceneMode", UnityEngine.SceneManagement.LoadSceneMode.Additive)
@@ -215,7 +215,6 @@ public static class WorldScenes
         // Loaded into the ghost at run time.
         ghost.CharInstance = null;
         ghost.RideInstance = null;
-        FillParts(rewards.Get<RewardViewController>("rewardViewController"), "rewardPanelOne", "rewardPanelTwo", "buttonSpinAgain");
         MenuScenes.HideScreens(navigation);
     }
 }
