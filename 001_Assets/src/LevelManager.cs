@@ -890,9 +890,12 @@ public class LevelManager : SingleSceneSingleton<LevelManager>
 				PlayerData.Currencies.AddDiamonds(1, SpilWalletUtil.Reason_EventReward, "Game Results");
 			}
 			
+			// Update gold earned achievements; their XP comes before the race's, whose level-up the results raise
+			UpdateFinishedAchievements((int)(long)scoreCollection.gameScore + goldReward, (ObscuredInt)starCount);
+
 			// Update currencies and save game
 			PlayerData.Currencies.AddGold((int)(long)scoreCollection.gameScore + goldReward, SpilWalletUtil.Reason_EventReward, "Game Results");
-			PlayerData.Experience.AddExperience(xpReward);
+			PlayerData.Experience.AddExperience(xpReward, false);
 			
 			// track game-complete event
 			if(GameController.IsEndlessMode())
@@ -906,9 +909,6 @@ public class LevelManager : SingleSceneSingleton<LevelManager>
 
 			SpilWalletUtil.SendWalletEvent(SpilWalletUtil.Reason_EventReward);
 			
-			// Update gold earned achievements
-			UpdateFinishedAchievements((int)(long)scoreCollection.gameScore + goldReward, (ObscuredInt)starCount);
-
 			// determine if chest was awarded
 			bool didAwardChest = false;
 			ChestType awardedChestType = ChestType.Unknown;
@@ -928,6 +928,11 @@ public class LevelManager : SingleSceneSingleton<LevelManager>
 			yield return null;
 			GameController.SavePlayerData(true, null);
 			yield return null;
+			// The finish's reward screens (achievements) are closed before the results come over them.
+			while(SingleSceneSingleton<RewardManager>.Instance.RewardScreenIsShowing)
+			{
+				yield return null;
+			}
 
 			if (TutorialManager.TutorialState == (int)TutorialState.SecondStep_Diamond_reward || TutorialManager.TutorialState == (int)TutorialState.ThirdStep_Chest_reward)
 			{
@@ -1143,7 +1148,7 @@ public class LevelManager : SingleSceneSingleton<LevelManager>
 		// Update currencies and save game
 		PlayerData.Currencies.AddGold((int)(long)goldReward, SpilWalletUtil.Reason_EventReward, "Game Results");
 		
-		PlayerData.Experience.AddExperience(xpReward);
+		PlayerData.Experience.AddExperience(xpReward, false);
 
 		SpilWalletUtil.SendWalletEvent(SpilWalletUtil.Reason_EventReward);
 

@@ -438,7 +438,12 @@ public class EditorTests
                 Assert.Contains("BB:Finish", LiveBlocks());
 
                 Assert.True(HostCommands.Send("FinishLine", "OnTriggerEnter", "PhysicalPlayer"));
-                game.RunUntil(() => Navigation("IngameGUI").TopViewController is ResultsViewController && !Navigation("IngameGUI").IsInTransition);
+                game.RunUntil(() =>
+                {
+                    // The finish's achievement screen first.
+                    (Navigation("IngameGUI").TopViewController as RewardViewController)?.OnOkButtonClick();
+                    return Navigation("IngameGUI").TopViewController is ResultsViewController && !Navigation("IngameGUI").IsInTransition;
+                });
                 ((ResultsViewController)Navigation("IngameGUI").TopViewController).OnRateUpButtonClick();
                 AwaitServer(game, () => game.Log.Any(l => l.Contains("Rate success") || l.Contains("Failed to rate")));
                 Assert.Contains(game.Log, l => l.Contains("Rate success"));

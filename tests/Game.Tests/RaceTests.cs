@@ -73,7 +73,12 @@ public class RaceTests : System.IDisposable
     {
         game.Frames(60 * seconds);
         Assert.True(HostCommands.Send("FinishLine", "OnTriggerEnter", "PhysicalPlayer"));
-        game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is ResultsViewController);
+        // The finish's achievement screens first.
+        game.RunUntil(() =>
+        {
+            (RaceNavigation.TopViewController as RewardViewController)?.OnOkButtonClick();
+            return !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is ResultsViewController;
+        });
         return (ResultsViewController)RaceNavigation.TopViewController;
     }
 
@@ -469,13 +474,13 @@ public class RaceTests : System.IDisposable
             Assert.True(results.Get<bool>("userHasReceivedDoubleCoinsReward"));
             Assert.True(Player.Currencies.currencyData.goldAmount >= gold + GameController.DataSheet.General.GetTotalGoldRewardForStars(3, GameMode.Normal));
 
-            // Close the reward screen the doubled gold shows, then Next.
+            // Close the level-up the race reached and the reward screen the doubled gold shows, then Next.
             game.RunUntil(() =>
             {
-                var reward = RaceNavigation.TopViewController as RewardViewController;
-                if (reward != null && !RaceNavigation.IsInTransition)
+                if (!RaceNavigation.IsInTransition)
                 {
-                    reward.OnOkButtonClick();
+                    (RaceNavigation.TopViewController as RewardViewController)?.OnOkButtonClick();
+                    (RaceNavigation.TopViewController as LevelUpViewController)?.OnContinueClick();
                 }
                 return !RaceNavigation.IsInTransition && RaceNavigation.TopViewController == results;
             });

@@ -260,38 +260,67 @@ public class RewardTests
         }
     }
 
+    /// A flick of the wheel, as EventSystems delivers a drag to it.
+    static void Flick(PrizeWheelInteractionController wheel)
+    {
+        var drag = new PointerEventData(EventSystem.current) { position = new Vector2(0, 100), delta = new Vector2(-100, 100) };
+        ExecuteEvents.Execute(wheel.gameObject, drag, ExecuteEvents.beginDragHandler);
+        ExecuteEvents.Execute(wheel.gameObject, drag, ExecuteEvents.dragHandler);
+        ExecuteEvents.Execute(wheel.gameObject, drag, ExecuteEvents.endDragHandler);
+    }
+
     [Fact]
-    public void Level_five_spins_its_prize_wheel_and_grants_the_prize_the_wheel_stops_on()
+    public void A_race_reaching_level_five_shows_the_level_up_over_its_results_then_spins_its_prize_wheel()
     {
         var game = StartAtMenu();
         try
         {
             var level5 = Sheet.UserLevels.data.First(l => l.level == 5);
             Assert.Equal("PW_LevelUp", (string)level5.rewardData.otherPrizes);
-            Player.Experience.AddExperience(level5.requiredXp - 1 - Player.Experience.data.experience, false);
+            // 50 XP short of level 5: the finish's two first achievements (20 XP each) leave it short, its 3 stars (50 XP) reach it.
+            Player.Experience.AddExperience(level5.requiredXp - 50 - Player.Experience.data.experience, false);
             game.Frames(2);
-            int gold = Gold, diamonds = Diamonds;
-            Player.Experience.AddExperience(1);
-            Assert.Equal(5, Player.Experience.PlayerLevel);
 
-            RunUntilTop<LevelUpViewController>(game);
-            ((LevelUpViewController)Navigation.TopViewController).OnContinueClick();
-            RunUntilTop<PrizeWheelViewController>(game);
+            // Level 1, started as the ride screen does; the achievements' screens are closed before the results.
+            Player.selectedLevelIndex = 1;
+            Player.selectedWorldIndex = Sheet.Levels.GetWorldIndexForLevelIndex(1);
+            GameController.Instance.InitializeNormalGameMode();
+            GameController.Instance.StartCampaignGameFromMenu(null, true);
+            var race = default(TSNavigationController);
+            game.RunUntil(() => (race = LevelManager.Instance?.gameHUDViewController?.NavigationController) != null
+                && race.TopViewController is PowerupViewController && !race.IsInTransition);
+            ((PowerupViewController)race.TopViewController).OnStartLevelButtonClicked();
+            game.RunUntil(() => LevelManager.Instance.GameState == GameState.Playing);
+            game.Frames(60 * 30);
+            Assert.True(HostCommands.Send("FinishLine", "OnTriggerEnter", "PhysicalPlayer"));
+            game.RunUntil(() =>
+            {
+                (race.TopViewController as RewardViewController)?.OnOkButtonClick();
+                return race.TopViewController is ResultsViewController && !race.IsInTransition;
+            });
+            var results = race.TopViewController;
+            int gold = Gold, diamonds = Diamonds;
+
+            game.RunUntil(() => race.TopViewController is LevelUpViewController && !race.IsInTransition);
+            Assert.Contains(results, race.NavigationStack);
+            Assert.Equal(5, Player.Experience.PlayerLevel);
+            ((LevelUpViewController)race.TopViewController).OnContinueClick();
+            game.RunUntil(() => race.TopViewController is PrizeWheelViewController && !race.IsInTransition);
             var wheel = Find<PrizeWheelInteractionController>();
             Assert.Equal("PW_LevelUp", SingleSceneSingleton<RewardManager>.Instance.LastPrizeWheelIdentifer);
             var prize = Sheet.PrizeWheel.GetById("PW_LevelUp").options[wheel.DesiredResult];
             string prizeType = prize.type;
 
             // The player flicks the wheel; it spins down to the winning piece.
-            ExecuteEvents.Execute(wheel.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.endDragHandler);
+            Flick(wheel);
             game.RunUntil(() => wheel.IsDoneSpinning);
             float stop = Mathf.DeltaAngle(0, wheel.Get<RectTransform>("Wheel").rotation.eulerAngles.z);
             Assert.InRange(stop, ((wheel.DesiredResult + 4) % 8 - 3.5f - 0.45f) * 45f, ((wheel.DesiredResult + 4) % 8 - 3.5f + 0.45f) * 45f);
 
             game.RunUntil(() =>
             {
-                (Navigation.TopViewController as PrizeWheelViewController)?.OnContinueClick();
-                return Navigation.TopViewController is RewardViewController && !Navigation.IsInTransition;
+                (race.TopViewController as PrizeWheelViewController)?.OnContinueClick();
+                return race.TopViewController is RewardViewController && !race.IsInTransition;
             });
             int prizeGold = prizeType == "gold" ? (int)prize.amount : 0;
             int prizeDiamonds = prizeType == "diamond" ? (int)prize.amount : 0;
@@ -307,18 +336,18 @@ public class RewardTests
             }
 
             // The prize screen offers one more spin for a video; that spin's prize offers none.
-            var prizeScreen = (RewardViewController)Navigation.TopViewController;
+            var prizeScreen = (RewardViewController)race.TopViewController;
             GameObject spinAgain = prizeScreen.Get<object>("buttonSpinAgain").Get<GameObject>("parentGameObject");
             game.RunUntil(() => spinAgain.activeSelf);
             prizeScreen.OnSpinAgainButtonClick();
-            RunUntilTop<PrizeWheelViewController>(game);
+            game.RunUntil(() => race.TopViewController is PrizeWheelViewController && !race.IsInTransition);
             Assert.True(SingleSceneSingleton<RewardManager>.Instance.LastPrizeWheelWasSpinAgainSpinner);
-            ExecuteEvents.Execute(wheel.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.endDragHandler);
+            Flick(wheel);
             game.RunUntil(() => wheel.IsDoneSpinning);
             game.RunUntil(() =>
             {
-                (Navigation.TopViewController as PrizeWheelViewController)?.OnContinueClick();
-                return Navigation.TopViewController is RewardViewController && !Navigation.IsInTransition;
+                (race.TopViewController as PrizeWheelViewController)?.OnContinueClick();
+                return race.TopViewController is RewardViewController && !race.IsInTransition;
             });
             game.Frames(30);
             Assert.False(spinAgain.activeSelf);
