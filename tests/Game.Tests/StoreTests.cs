@@ -465,6 +465,22 @@ public class StoreTests
             Assert.Equal("RI_Quad", (string)Player.TryOuts.CurrentTryingOutIdentifier);
             Assert.Equal("RI_Quad", (string)Player.RideSkinSelections.mainSelectedSkin.identifier);
             Assert.Null(Player.RideUnlocks.GetRideById("RI_Quad"));
+
+            // Back from the race, the offer to keep it, at half its diamond price: refused without the diamonds.
+            Singleton<GameController>.Instance.LoadMainMenuScene(false, true, false);
+            ClosePackPreview(game);
+            game.RunUntil(() => Navigation.TopViewController is LevelSelectionViewController);
+            selection = OpenRideSelectionForLevel(game, 3);
+            game.RunUntil(() => selection.tryOutOfferPopup.IsShowing);
+            Player.Currencies.AddDiamonds(-Diamonds, "test", "test");
+            selection.tryOutOfferPopup.OnPurchaseWithDiamondsClick();
+            game.Frames(5);
+            Assert.Null(Player.RideUnlocks.GetRideById("RI_Quad"));
+            Player.Currencies.AddDiamonds(100, "test", "test");
+            selection.tryOutOfferPopup.OnPurchaseWithDiamondsClick();
+            Assert.NotNull(Player.RideUnlocks.GetRideById("RI_Quad"));
+            // Half of its 15 diamonds, rounded.
+            Assert.Equal(100 - 8, Diamonds);
         }
     }
     [Fact]
