@@ -260,13 +260,10 @@ public class RewardTests
         }
     }
 
-    /// A flick of the wheel, as EventSystems delivers a drag to it.
+    /// A flick of the wheel: the start's drag across it.
     static void Flick(PrizeWheelInteractionController wheel)
     {
-        var drag = new PointerEventData(EventSystem.current) { position = new Vector2(0, 100), delta = new Vector2(-100, 100) };
-        ExecuteEvents.Execute(wheel.gameObject, drag, ExecuteEvents.beginDragHandler);
-        ExecuteEvents.Execute(wheel.gameObject, drag, ExecuteEvents.dragHandler);
-        ExecuteEvents.Execute(wheel.gameObject, drag, ExecuteEvents.endDragHandler);
+        Assert.True(HostCommands.Run("drag " + wheel.name + " 100 0 0 100"));
     }
 
     [Fact]
