@@ -1,11 +1,8 @@
 // What the multiplayer screen needs wired: the lobby under the menu's navigation with the selection
-// screen it goes on to, the main menu's multiplayer button (shown only when unlocked), and the chest
-// screen that follows the multiplayer results in the endless race scene.
+// screen it goes on to, and the main menu's multiplayer button (shown only when unlocked).
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using static SceneKit;
-using Object = UnityEngine.Object;
 
 public static class MultiplayerWiring
 {
@@ -24,38 +21,5 @@ public static class MultiplayerWiring
             unlocked.name = "ButtonMultiplayer";
             unlocked.AddComponent<Button>().onClick.AddListener(mainMenu.OnMultiplayerModeButtonClick);
         };
-        SceneManager.sceneLoaded -= OnSceneLoaded;
-        SceneManager.sceneLoaded += OnSceneLoaded;
-    }
-
-    /// The results' chest screen is pushed on the race's navigation, so it stands beside the results;
-    /// the offer popups the results show are the multiplayer results' own.
-    static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
-    {
-        var hud = scene.name == "GameEndless" ? Object.FindObjectOfType<GameHUDViewController>() : null;
-        if (hud == null)
-        {
-            return;
-        }
-        var results = hud.Get<ResultsViewController>("resultsMultiplayerViewController");
-        var chest = results.Get<ChestResultViewController>("chestResultsViewController");
-        if (UnderResults(chest))
-        {
-            chest.transform.SetParent(hud.transform.parent, false);
-        }
-        foreach (string popup in new[] { "iapPackPopupPanel", "iapStoreitemPopupPanel" })
-        {
-            var view = results.Get<Component>(popup);
-            if (UnderResults(view))
-            {
-                view.transform.SetParent(results.transform, false);
-            }
-        }
-    }
-
-    /// A placeholder the scene made under the first results screen that asked for it.
-    static bool UnderResults(Component view)
-    {
-        return view != null && view.transform.parent != null && view.transform.parent.GetComponent<ResultsViewController>() != null;
     }
 }

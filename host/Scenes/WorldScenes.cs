@@ -188,6 +188,14 @@ public static class WorldScenes
             .Set("powerupViewController", Make<PowerupViewController>("PowerupViewController", navigation));
         var powerups = hud.Get<PowerupViewController>("powerupViewController");
         FillParts(powerups, "powerupOne", "powerupTwo", "powerupThree");
+        // The results screens go on to one chest screen beside them; each shows its own offer popups.
+        var chest = Make<ChestResultViewController>("ChestResultViewController", navigation);
+        foreach (var results in navigation.GetComponentsInChildren<ResultsViewController>(true))
+        {
+            results.Set("chestResultsViewController", chest)
+                .Set("iapPackPopupPanel", Make<IAPPackView>("IAPPackPopupPanel", results))
+                .Set("iapStoreitemPopupPanel", Make<IAPStoreView>("IAPStoreItemPopupPanel", results));
+        }
         var timer = Make<ImageNumberTimer>("ImageGameTime", hud);
         timer.quoteSprite = new ImageNumberTimer.SpriteNumber { sprite = Resources.Load<Sprite>("quote") };
         timer.dotSprite = new ImageNumberTimer.SpriteNumber { sprite = Resources.Load<Sprite>("dot") };

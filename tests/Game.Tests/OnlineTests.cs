@@ -440,6 +440,8 @@ public class OnlineTests : IDisposable
             var navigation = LevelManager.Instance.gameHUDViewController.NavigationController;
             Until(game, () => !navigation.IsInTransition && navigation.TopViewController is ResultsViewController);
             Assert.Equal("ResultsDailyChallengeViewController", navigation.TopViewController.name);
+            // The limited offer running since the tutorial's end shows over the results.
+            Until(game, () => navigation.TopViewController.Get<IAPPackView>("iapPackPopupPanel").IsShowing);
 
             // The race's end sent its distance to the day's board; the results' menu button leads back.
             float distance = LevelManager.Instance.FurthestDistance;

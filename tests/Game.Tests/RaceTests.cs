@@ -459,7 +459,7 @@ public class RaceTests : System.IDisposable
     {
         using (var game = StartPastTutorial())
         {
-            StartLevel(1);
+            StartLevel(2);
             RunUntilRacing(game);
             var results = Finish(game, 30);
             game.RunUntil(() => results.Get<bool>("didCheckLevelUp") && results.Get<bool>("isAdAvailable"));
@@ -479,12 +479,16 @@ public class RaceTests : System.IDisposable
                 }
                 return !RaceNavigation.IsInTransition && RaceNavigation.TopViewController == results;
             });
+            // Past level 1, Next goes on to the race chest's screen; its Continue to the world map.
             results.OnNextButtonClick();
+            game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is ChestResultViewController);
+            Assert.Equal(1, (int)Player.Chests.racesCount);
+            Find<ChestResultViewController>().OnContinueClick();
             game.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && WorldController.Instance != null
                 && WorldController.Instance.IsInitialised);
-            Assert.True(Player.WorldmapUnlocks.GetIsUnlocked(2));
-            Assert.False(Find<WorldLevelNode>("Level 2").Locked);
-            Assert.Equal(3, Find<WorldLevelNode>("Level 1").Get<WorldLevelNodeStars>("StarsObject").Stars);
+            Assert.True(Player.WorldmapUnlocks.GetIsUnlocked(3));
+            Assert.False(Find<WorldLevelNode>("Level 3").Locked);
+            Assert.Equal(3, Find<WorldLevelNode>("Level 2").Get<WorldLevelNodeStars>("StarsObject").Stars);
         }
     }
 
