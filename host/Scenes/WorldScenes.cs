@@ -196,6 +196,11 @@ public static class WorldScenes
                 .Set("iapPackPopupPanel", Make<IAPPackView>("IAPPackPopupPanel", results))
                 .Set("iapStoreitemPopupPanel", Make<IAPStoreView>("IAPStoreItemPopupPanel", results));
         }
+        // The tutorial's guide steps shown over the race and its results; the power-ups' one beside
+        // the screens, as the power-up screen asks for it before it first shows.
+        MenuScenes.AddSteps(hud, "step_3", "step_4", "step_16");
+        MenuScenes.AddSteps(navigation, "step_14");
+        MenuScenes.AddSteps(hud.Get<ResultsViewController>("resultsNormalViewController"), "step_6");
         var timer = Make<ImageNumberTimer>("ImageGameTime", hud);
         timer.quoteSprite = new ImageNumberTimer.SpriteNumber { sprite = Resources.Load<Sprite>("quote") };
         timer.dotSprite = new ImageNumberTimer.SpriteNumber { sprite = Resources.Load<Sprite>("dot") };

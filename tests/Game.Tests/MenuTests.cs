@@ -124,6 +124,9 @@ public class MenuTests
             Assert.Equal("CH_Girl", (string)Player.CharacterSkinSelections.mainSelectedSkin.identifier);
             game.Frames(30);
             tutorial.OnContinueButtonClick();
+            // The first race's guide holds its countdown until the guide's OK.
+            game.RunUntil(() => Singleton<TutorialManager>.Instance.IsShowing("step_3"));
+            Assert.True(HostCommands.Send("step_3", "OkButtonPressed", null));
             game.RunUntil(() => LevelManager.Instance != null && LevelManager.Instance.GameState == GameState.Playing);
             Assert.Equal(1, (int)Player.selectedLevelIndex);
             Assert.Equal(3, TutorialManager.TutorialState);
