@@ -36,8 +36,11 @@ public static class WorldScenes
             var levelPopup = levelSelection.Get<LevelSelectViewController>("levelSelectViewController");
             levelSelection.transform.SetParent(navigation.transform, false);
             levelPopup.transform.SetParent(navigation.transform, false);
-            levelPopup.Set("earlyunlockPanel", Make<EarlyUnlockNextLevelViewPanel>("EarlyUnlockPanel", levelPopup));
-            // The world map's own limited-time offer buttons and their popups.
+            levelPopup.Set("earlyunlockPanel", Make<EarlyUnlockNextLevelViewPanel>("EarlyUnlockPanel", levelPopup))
+                .Set("selectionViewController", mainMenu.Get<SelectionViewController>("selectionViewController"));
+            levelSelection.Set("packIAPPopupView", Make<IAPPackView>("IAPPackView", levelSelection));
+            // The world map's own limited-time offer buttons and their popups, in place of the placeholder.
+            UnityEngine.Object.DestroyImmediate(levelSelection.Get<LimitedTimeOfferView>("timedPackView").gameObject);
             var offers = Make<LimitedTimeOfferView>("LimitedTimeOfferView", levelSelection);
             levelSelection.Set("timedPackView", offers.Set("packButtonView1", Make<IAPPackView>("PackOfferButton1", offers))
                 .Set("packButtonView2", Make<IAPPackView>("PackOfferButton2", offers))

@@ -246,6 +246,16 @@ public class RaceTests : System.IDisposable
             Assert.True(HostCommands.Tap("Level 1"));
             game.RunUntil(() => !MenuNavigation.IsInTransition && MenuNavigation.TopViewController is SelectionViewController);
             Assert.Equal(1, (int)Player.selectedLevelIndex);
+
+            // A locked level's popup: its Start goes on to the ride screen too.
+            MenuNavigation.PopViewController(false);
+            game.RunUntil(() => !MenuNavigation.IsInTransition && MenuNavigation.TopViewController is LevelSelectionViewController);
+            game.Frames(60);
+            Assert.True(HostCommands.Tap("Level 5"));
+            game.RunUntil(() => !MenuNavigation.IsInTransition && MenuNavigation.TopViewController is LevelSelectViewController);
+            Find<LevelSelectViewController>().OnStartLevelButtonClicked();
+            game.RunUntil(() => !MenuNavigation.IsInTransition && MenuNavigation.TopViewController is SelectionViewController);
+            Assert.DoesNotContain(game.Log, l => l.StartsWith("Exception") || l.Contains("Coroutine couldn't be started"));
         }
     }
 
