@@ -40,6 +40,9 @@ public static class StoreWiring
         }
         // Beside the menu, not in it: the menu hides itself while the pack preview shows.
         mainMenu.Set("timedPackView", BuildTimedOffers(navigation));
+        // The stats bar's "+" buttons hide the menu's offers and go to the store.
+        mainMenu.Get<PlayerStatsViewController>("playerStatsViewController").Set("timedPackView", mainMenu.Get<LimitedTimeOfferView>("timedPackView"))
+            .Set("storeViewController", store);
         mainMenu.Set("promoscreenShower", BuildPromoShower(navigation));
     }
 
@@ -101,10 +104,12 @@ public static class StoreWiring
             .Set("packCellPrefab", packCell)
             .Set("enhancedScroller", Make<EnhancedUI.EnhancedScroller.EnhancedScroller>("StoreScroller", handler));
         store.Set("tableViewHandler", handler)
-            .Set("storeTabBar", Make<TabBarMenuHandler>("StoreTabBar", store));
-        // The cells are prefabs: only their copies in the scroller show.
+            .Set("storeTabBar", Make<TabBarMenuHandler>("StoreTabBar", store))
+            .Set("imagePurchasingOverlay", Make<UnityEngine.UI.Image>("ImagePurchasingOverlay", store));
+        // The cells are prefabs: only their copies in the scroller show. The overlay shows only while an IAP purchase runs.
         cell.gameObject.SetActive(false);
         packCell.gameObject.SetActive(false);
+        store.Get<UnityEngine.UI.Image>("imagePurchasingOverlay").gameObject.SetActive(false);
         return store;
     }
 

@@ -27,11 +27,12 @@ public class StoreTests
 
     static MainMenuViewController Menu => (MainMenuViewController)Navigation.rootViewController;
 
-    /// The store, opened from the main menu, once its table has made its cells.
+    /// The store, opened by the stats bar's "+", once its table has made its cells.
     static StoreViewController OpenStore(GameSession game)
     {
         var store = Menu.Get<StoreViewController>("storeViewController");
-        Menu.OnStoreButtonClick();
+        game.RunUntil(() => !Navigation.IsInTransition);
+        Menu.Get<PlayerStatsViewController>("playerStatsViewController").OnGoldAddButtonClick();
         game.RunUntil(() => Navigation.TopViewController == store && !store.IsInTransition && Object.FindObjectsOfType<StoreTableViewCell>().Length > 0);
         return store;
     }
@@ -55,7 +56,7 @@ public class StoreTests
         using (var game = StartAfterTutorial())
         {
             dataDir = game.DataDir;
-            OpenStore(game);
+            var store = OpenStore(game);
             Player.Currencies.AddDiamonds(25, "test", "test");
             gold = Gold;
             diamonds = Diamonds;
@@ -66,6 +67,8 @@ public class StoreTests
             game.Frames(120);
             Assert.Equal(diamonds - 10, Diamonds);
             Assert.Equal(gold + 1000, Gold);
+            store.Back();
+            game.RunUntil(() => Navigation.TopViewController != store && !Navigation.IsInTransition);
         }
         using (var game = GameSession.Start(dataDir))
         {
