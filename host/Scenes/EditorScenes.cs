@@ -31,6 +31,11 @@ public static class EditorScenes
                 if (topRated != null) topRated.Set("levelCreatorViewController", screen);
                 var latest = screen.GetComponent<LCNewTableViewHandler>();
                 if (latest != null) latest.Set("levelCreatorViewController", screen);
+                // The lists' cells are prefabs: only their copies in the scroller show.
+                foreach (Component list in new Component[] { create, topRated, latest })
+                {
+                    if (list != null) list.Get<Component>("cellPrefab").gameObject.SetActive(false);
+                }
             }
         };
     }

@@ -62,9 +62,13 @@ public static class MenuScenes
         var create = Make<LevelCreatorViewController>("LevelCreatorCreateViewController", navigation);
         create.gameObject.AddComponent<LCCreateTableViewHandler>();
         var creators = new LevelCreatorViewController[] { topRated, latest, download, create };
+        // One tab bar beside the creator screens, shown while one of them is.
+        var tabs = Make<TabBarMenuHandler>("LevelCreatorTabBar", navigation);
+        tabs.gameObject.SetActive(false);
         for (int i = 0; i < creators.Length; i++)
         {
             creators[i].levelCreatorType = (LevelCreatorViewController.LevelCreatorType)i;
+            creators[i].Set("tabBarMenuHandler", tabs);
             foreach (var target in new Component[] { mainMenu, creators[i] })
             {
                 target.Set("levelCreatorTopRatedViewController", topRated)

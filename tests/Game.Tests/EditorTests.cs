@@ -370,6 +370,12 @@ public class EditorTests
             cells = CreatorScreen(LevelCreatorViewController.LevelCreatorType.Create)
                 .GetComponentsInChildren<LCCreateTableViewCell>().Where(c => c.active).ToArray();
             Assert.Equal(new[] { "UCL_ABCD1234", null }, cells.Take(2).Select(CellFile));
+
+            // The Top rated tab; its list not loaded (no server), a tap reaches no cell template.
+            Assert.True(HostCommands.Send("LevelCreatorTabBar", "Select", "0"));
+            game.RunUntil(() => !Navigation("GUI").IsInTransition);
+            Assert.Same(CreatorScreen(LevelCreatorViewController.LevelCreatorType.TopRated), Navigation("GUI").TopViewController);
+            Assert.False(HostCommands.Send("cellPrefab", "OnPlayButtonClicked", null));
         }
     }
 
