@@ -173,6 +173,11 @@ public static class WorldScenes
         level.PlayerPrefab = player;
         var ghost = Make<GhostPlayer>("GhostPlayer");
         Make<GhostPlayerTrigger>("GhostPlayerTrigger", ghost).gameObject.AddComponent<BoxCollider>();
+        // Its one death, played when the player touches it at the end of its recording: plain curves.
+        ghost.Set("ghostDeathCurves", new System.Collections.Generic.List<GhostPlayer.DeathCurves>
+        {
+            new GhostPlayer.DeathCurves { posX = new AnimationCurve(), posY = new AnimationCurve(), posZ = new AnimationCurve() }
+        });
         ghost.gameObject.SetActive(false);
         level.GhostPlayerPrefab = ghost;
 

@@ -304,6 +304,14 @@ public class RaceTests : System.IDisposable
             game.Frames(60 * 10);
             Assert.True(ghost.transform.position.x > at10 + 5f);
             Assert.True(ghost.transform.position.y > start.y);
+
+            // At the end of its recording the ghost can be touched; touched, it plays its death.
+            var trigger = ghost.GetComponentInChildren<GhostPlayerTrigger>();
+            game.RunUntil(() => trigger.GetColliderState(), 9000);
+            Assert.True(HostCommands.Send("GhostPlayerTrigger", "OnTriggerEnter", "PhysicalPlayer"));
+            game.Frames(60);
+            Assert.False(trigger.GetColliderState());
+            Assert.DoesNotContain(game.Log, l => l.StartsWith("Exception"));
         }
     }
 
