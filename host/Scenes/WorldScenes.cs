@@ -36,7 +36,9 @@ public static class WorldScenes
             var levelPopup = levelSelection.Get<LevelSelectViewController>("levelSelectViewController");
             levelSelection.transform.SetParent(navigation.transform, false);
             levelPopup.transform.SetParent(navigation.transform, false);
-            levelPopup.Set("earlyunlockPanel", Make<EarlyUnlockNextLevelViewPanel>("EarlyUnlockPanel", levelPopup));
+            levelPopup.Set("earlyunlockPanel", Make<EarlyUnlockNextLevelViewPanel>("EarlyUnlockPanel", levelPopup))
+                .Set("selectionViewController", mainMenu.Get<SelectionViewController>("selectionViewController"));
+            levelSelection.Set("packIAPPopupView", Make<IAPPackView>("IAPPackView", levelSelection));
             // The popup's panel, with the level's top 5, a row of texts each.
             var panel = Make<LevelSelectViewPanel>("NormalPanel", levelPopup);
             levelPopup.Set("normalPanel", panel);
@@ -47,7 +49,8 @@ public static class WorldScenes
                 panel.rankingGroup.ranksInGroup[i] = new VisualRankingGroup.Rank().Set("rankText", Make<UnityEngine.UI.Text>("TextRank", row))
                     .Set("nameText", Make<UnityEngine.UI.Text>("TextName", row)).Set("scoreText", Make<UnityEngine.UI.Text>("TextScore", row));
             }
-            // The world map's own limited-time offer buttons and their popups.
+            // The world map's own limited-time offer buttons and their popups, in place of the placeholder.
+            UnityEngine.Object.DestroyImmediate(levelSelection.Get<LimitedTimeOfferView>("timedPackView").gameObject);
             var offers = Make<LimitedTimeOfferView>("LimitedTimeOfferView", levelSelection);
             levelSelection.Set("timedPackView", offers.Set("packButtonView1", Make<IAPPackView>("PackOfferButton1", offers))
                 .Set("packButtonView2", Make<IAPPackView>("PackOfferButton2", offers))
@@ -180,6 +183,11 @@ public static class WorldScenes
         level.PlayerPrefab = player;
         var ghost = Make<GhostPlayer>("GhostPlayer");
         Make<GhostPlayerTrigger>("GhostPlayerTrigger", ghost).gameObject.AddComponent<BoxCollider>();
+        // Its one death, played when the player touches it at the end of its recording: plain curves.
+        ghost.Set("ghostDeathCurves", new System.Collections.Generic.List<GhostPlayer.DeathCurves>
+        {
+            new GhostPlayer.DeathCurves { posX = new AnimationCurve(), posY = new AnimationCurve(), posZ = new AnimationCurve() }
+        });
         ghost.gameObject.SetActive(false);
         level.GhostPlayerPrefab = ghost;
 
@@ -198,6 +206,19 @@ public static class WorldScenes
             .Set("powerupViewController", Make<PowerupViewController>("PowerupViewController", navigation));
         var powerups = hud.Get<PowerupViewController>("powerupViewController");
         FillParts(powerups, "powerupOne", "powerupTwo", "powerupThree");
+        // The results screens go on to one chest screen beside them; each shows its own offer popups.
+        var chest = Make<ChestResultViewController>("ChestResultViewController", navigation);
+        foreach (var results in navigation.GetComponentsInChildren<ResultsViewController>(true))
+        {
+            results.Set("chestResultsViewController", chest)
+                .Set("iapPackPopupPanel", Make<IAPPackView>("IAPPackPopupPanel", results))
+                .Set("iapStoreitemPopupPanel", Make<IAPStoreView>("IAPStoreItemPopupPanel", results));
+        }
+        // The tutorial's guide steps shown over the race and its results; the power-ups' one beside
+        // the screens, as the power-up screen asks for it before it first shows.
+        MenuScenes.AddSteps(hud, "step_3", "step_4", "step_16");
+        MenuScenes.AddSteps(navigation, "step_14");
+        MenuScenes.AddSteps(hud.Get<ResultsViewController>("resultsNormalViewController"), "step_6");
         var timer = Make<ImageNumberTimer>("ImageGameTime", hud);
         timer.quoteSprite = new ImageNumberTimer.SpriteNumber { sprite = Resources.Load<Sprite>("quote") };
         timer.dotSprite = new ImageNumberTimer.SpriteNumber { sprite = Resources.Load<Sprite>("dot") };

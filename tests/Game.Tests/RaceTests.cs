@@ -229,10 +229,15 @@ public class RaceTests : System.IDisposable
 
     /// Next on the results: the menu stands aside for its promo pack preview first; once the player
     /// closes it, the world map is on top and shown.
-    static void NextToWorldMap(GameSession game, ResultsViewController results)
+    static void NextToWorldMap(GameSession game, ResultsViewController results, bool chest = false)
     {
         game.RunUntil(() => results.Get<bool>("didCheckLevelUp"));
         results.OnNextButtonClick();
+        if (chest)
+        {
+            game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is ChestResultViewController);
+            Find<ChestResultViewController>().OnContinueClick();
+        }
         game.RunUntil(() => Find<IAPPackView>("PackPopupPackView") != null && Find<IAPPackView>("PackPopupPackView").IsShowing);
         Assert.True(HostCommands.Send("PackPopupPackView", "OnCloseRequest", null));
         game.RunUntil(() => !MenuNavigation.IsInTransition && MenuNavigation.TopViewController is LevelSelectionViewController
@@ -286,6 +291,16 @@ public class RaceTests : System.IDisposable
             Assert.True(HostCommands.Tap("Level 1"));
             game.RunUntil(() => !MenuNavigation.IsInTransition && MenuNavigation.TopViewController is SelectionViewController);
             Assert.Equal(1, (int)Player.selectedLevelIndex);
+
+            // A locked level's popup: its Start goes on to the ride screen too.
+            MenuNavigation.PopViewController(false);
+            game.RunUntil(() => !MenuNavigation.IsInTransition && MenuNavigation.TopViewController is LevelSelectionViewController);
+            game.Frames(60);
+            Assert.True(HostCommands.Tap("Level 5"));
+            game.RunUntil(() => !MenuNavigation.IsInTransition && MenuNavigation.TopViewController is LevelSelectViewController);
+            Find<LevelSelectViewController>().OnStartLevelButtonClicked();
+            game.RunUntil(() => !MenuNavigation.IsInTransition && MenuNavigation.TopViewController is SelectionViewController);
+            Assert.DoesNotContain(game.Log, l => l.StartsWith("Exception") || l.Contains("Coroutine couldn't be started"));
         }
     }
 
@@ -334,6 +349,14 @@ public class RaceTests : System.IDisposable
             game.Frames(60 * 10);
             Assert.True(ghost.transform.position.x > at10 + 5f);
             Assert.True(ghost.transform.position.y > start.y);
+
+            // At the end of its recording the ghost can be touched; touched, it plays its death.
+            var trigger = ghost.GetComponentInChildren<GhostPlayerTrigger>();
+            game.RunUntil(() => trigger.GetColliderState(), 9000);
+            Assert.True(HostCommands.Send("GhostPlayerTrigger", "OnTriggerEnter", "PhysicalPlayer"));
+            game.Frames(60);
+            Assert.False(trigger.GetColliderState());
+            Assert.DoesNotContain(game.Log, l => l.StartsWith("Exception"));
         }
     }
 
@@ -508,7 +531,7 @@ public class RaceTests : System.IDisposable
     {
         using (var game = StartPastTutorial())
         {
-            StartLevel(1);
+            StartLevel(2);
             RunUntilRacing(game);
             var results = Finish(game, 30);
             game.RunUntil(() => results.Get<bool>("didCheckLevelUp") && results.Get<bool>("isAdAvailable"));
@@ -528,10 +551,12 @@ public class RaceTests : System.IDisposable
                 }
                 return !RaceNavigation.IsInTransition && RaceNavigation.TopViewController == results;
             });
-            NextToWorldMap(game, results);
-            Assert.True(Player.WorldmapUnlocks.GetIsUnlocked(2));
-            Assert.False(Find<WorldLevelNode>("Level 2").Locked);
-            Assert.Equal(3, Find<WorldLevelNode>("Level 1").Get<WorldLevelNodeStars>("StarsObject").Stars);
+            // Past level 1, Next goes on to the race chest's screen; its Continue to the world map.
+            NextToWorldMap(game, results, true);
+            Assert.Equal(1, (int)Player.Chests.racesCount);
+            Assert.True(Player.WorldmapUnlocks.GetIsUnlocked(3));
+            Assert.False(Find<WorldLevelNode>("Level 3").Locked);
+            Assert.Equal(3, Find<WorldLevelNode>("Level 2").Get<WorldLevelNodeStars>("StarsObject").Stars);
         }
     }
 
