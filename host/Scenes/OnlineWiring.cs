@@ -14,6 +14,8 @@ public static class OnlineWiring
             dailyChallenge.transform.SetParent(navigation.transform, false);
             dailyChallenge.Get<DailyChallengeRewardsPopupViewController>("dailychallengeRewardViewController")
                 .transform.SetParent(navigation.transform, false);
+            // Its own popup for diamonds, shown over it.
+            dailyChallenge.Set("instantBuyDiamondPopupView", Make<IAPInstantBuyCurrencyPopupView>("IAPInstantBuyCurrencyPopupView", dailyChallenge));
 
             // Signs a player with a stored login token back in to Facebook at start; it outlives
             // the scene, so the menu makes it only when none is left from an earlier load.

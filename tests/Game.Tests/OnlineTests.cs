@@ -390,6 +390,8 @@ public class OnlineTests : IDisposable
             screen.OnClickedRaceForDiamondsButton();
             Assert.Equal(3, (int)Player.NumberOfTimesDailyChallengeRacedToday);
             Assert.Equal(0, (int)Player.Currencies.currencyData.diamondAmount);
+            game.Frames(2);
+            Assert.True(screen.Get<IAPInstantBuyCurrencyPopupView>("instantBuyDiamondPopupView").IsShowing);
         }
     }
 
