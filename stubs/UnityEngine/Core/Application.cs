@@ -53,16 +53,7 @@ namespace UnityEngine
 
         public static RuntimePlatform platform
         {
-            get
-            {
-                string name = Environment.GetEnvironmentVariable("GAME_PLATFORM");
-                RuntimePlatform result;
-                if (!string.IsNullOrEmpty(name) && Enum.TryParse(name, true, out result))
-                {
-                    return result;
-                }
-                return RuntimePlatform.Android;
-            }
+            get { return Setting("GAME_PLATFORM", RuntimePlatform.Android); }
         }
 
         public static bool isEditor
@@ -89,16 +80,15 @@ namespace UnityEngine
 
         public static SystemLanguage systemLanguage
         {
-            get
-            {
-                string lang = Environment.GetEnvironmentVariable("GAME_LANGUAGE");
-                SystemLanguage result;
-                if (!string.IsNullOrEmpty(lang) && Enum.TryParse(lang, true, out result))
-                {
-                    return result;
-                }
-                return SystemLanguage.English;
-            }
+            get { return Setting("GAME_LANGUAGE", SystemLanguage.English); }
+        }
+
+        /// The value an environment setting names, or the fallback where it is unset or names none.
+        static T Setting<T>(string variable, T fallback) where T : struct
+        {
+            string name = Environment.GetEnvironmentVariable(variable);
+            T result;
+            return !string.IsNullOrEmpty(name) && Enum.TryParse(name, true, out result) ? result : fallback;
         }
 
         public static int targetFrameRate { get; set; } = -1;
