@@ -96,8 +96,8 @@ public static class MenuScenes
         AddSteps(tutorial, "step_1", "step_2");
         var worldMap = mainMenu.Get<LevelSelectionViewController>("levelSelectionViewController");
         AddSteps(worldMap, "step_7");
-        AddSteps(worldMap.Get<LevelSelectViewController>("levelSelectViewController"), "step_8");
-        AddSteps(mainMenu.Get<SelectionViewController>("selectionViewController"), "step_9", "step_10", "step_11", "step_12", "step_13");
+        // The guides of the level popup and the ride screen sit beside the screens, registered before they first show.
+        AddSteps(navigation, "step_8", "step_9", "step_10", "step_11", "step_12", "step_13");
         MainMenuBuilt?.Invoke(navigation, mainMenu);
         HideScreens(navigation);
     }

@@ -19,6 +19,7 @@ public static class StoreWiring
         mainMenu.Set("storeViewController", store);
         SelectionViewController selection = mainMenu.Get<SelectionViewController>("selectionViewController");
         selection.Set("storeViewController", store);
+        mainMenu.Get<LevelSelectionViewController>("levelSelectionViewController").Set("storeViewController", store);
         selection.Set("instantBuyCurrencyPopupView", Make<IAPInstantBuyCurrencyPopupView>("IAPInstantBuyCurrencyPopupView", selection))
             .Set("storeIAPPopupView", Make<IAPStoreView>("IAPStoreView", selection))
             .Set("iapPackView", Make<IAPPackView>("IAPPackView", selection))

@@ -109,6 +109,38 @@ public class MenuTests
     }
 
     [Fact]
+    public void The_first_race_finished_guides_through_its_results_and_the_world_map_to_the_ride_screen()
+    {
+        using (var game = StartNewPlayer())
+        {
+            var tutorial = Menu.Get<TutorialViewController>("tutorialCharacterSelectViewController");
+            RunUntilShown(game, tutorial);
+            tutorial.OnMaleButtonClick();
+            game.Frames(30);
+            tutorial.OnContinueButtonClick();
+            game.RunUntil(() => Singleton<TutorialManager>.Instance.IsShowing("step_3"));
+            HostCommands.Send("step_3", "OkButtonPressed", null);
+            game.RunUntil(() => LevelManager.Instance.GameState == GameState.Playing);
+            Assert.True(HostCommands.Send("FinishLine", "OnTriggerEnter", "PhysicalPlayer"));
+            var race = LevelManager.Instance.gameHUDViewController.NavigationController;
+            game.RunUntil(() =>
+            {
+                (race.TopViewController as RewardViewController)?.OnOkButtonClick();
+                return Singleton<TutorialManager>.Instance.IsShowing("step_6");
+            });
+            var results = (ResultsViewController)race.TopViewController;
+            game.RunUntil(() => results.Get<bool>("didCheckLevelUp"));
+            results.OnMenuButtonClick();
+            // The world map's guide points at level 2; its tap guides on to the ride screen's.
+            game.RunUntil(() => Singleton<TutorialManager>.Instance.IsShowing("step_7"));
+            RunUntilShown(game, Menu.Get<LevelSelectionViewController>("levelSelectionViewController"));
+            Assert.True(HostCommands.Tap("Level 2"));
+            game.RunUntil(() => Singleton<TutorialManager>.Instance.IsShowing("step_9"));
+            Assert.False(Player.didPlayTutorial);
+        }
+    }
+
+    [Fact]
     public void A_new_player_chooses_a_character_races_and_ends_the_tutorial_marked_done()
     {
         string dataDir;
