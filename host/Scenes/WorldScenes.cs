@@ -36,7 +36,10 @@ public static class WorldScenes
             var levelPopup = levelSelection.Get<LevelSelectViewController>("levelSelectViewController");
             levelSelection.transform.SetParent(navigation.transform, false);
             levelPopup.transform.SetParent(navigation.transform, false);
-            levelPopup.Set("earlyunlockPanel", Make<EarlyUnlockNextLevelViewPanel>("EarlyUnlockPanel", levelPopup))
+            // The early unlock's popups for diamonds are its own, shown over the popup (the world map is hidden).
+            levelPopup.Set("earlyunlockPanel", Make<EarlyUnlockNextLevelViewPanel>("EarlyUnlockPanel", levelPopup)
+                    .Set("instantBuyCurrencyView", Make<IAPInstantBuyCurrencyPopupView>("IAPInstantBuyCurrencyPopupView", levelPopup))
+                    .Set("storeIAPPopupView", Make<IAPStoreView>("IAPStoreView", levelPopup)))
                 .Set("selectionViewController", mainMenu.Get<SelectionViewController>("selectionViewController"));
             levelSelection.Set("packIAPPopupView", Make<IAPPackView>("IAPPackView", levelSelection));
             // The popup's panel, with the level's top 5, a row of texts each.

@@ -246,7 +246,7 @@ public class RaceTests : System.IDisposable
     }
 
     [Fact]
-    public void The_world_map_shows_locks_and_stars_unlocks_a_level_early_by_video_and_opens_the_ride_screen()
+    public void The_world_map_shows_locks_and_stars_unlocks_a_level_early_by_video_or_diamonds_and_opens_the_ride_screen()
     {
         using (var server = TestServer.Start())
         using (var game = StartPastTutorial())
@@ -284,6 +284,24 @@ public class RaceTests : System.IDisposable
             game.RunUntil(() => !third.Locked);
             Assert.True(Player.WorldmapUnlocks.GetIsUnlocked(3));
             Assert.True(Find<WorldLevelNode>("Level 4").Locked);
+            game.RunUntil(() => !MenuNavigation.IsInTransition && MenuNavigation.TopViewController is LevelSelectionViewController);
+
+            // Without a video the popup asks diamonds: too few show its diamond offer over it, enough unlock the level.
+            game.Frames(60);
+            Assert.True(HostCommands.Tap("Level 4"));
+            game.RunUntil(() => !MenuNavigation.IsInTransition && MenuNavigation.TopViewController is LevelSelectViewController);
+            var early = Find<EarlyUnlockNextLevelViewPanel>();
+            Find<LevelSelectViewController>().SetValuesEarlyUnlockScreen(false, 4, null);
+            Player.Currencies.AddDiamonds(-(int)Player.Currencies.currencyData.diamondAmount, "test", "test");
+            early.OnUnlockLevelWithDiamondsButtonClicked();
+            game.Frames(2);
+            var offer = early.Get<IAPStoreView>("storeIAPPopupView");
+            var instantBuy = early.Get<IAPInstantBuyCurrencyPopupView>("instantBuyCurrencyView");
+            Assert.True(offer.IsShowing ? offer.gameObject.activeInHierarchy : instantBuy.IsShowing && instantBuy.gameObject.activeInHierarchy);
+            Player.Currencies.AddDiamonds(GameController.DataSheet.Settings.GetInt("level_unlock_diamond_cost"), "test", "test");
+            early.OnUnlockLevelWithDiamondsButtonClicked();
+            game.RunUntil(() => !Find<WorldLevelNode>("Level 4").Locked);
+            Assert.Equal(0, (int)Player.Currencies.currencyData.diamondAmount);
             game.RunUntil(() => !MenuNavigation.IsInTransition && MenuNavigation.TopViewController is LevelSelectionViewController);
 
             // An open level: the ride screen for that level.
