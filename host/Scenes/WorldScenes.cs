@@ -211,9 +211,21 @@ public static class WorldScenes
         FillParts(powerups, "powerupOne", "powerupTwo", "powerupThree");
         // The results screens go on to one chest screen beside them; each shows its own offer popups.
         var chest = Make<ChestResultViewController>("ChestResultViewController", navigation);
+        // Their Rankings button pushes a navigation of its own, whose one screen shows a top 5.
+        var rankings = Make<TSNavigationController>("RankingsNavigationController", navigation);
+        var rankingsScreen = Make<RankingsDisplayViewController>("RankingsDisplayViewController", rankings);
+        rankings.rootViewController = rankingsScreen;
+        rankingsScreen.Set("rankingGroup", new VisualRankingGroup { ranksInGroup = new VisualRankingGroup.Rank[5] });
+        for (int i = 0; i < 5; i++)
+        {
+            var row = Make<RectTransform>("Rank" + (i + 1), rankingsScreen);
+            rankingsScreen.Get<VisualRankingGroup>("rankingGroup").ranksInGroup[i] = new VisualRankingGroup.Rank().Set("rankText", Make<UnityEngine.UI.Text>("TextRank", row))
+                .Set("nameText", Make<UnityEngine.UI.Text>("TextName", row)).Set("scoreText", Make<UnityEngine.UI.Text>("TextScore", row));
+        }
         foreach (var results in navigation.GetComponentsInChildren<ResultsViewController>(true))
         {
-            results.Set("chestResultsViewController", chest)
+            results.Set("rankingsDisplayNavigationController", rankings)
+                .Set("chestResultsViewController", chest)
                 .Set("iapPackPopupPanel", Make<IAPPackView>("IAPPackPopupPanel", results))
                 .Set("iapStoreitemPopupPanel", Make<IAPStoreView>("IAPStoreItemPopupPanel", results));
         }
@@ -250,5 +262,7 @@ public static class WorldScenes
         ghost.CharInstance = null;
         ghost.RideInstance = null;
         MenuScenes.HideScreens(navigation);
+        // The rankings' navigation stays, its screen hidden until pushed.
+        rankings.gameObject.SetActive(true);
     }
 }

@@ -592,7 +592,7 @@ public class RaceTests : System.IDisposable
     }
 
     [Fact]
-    public void A_signed_in_finish_submits_the_best_time_to_the_levels_leaderboard()
+    public void A_signed_in_finish_submits_the_best_time_to_the_levels_leaderboard_shown_by_the_results_rankings()
     {
         using (var server = TestServer.Start())
         using (var game = StartPastTutorial())
@@ -601,7 +601,7 @@ public class RaceTests : System.IDisposable
             RunUntilRacing(game);
             // Signed in once racing: the start's sign-in check is over, so no sign-in reward comes in mid-race.
             Player.SetLoginToken("race-player");
-            Finish(game, 30);
+            var results = Finish(game, 30);
             float? best = null;
             game.RunUntil(() =>
             {
@@ -610,6 +610,17 @@ public class RaceTests : System.IDisposable
                 return best != null;
             }, 2000);
             Assert.InRange(best.Value, 29.5f, 30.5f);
+
+            // The results' Rankings show the level's top 5 from the server; Close returns to the results.
+            game.RunUntil(() => results.Get<bool>("didCheckLevelUp") && RaceNavigation.TopViewController == results);
+            results.OnRankingsButtonClick();
+            game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is RankingsDisplayViewController);
+            var rankings = (RankingsDisplayViewController)RaceNavigation.TopViewController;
+            var top = rankings.Get<VisualRankingGroup>("rankingGroup").ranksInGroup[0];
+            game.RunUntil(() => { System.Threading.Thread.Sleep(2); return top.Get<UnityEngine.UI.Text>("scoreText").text == TimeToStringUtil.SecondsToStringMMSSZZ(best.Value); }, 2000);
+            rankings.OnClosebuttonClicked();
+            game.RunUntil(() => !RaceNavigation.IsInTransition && !(RaceNavigation.TopViewController is RankingsDisplayViewController));
+            Assert.True(results.gameObject.activeInHierarchy);
         }
     }
 }
