@@ -248,7 +248,7 @@ public class MenuTests
     }
 
     [Theory]
-    [InlineData("de", "de-DE", false, "MEHRSPIELER")]
+    [InlineData("German", "de-DE", false, "MEHRSPIELER")]
     [InlineData("French", "en-US", true, "MULTIPLAYER")]
     public void Labels_follow_the_device_language_or_fall_back_to_the_first_one(string device, string language, bool fallback, string label)
     {

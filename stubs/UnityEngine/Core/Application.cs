@@ -80,27 +80,7 @@ namespace UnityEngine
 
         public static SystemLanguage systemLanguage
         {
-            get
-            {
-                // By its name (German) or, as a device's locale gives it, by its code (de, de-DE).
-                string name = Environment.GetEnvironmentVariable("GAME_LANGUAGE");
-                SystemLanguage result;
-                return Enum.TryParse(name, true, out result) || Enum.TryParse(LanguageOfLocale(name), true, out result) ? result : SystemLanguage.English;
-            }
-        }
-
-        /// The English name of a locale code's language, or null where the code names none.
-        static string LanguageOfLocale(string code)
-        {
-            try
-            {
-                var culture = System.Globalization.CultureInfo.GetCultureInfo(code);
-                return (culture.IsNeutralCulture ? culture : culture.Parent).EnglishName;
-            }
-            catch (Exception)
-            {
-                return null;
-            }
+            get { return Setting("GAME_LANGUAGE", SystemLanguage.English); }
         }
 
         /// The value an environment setting names, or the fallback where it is unset or names none.
