@@ -62,6 +62,7 @@ public sealed class SelectionBoostView : BoostView
         {
             if (watched && UpgradeStatOneLevel())
             {
+                SpilWalletUtil.SendWalletEvent(SpilWalletUtil.Reason_RewardAds);
                 Singleton<GameController>.Instance.SavePlayerData();
             }
             if (onUpgradedWithVideo != null)

@@ -326,6 +326,11 @@ public class StoreTests
             Assert.Equal(10, Player.RideUnlocks.GetCurrentStatLevel("RI_Bike", 1));
             Assert.Equal(20000 - 12250, Gold);
             Assert.Equal(3, Player.RideUnlocks.GetCurrentStatLevel("RI_Bike", 2));
+            // A video raises a stat for free, and its wallet event is sent.
+            selection.PurchaseStatWithAd(2);
+            game.Frames(5);
+            Assert.Equal(4, Player.RideUnlocks.GetCurrentStatLevel("RI_Bike", 2));
+            Assert.Contains(game.Log, l => l.Contains("walletInventory {reason=Reward Ads"));
         }
     }
 
