@@ -111,9 +111,29 @@ public static class WorldScenes
         var camera = Make<MainCamera>("MainCamera", container.transform).gameObject;
         camera.AddComponent<Camera>();
         camera.AddComponent<AudioListenerUtil>();
+        var player = PlayerRig.Build(container.transform, true);
         Make<MenuCharacterRideInitialization>(null, container.transform)
             .Set("sceneInitializer", initializer)
-            .Set("playerInstance", PlayerRig.Build(container.transform, true));
+            .Set("playerInstance", player);
+        // The pack preview's stage, shown while a pack is previewed: a player prefab (kept out of
+        // the scene under an inactive holder) copied into its two places, which the preview fills in turn.
+        var prefabHolder = new GameObject("PreviewPlayerPrefab");
+        prefabHolder.SetActive(false);
+        prefabHolder.transform.SetParent(container.transform, false);
+        var preview = new GameObject("PreviewModeHandler");
+        preview.SetActive(false);
+        preview.transform.SetParent(container.transform, false);
+        var places = new System.Collections.Generic.List<PreviewModeHandler.PreviewPlayerObject>();
+        for (int i = 1; i <= 2; i++)
+        {
+            var place = new GameObject("PreviewPlayer" + i);
+            place.transform.SetParent(preview.transform, false);
+            places.Add(new PreviewModeHandler.PreviewPlayerObject { extraPreviewPlayerObj = place });
+        }
+        level.PreviewModeHandler = preview.AddComponent<PreviewModeHandler>().Set("menuPlayer", player)
+            .Set("PlayerPrefab", PlayerRig.Build(prefabHolder.transform, true))
+            .Set("previewPlayerInstances", places)
+            .Set("originalCamera", camera.GetComponent<Camera>());
     }
 
     static void BuildLevelSelection()

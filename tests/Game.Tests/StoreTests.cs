@@ -351,6 +351,9 @@ public class StoreTests
             game.Frames(5);
             var preview = selection.Get<PackPreviewViewController>("packPreviewView");
             Assert.True(preview.IsShowing);
+            // The preview stage shows the pack's rides in turn.
+            game.Frames(600);
+            Assert.DoesNotContain(game.Log, l => l.StartsWith("Exception"));
 
             preview.OnPurchasePack();
             game.Frames(10);
