@@ -234,11 +234,13 @@ public class StoreTests
         using (var game = StartAfterTutorial())
         {
             OpenStore(game);
-            int diamonds = Diamonds;
+            int gold = Gold;
+            // The video's cell shows the gold it gives.
+            Assert.Equal("200", StoreCell("video").Get<StoreProductData>("cachedData").title);
             StoreCell("video").OnPurchaseClicked();
             game.Frames(120);
             Assert.True(Player.CooldownTimes.IsOnCooldown("ad_watchToEarn_Store"));
-            Assert.True(Diamonds > diamonds);
+            Assert.Equal(gold + 200, Gold);
             Assert.DoesNotContain(Object.FindObjectsOfType<StoreTableViewCell>(), c => c.Get<StoreProductData>("cachedData").category == "video");
         }
     }
