@@ -42,7 +42,14 @@ public static class RewardsWiring
             .Set("pieceRewardTextValues", Pieces<Text>(wheel, "PieceRewardText"))
             .Set("pieceRewardImageValues", Pieces<Image>(wheel, "PieceRewardImage"));
         wheelScreen.Set("prizeWheelInteractionController", wheel);
-        Screen<ChestRewardViewController>(rewards, "chestRewardViewController", navigation).Set("closedChestTweens", new List<UITweener>());
+        var chestScreen = Screen<ChestRewardViewController>(rewards, "chestRewardViewController", navigation).Set("closedChestTweens", new List<UITweener>());
+        // Its reward views for one to four rewards, each with as many panels.
+        string[] counts = { "One", "Two", "Three", "Four" };
+        for (int n = 1; n <= counts.Length; n++)
+        {
+            var view = Make<ChestRewardView>("RewardView" + counts[n - 1], chestScreen);
+            chestScreen.Set("rewardView" + counts[n - 1], view.Set("chestRewards", ChestPanels(view, n)));
+        }
         Screen<LevelUpViewController>(rewards, "levelUpViewController", navigation);
         Screen<DailyBonusViewController>(rewards, "dailyBonusViewController", navigation);
     }
@@ -95,6 +102,22 @@ public static class RewardsWiring
             .Set("textRewardValue", Make<Text>("TextRewardValue", root))
             .Set("imageReward", Make<Image>("ImageReward", root));
         return panel;
+    }
+
+    /// A ChestRewardView's list of panels (a private nested class): each its object, value text and image.
+    static System.Collections.IList ChestPanels(ChestRewardView view, int count)
+    {
+        Type type = typeof(ChestRewardView).GetNestedType("RewardPanel", System.Reflection.BindingFlags.NonPublic);
+        var panels = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(type));
+        for (int i = 0; i < count; i++)
+        {
+            var root = new GameObject("Reward" + (i + 1), typeof(RectTransform)).transform;
+            root.SetParent(view.transform, false);
+            panels.Add(Activator.CreateInstance(type, true).Set("gameObject", root.gameObject)
+                .Set("textRewardValue", Make<Text>("TextRewardValue", root))
+                .Set("imageReward", Make<Image>("ImageReward", root)));
+        }
+        return panels;
     }
 
     static T[] Pieces<T>(Component parent, string name) where T : Component

@@ -206,6 +206,8 @@ public class RewardTests
             int goldAfterChest = Gold;
             chestScreen.OnOpenChestClick();
             game.Frames(300);
+            // The opened chest shows the amounts it gave.
+            Assert.Contains(chestScreen.GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.text.Length > 0 && t.text.All(char.IsDigit));
             // The doubler grants the chest's gold again (its XP too).
             Assert.Equal(goldAfterChest - gold, (int)chestScreen.Get<DataReward>("rewardDoublerDataObject").goldAmount);
             chestScreen.OnDoubleRewardsButtonClick();
