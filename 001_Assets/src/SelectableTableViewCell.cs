@@ -41,7 +41,7 @@ public class SelectableTableViewCell : EnhancedScrollerCellView
             SetActive(onSaleBanner, pack != null && !string.IsNullOrEmpty(pack.discountText));
             if (textOnSale != null)
             {
-                textOnSale.text = pack != null ? (string)pack.discountText : string.Empty;
+                textOnSale.text = pack != null ? TSLocalization.Instance.GetTranslation(pack.discountText) : string.Empty;
             }
             if (highlightEffectsContainer != null)
             {
