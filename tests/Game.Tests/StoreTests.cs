@@ -234,11 +234,13 @@ public class StoreTests
         using (var game = StartAfterTutorial())
         {
             OpenStore(game);
-            int diamonds = Diamonds;
+            int gold = Gold;
+            // The video's cell shows the gold it gives.
+            Assert.Equal("200", StoreCell("video").Get<StoreProductData>("cachedData").title);
             StoreCell("video").OnPurchaseClicked();
             game.Frames(120);
             Assert.True(Player.CooldownTimes.IsOnCooldown("ad_watchToEarn_Store"));
-            Assert.True(Diamonds > diamonds);
+            Assert.Equal(gold + 200, Gold);
             Assert.DoesNotContain(Object.FindObjectsOfType<StoreTableViewCell>(), c => c.Get<StoreProductData>("cachedData").category == "video");
         }
     }
@@ -326,6 +328,11 @@ public class StoreTests
             Assert.Equal(10, Player.RideUnlocks.GetCurrentStatLevel("RI_Bike", 1));
             Assert.Equal(20000 - 12250, Gold);
             Assert.Equal(3, Player.RideUnlocks.GetCurrentStatLevel("RI_Bike", 2));
+            // A video raises a stat for free, and its wallet event is sent.
+            selection.PurchaseStatWithAd(2);
+            game.Frames(5);
+            Assert.Equal(4, Player.RideUnlocks.GetCurrentStatLevel("RI_Bike", 2));
+            Assert.Contains(game.Log, l => l.Contains("walletInventory {reason=Reward Ads"));
         }
     }
 
@@ -337,6 +344,8 @@ public class StoreTests
             var selection = OpenRideSelection(game);
             var table = selection.Get<SelectableTableViewHandler>("tableView");
             var packCell = table.Get<System.Collections.Generic.List<DataSelectable>>("selectables").First(d => d.cellPackIndex == 1);
+            // Its cell's sale banner reads the discount, translated.
+            Assert.Contains(Object.FindObjectsOfType<SelectableTableViewCell>(), c => c.Data == packCell && c.Get<UnityEngine.UI.Text>("textOnSale").text == "-50%");
             table.OnCellClicked(packCell);
             game.Frames(5);
             var packView = selection.Get<IAPPackView>("iapPackView");
@@ -346,6 +355,9 @@ public class StoreTests
             game.Frames(5);
             var preview = selection.Get<PackPreviewViewController>("packPreviewView");
             Assert.True(preview.IsShowing);
+            // The preview stage shows the pack's rides in turn.
+            game.Frames(600);
+            Assert.DoesNotContain(game.Log, l => l.StartsWith("Exception"));
 
             preview.OnPurchasePack();
             game.Frames(10);
