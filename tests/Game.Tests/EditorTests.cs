@@ -432,6 +432,8 @@ public class EditorTests
                     && LevelManager.Instance.GameState == GameState.Playing);
                 Assert.Equal(tickets - 1, (int)GameController.PlayerData.Currencies.currencyData.ticketAmount);
                 Assert.Contains("BB:Finish", LiveBlocks());
+                // A piece's parts are no pieces of their own (a track saved later would hold them).
+                Assert.DoesNotContain(Piece.Blocks, b => b != null && b.transform.parent != null && b.transform.parent.GetComponentInParent<Piece>() != null);
 
                 Assert.True(HostCommands.Send("FinishLine", "OnTriggerEnter", "PhysicalPlayer"));
                 game.RunUntil(() =>

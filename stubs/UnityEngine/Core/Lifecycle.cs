@@ -230,8 +230,9 @@ namespace UnityEngine
                 // In a scene build the builder may still wire the field; placeholders come after it, before Awake.
                 deferredFill.Add(c);
             }
-            else
+            else if (assetDepth == 0 || placeholderDepth > 0)
             {
+                // A prefab's own components get theirs once its file has set their fields (Resources.BuildPrefab).
                 FillPlaceholders(c);
             }
             MonoBehaviour mb = c as MonoBehaviour;
@@ -488,7 +489,7 @@ namespace UnityEngine
             }
         }
 
-        private static void FillPlaceholders(Component c)
+        internal static void FillPlaceholders(Component c)
         {
             if (FieldRules.IsStubType(c.GetType()) || placeholderDepth >= 4)
             {

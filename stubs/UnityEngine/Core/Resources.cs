@@ -287,6 +287,10 @@ namespace UnityEngine
                         LoadAssetReferences((JObject)fields, component);
                     }
                 }
+                foreach (Component component in new List<Component>(go.components))
+                {
+                    Lifecycle.FillPlaceholders(component);
+                }
             }
             JArray children = json["children"] as JArray;
             if (children != null)
