@@ -14,6 +14,12 @@ public static class OnlineWiring
             dailyChallenge.transform.SetParent(navigation.transform, false);
             dailyChallenge.Get<DailyChallengeRewardsPopupViewController>("dailychallengeRewardViewController")
                 .transform.SetParent(navigation.transform, false);
+            // The locked league's notice holds its texts, hidden with it.
+            var notice = dailyChallenge.Get<GameObject>("notificationContainerObject").transform;
+            foreach (string text in new[] { "leagueIsLowerText", "requiredLevelForLeagueText", "playerLevelText" })
+            {
+                dailyChallenge.Get<UnityEngine.UI.Text>(text).transform.SetParent(notice, false);
+            }
             // Its own popup for diamonds, shown over it.
             dailyChallenge.Set("instantBuyDiamondPopupView", Make<IAPInstantBuyCurrencyPopupView>("IAPInstantBuyCurrencyPopupView", dailyChallenge));
 

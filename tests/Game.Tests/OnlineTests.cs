@@ -411,9 +411,16 @@ public class OnlineTests : IDisposable
             Assert.True(screen.Get<GameObject>("notificationContainerObject").activeSelf);
             Assert.False(screen.Get<GameObject>("raceButtonParentObject").activeSelf);
 
+            // Back on the bronze tab the notice and its texts are gone.
+            screen.OnClickedBronzeLeague();
+            Assert.False(screen.Get<UnityEngine.UI.Text>("requiredLevelForLeagueText").gameObject.activeInHierarchy);
+
             screen.OnClickedPrizesInfoButton();
             game.Frames(30);
-            Assert.True(screen.Get<DailyChallengeRewardsPopupViewController>("dailychallengeRewardViewController").gameObject.activeInHierarchy);
+            var prizes = screen.Get<DailyChallengeRewardsPopupViewController>("dailychallengeRewardViewController");
+            Assert.True(prizes.gameObject.activeInHierarchy);
+            // Its table goes on from the header's top 3 at rank 4.
+            Assert.Equal(4, prizes.Get<DailyChallengeRewardTableViewHandler>("dailychallengerewardTableviewHandler").Get<IList>("cellData").Cast<DailyChallengeRewardCellData>().First().MinimumRank);
         }
     }
 
