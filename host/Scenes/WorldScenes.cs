@@ -172,7 +172,7 @@ public static class WorldScenes
         level.CurrentLevelType = sceneName == "GameEndless" ? GameMode.Multiplayer : sceneName == "GameUserCreated" ? GameMode.UserCreated : GameMode.Normal;
         level.Set("sceneInitializer", initializer);
         level.scoreManager = Make<ScoreManager>("ScoreManager");
-        Make<TrackManager>("TrackManager");
+        var tracks = Make<TrackManager>("TrackManager");
         var camera = Make<MainCamera>("MainCamera").gameObject;
         camera.AddComponent<Camera>();
         camera.AddComponent<AudioListenerUtil>();
@@ -243,6 +243,9 @@ public static class WorldScenes
             .Set("LoadSceneMode", UnityEngine.SceneManagement.LoadSceneMode.Additive)
             .Set("startingSceneName", sceneName);
         Engine.FillPlaceholders();
+        // Set at run time by the level editor's piece list, which a race has none of.
+        UnityEngine.Object.Destroy(tracks.LevelEditorTableViewHandler.gameObject);
+        tracks.LevelEditorTableViewHandler = null;
         // Loaded into the ghost at run time.
         ghost.CharInstance = null;
         ghost.RideInstance = null;
