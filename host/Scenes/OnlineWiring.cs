@@ -12,8 +12,22 @@ public static class OnlineWiring
             // parts of the main menu that hides when they are pushed.
             var dailyChallenge = mainMenu.Get<DailyChallengeViewController>("dailyChallengeViewController");
             dailyChallenge.transform.SetParent(navigation.transform, false);
-            dailyChallenge.Get<DailyChallengeRewardsPopupViewController>("dailychallengeRewardViewController")
-                .transform.SetParent(navigation.transform, false);
+            var prizesPopup = dailyChallenge.Get<DailyChallengeRewardsPopupViewController>("dailychallengeRewardViewController");
+            prizesPopup.transform.SetParent(navigation.transform, false);
+            // The first three prizes over the screen and the popup, and the prizes of the popup's rows.
+            foreach (Component owner in new Component[] { dailyChallenge, prizesPopup })
+            {
+                foreach (string prize in new[] { "firstprize", "secondprize", "thirdprize" })
+                {
+                    StoreWiring.FillNested(owner, prize);
+                }
+            }
+            var prizeRow = prizesPopup.Get<DailyChallengeRewardTableViewHandler>("dailychallengerewardTableviewHandler").Get<DailyChallengeRewardTableViewCell>("cellPrefab");
+            foreach (string prize in new[] { "diamondPrize", "goldPrize", "xpPrize", "otherPrize" })
+            {
+                StoreWiring.FillNested(prizeRow, prize);
+            }
+            prizeRow.gameObject.SetActive(false);
             // The locked league's notice holds its texts, hidden with it.
             var notice = dailyChallenge.Get<GameObject>("notificationContainerObject").transform;
             foreach (string text in new[] { "leagueIsLowerText", "requiredLevelForLeagueText", "playerLevelText" })

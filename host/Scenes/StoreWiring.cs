@@ -120,7 +120,7 @@ public static class StoreWiring
 
     /// A scene gives the objects of a serialized plain class held in a field too: each empty one
     /// becomes a child named after its field.
-    static void FillNested(Component owner, string field)
+    internal static void FillNested(Component owner, string field)
     {
         object holder = owner.Get<object>(field);
         if (holder == null)

@@ -414,6 +414,8 @@ public class OnlineTests : IDisposable
             // Back on the bronze tab the notice and its texts are gone.
             screen.OnClickedBronzeLeague();
             Assert.False(screen.Get<UnityEngine.UI.Text>("requiredLevelForLeagueText").gameObject.activeInHierarchy);
+            // The bronze first prize's diamonds show over the board.
+            Assert.Equal("50", screen.Get<DailyPrizeObject>("firstprize").prizeText.text);
 
             screen.OnClickedPrizesInfoButton();
             game.Frames(30);
