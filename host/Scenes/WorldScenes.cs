@@ -206,6 +206,9 @@ public static class WorldScenes
             .Set("powerupViewController", Make<PowerupViewController>("PowerupViewController", navigation));
         var powerups = hud.Get<PowerupViewController>("powerupViewController");
         FillParts(powerups, "powerupOne", "powerupTwo", "powerupThree");
+        // Its own popups for too few diamonds, shown over it.
+        powerups.Set("instantBuyDiamondsView", Make<IAPInstantBuyCurrencyPopupView>("IAPInstantBuyCurrencyPopupView", powerups))
+            .Set("storeIAPPopupView", Make<IAPStoreView>("IAPStoreView", powerups));
         // The results screens go on to one chest screen beside them; each shows its own offer popups.
         var chest = Make<ChestResultViewController>("ChestResultViewController", navigation);
         foreach (var results in navigation.GetComponentsInChildren<ResultsViewController>(true))

@@ -440,6 +440,9 @@ public class RaceTests : System.IDisposable
             screen.OnBuyDiamondsButtonClicked(0);
             Assert.Equal(0, (int)Player.Currencies.currencyData.diamondAmount);
             Assert.Equal(ownedNow, (int)Player.Powerups.GetById(offered.type).powerupAmount);
+            // The screen's own popup offers diamonds.
+            game.Frames(2);
+            Assert.True(screen.Get<IAPStoreView>("storeIAPPopupView").IsShowing || screen.Get<IAPInstantBuyCurrencyPopupView>("instantBuyDiamondsView").IsShowing);
         }
     }
 
