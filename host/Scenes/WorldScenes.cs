@@ -206,6 +206,19 @@ public static class WorldScenes
             .Set("powerupViewController", Make<PowerupViewController>("PowerupViewController", navigation));
         var powerups = hud.Get<PowerupViewController>("powerupViewController");
         FillParts(powerups, "powerupOne", "powerupTwo", "powerupThree");
+        // Each offer's buttons sit in its button container (hidden once bought) and call the screen with its index.
+        string[] offers = { "powerupOne", "powerupTwo", "powerupThree" };
+        for (int i = 0; i < offers.Length; i++)
+        {
+            int index = i;
+            var offer = powerups.Get<PowerupViewController.PowerupContainer>(offers[i]);
+            offer.buttonBuyUsingDiamonds.onClick.AddListener(() => powerups.OnBuyDiamondsButtonClicked(index));
+            offer.buttonWatchVideo.onClick.AddListener(() => powerups.OnWatchVideoButtonClicked(index));
+            foreach (var button in new[] { offer.buttonBuyUsingDiamonds, offer.buttonWatchVideo, offer.buttonOutOfDiamonds })
+            {
+                button.transform.SetParent(offer.buttonContainer.transform, false);
+            }
+        }
         // Its own popups for too few diamonds, shown over it.
         powerups.Set("instantBuyDiamondsView", Make<IAPInstantBuyCurrencyPopupView>("IAPInstantBuyCurrencyPopupView", powerups))
             .Set("storeIAPPopupView", Make<IAPStoreView>("IAPStoreView", powerups));

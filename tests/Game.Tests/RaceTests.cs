@@ -421,6 +421,7 @@ public class RaceTests : System.IDisposable
             Assert.Equal(diamonds - offered.diamondCost, (int)Player.Currencies.currencyData.diamondAmount);
             Assert.Equal(owned + 1, (int)Player.Powerups.GetById(offered.type).powerupAmount);
             Assert.Equal(offered.type, (string)Player.selectedPowerupIdentifier);
+            Assert.False(screen.Get<PowerupViewController.PowerupContainer>("powerupOne").buttonBuyUsingDiamonds.gameObject.activeInHierarchy);
             screen.OnBuyDiamondsButtonClicked(1);
             screen.OnBuyDiamondsButtonClicked(2);
 
