@@ -439,6 +439,7 @@ public class RaceTests : System.IDisposable
             Assert.Equal(diamonds - offered.diamondCost, (int)Player.Currencies.currencyData.diamondAmount);
             Assert.Equal(owned + 1, (int)Player.Powerups.GetById(offered.type).powerupAmount);
             Assert.Equal(offered.type, (string)Player.selectedPowerupIdentifier);
+            Assert.False(screen.Get<PowerupViewController.PowerupContainer>("powerupOne").buttonBuyUsingDiamonds.gameObject.activeInHierarchy);
             screen.OnBuyDiamondsButtonClicked(1);
             screen.OnBuyDiamondsButtonClicked(2);
 
@@ -458,6 +459,9 @@ public class RaceTests : System.IDisposable
             screen.OnBuyDiamondsButtonClicked(0);
             Assert.Equal(0, (int)Player.Currencies.currencyData.diamondAmount);
             Assert.Equal(ownedNow, (int)Player.Powerups.GetById(offered.type).powerupAmount);
+            // The screen's own popup offers diamonds.
+            game.Frames(2);
+            Assert.True(screen.Get<IAPStoreView>("storeIAPPopupView").IsShowing || screen.Get<IAPInstantBuyCurrencyPopupView>("instantBuyDiamondsView").IsShowing);
         }
     }
 
