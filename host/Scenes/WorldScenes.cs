@@ -288,7 +288,12 @@ public static class WorldScenes
         hud.Set("textGameTime", Make<UnityEngine.UI.Text>("TextGameTime", Make<RectTransform>("TimePanel", hud)))
             .Set("textGameDistance", Make<UnityEngine.UI.Text>("TextGameDistance", Make<RectTransform>("DistancePanel", hud)));
         Make<UpdatableManager>("UpdatableManager");
-        RewardsWiring.WireScreens(Make<RewardManager>("RewardManager", navigation).Set("navigationController", navigation), navigation);
+        // The reward screens come over the race's screens on a navigation of their own, so that the
+        // results under a level-up stay shown and go on with their flow and stars.
+        var rewardNavigation = Make<TSNavigationController>("RewardGUI", initializer);
+        rewardNavigation.gameObject.AddComponent<Canvas>();
+        rewardNavigation.rootViewController = Make<TSViewController>("RewardRoot", rewardNavigation);
+        RewardsWiring.WireScreens(Make<RewardManager>("RewardManager", navigation).Set("navigationController", rewardNavigation), rewardNavigation);
         Make<IngameBackgroundLoader>("IngameBackgroundLoader")
             .Set("sceneInitializer", initializer)
             .Set("LoadSceneMode", UnityEngine.SceneManagement.LoadSceneMode.Additive)
@@ -301,7 +306,8 @@ public static class WorldScenes
         ghost.CharInstance = null;
         ghost.RideInstance = null;
         MenuScenes.HideScreens(navigation);
-        // The rankings' navigation stays, its screen hidden until pushed.
+        // The rankings' and the rewards' navigations stay, their screens hidden until pushed.
         rankings.gameObject.SetActive(true);
+        rewardNavigation.gameObject.SetActive(true);
     }
 }

@@ -439,7 +439,7 @@ public class EditorTests
                 game.RunUntil(() =>
                 {
                     // The finish's achievement screen first.
-                    (Navigation("IngameGUI").TopViewController as RewardViewController)?.OnOkButtonClick();
+                    (Navigation("RewardGUI").TopViewController as RewardViewController)?.OnOkButtonClick();
                     return Navigation("IngameGUI").TopViewController is ResultsViewController && !Navigation("IngameGUI").IsInTransition;
                 });
                 ((ResultsViewController)Navigation("IngameGUI").TopViewController).OnRateUpButtonClick();

@@ -125,7 +125,7 @@ public class MenuTests
             var race = LevelManager.Instance.gameHUDViewController.NavigationController;
             game.RunUntil(() =>
             {
-                (race.TopViewController as RewardViewController)?.OnOkButtonClick();
+                (HostCommands.Find("RewardGUI").GetComponent<TSNavigationController>().TopViewController as RewardViewController)?.OnOkButtonClick();
                 return Singleton<TutorialManager>.Instance.IsShowing("step_6");
             });
             var results = (ResultsViewController)race.TopViewController;

@@ -50,6 +50,12 @@ public class RaceTests : System.IDisposable
         get { return LevelManager.Instance.gameHUDViewController.NavigationController; }
     }
 
+    /// The reward screens come over the race on a navigation of their own.
+    static TSNavigationController RewardNavigation
+    {
+        get { return Find<TSNavigationController>("RewardGUI"); }
+    }
+
     /// What the ride screen's start does for a campaign level picked on the world map.
     static void StartLevel(int level, System.Action notEnoughTickets = null)
     {
@@ -76,7 +82,7 @@ public class RaceTests : System.IDisposable
         // The finish's achievement screens first.
         game.RunUntil(() =>
         {
-            (RaceNavigation.TopViewController as RewardViewController)?.OnOkButtonClick();
+            (RewardNavigation.TopViewController as RewardViewController)?.OnOkButtonClick();
             return !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is ResultsViewController;
         });
         return (ResultsViewController)RaceNavigation.TopViewController;
@@ -557,22 +563,23 @@ public class RaceTests : System.IDisposable
             RunUntilRacing(game);
             var results = Finish(game, 30);
             game.RunUntil(() => results.Get<bool>("didCheckLevelUp") && results.Get<bool>("isAdAvailable"));
+            // The reward screens over the results (the level-up the race reached, then the doubled gold's) are closed in turn.
+            System.Action closeRewards = () => game.RunUntil(() =>
+            {
+                if (!RewardNavigation.IsInTransition)
+                {
+                    (RewardNavigation.TopViewController as RewardViewController)?.OnOkButtonClick();
+                    (RewardNavigation.TopViewController as LevelUpViewController)?.OnContinueClick();
+                }
+                return !RewardNavigation.IsInTransition && RewardNavigation.NavigationStack.Count == 0 && RaceNavigation.TopViewController == results;
+            });
+            closeRewards();
             long gold = Player.Currencies.currencyData.goldAmount;
             results.OnDoubleCoinButtonClick();
             game.Frames(10);
             Assert.True(results.Get<bool>("userHasReceivedDoubleCoinsReward"));
             Assert.True(Player.Currencies.currencyData.goldAmount >= gold + GameController.DataSheet.General.GetTotalGoldRewardForStars(3, GameMode.Normal));
-
-            // Close the level-up the race reached and the reward screen the doubled gold shows, then Next.
-            game.RunUntil(() =>
-            {
-                if (!RaceNavigation.IsInTransition)
-                {
-                    (RaceNavigation.TopViewController as RewardViewController)?.OnOkButtonClick();
-                    (RaceNavigation.TopViewController as LevelUpViewController)?.OnContinueClick();
-                }
-                return !RaceNavigation.IsInTransition && RaceNavigation.TopViewController == results;
-            });
+            closeRewards();
             // Past level 1, Next goes on to the race chest's screen; its Continue to the world map.
             NextToWorldMap(game, results, true);
             Assert.Equal(1, (int)Player.Chests.racesCount);
@@ -618,7 +625,7 @@ public class RaceTests : System.IDisposable
             // The results' Rankings show the level's top 5 from the server; Close returns to the results.
             game.RunUntil(() => results.Get<bool>("didCheckLevelUp") && RaceNavigation.TopViewController == results);
             results.OnRankingsButtonClick();
-            game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is RankingsDisplayViewController);
+            game.RunUntil(() => RaceNavigation.TopViewController is RankingsDisplayViewController && !RaceNavigation.TopViewController.NavigationController.IsInTransition);
             var rankings = (RankingsDisplayViewController)RaceNavigation.TopViewController;
             var top = rankings.Get<VisualRankingGroup>("rankingGroup").ranksInGroup[0];
             game.RunUntil(() => { System.Threading.Thread.Sleep(2); return top.Get<UnityEngine.UI.Text>("scoreText").text == TimeToStringUtil.SecondsToStringMMSSZZ(best.Value); }, 2000);

@@ -290,21 +290,22 @@ public class RewardTests
                 && race.TopViewController is PowerupViewController && !race.IsInTransition);
             ((PowerupViewController)race.TopViewController).OnStartLevelButtonClicked();
             game.RunUntil(() => LevelManager.Instance.GameState == GameState.Playing);
+            var rewards = HostCommands.Find("RewardGUI").GetComponent<TSNavigationController>();
             game.Frames(60 * 30);
             Assert.True(HostCommands.Send("FinishLine", "OnTriggerEnter", "PhysicalPlayer"));
             game.RunUntil(() =>
             {
-                (race.TopViewController as RewardViewController)?.OnOkButtonClick();
+                (rewards.TopViewController as RewardViewController)?.OnOkButtonClick();
                 return race.TopViewController is ResultsViewController && !race.IsInTransition;
             });
             var results = race.TopViewController;
             int gold = Gold, diamonds = Diamonds;
 
-            game.RunUntil(() => race.TopViewController is LevelUpViewController && !race.IsInTransition);
-            Assert.Contains(results, race.NavigationStack);
+            game.RunUntil(() => rewards.TopViewController is LevelUpViewController && !rewards.IsInTransition);
+            Assert.True(results.gameObject.activeInHierarchy);
             Assert.Equal(5, Player.Experience.PlayerLevel);
-            ((LevelUpViewController)race.TopViewController).OnContinueClick();
-            game.RunUntil(() => race.TopViewController is PrizeWheelViewController && !race.IsInTransition);
+            ((LevelUpViewController)rewards.TopViewController).OnContinueClick();
+            game.RunUntil(() => rewards.TopViewController is PrizeWheelViewController && !rewards.IsInTransition);
             var wheel = Find<PrizeWheelInteractionController>();
             Assert.Equal("PW_LevelUp", SingleSceneSingleton<RewardManager>.Instance.LastPrizeWheelIdentifer);
             var prize = Sheet.PrizeWheel.GetById("PW_LevelUp").options[wheel.DesiredResult];
@@ -318,8 +319,8 @@ public class RewardTests
 
             game.RunUntil(() =>
             {
-                (race.TopViewController as PrizeWheelViewController)?.OnContinueClick();
-                return race.TopViewController is RewardViewController && !race.IsInTransition;
+                (rewards.TopViewController as PrizeWheelViewController)?.OnContinueClick();
+                return rewards.TopViewController is RewardViewController && !rewards.IsInTransition;
             });
             int prizeGold = prizeType == "gold" ? (int)prize.amount : 0;
             int prizeDiamonds = prizeType == "diamond" ? (int)prize.amount : 0;
@@ -335,18 +336,18 @@ public class RewardTests
             }
 
             // The prize screen offers one more spin for a video; that spin's prize offers none.
-            var prizeScreen = (RewardViewController)race.TopViewController;
+            var prizeScreen = (RewardViewController)rewards.TopViewController;
             GameObject spinAgain = prizeScreen.Get<object>("buttonSpinAgain").Get<GameObject>("parentGameObject");
             game.RunUntil(() => spinAgain.activeSelf);
             prizeScreen.OnSpinAgainButtonClick();
-            game.RunUntil(() => race.TopViewController is PrizeWheelViewController && !race.IsInTransition);
+            game.RunUntil(() => rewards.TopViewController is PrizeWheelViewController && !rewards.IsInTransition);
             Assert.True(SingleSceneSingleton<RewardManager>.Instance.LastPrizeWheelWasSpinAgainSpinner);
             Flick(wheel);
             game.RunUntil(() => wheel.IsDoneSpinning);
             game.RunUntil(() =>
             {
-                (race.TopViewController as PrizeWheelViewController)?.OnContinueClick();
-                return race.TopViewController is RewardViewController && !race.IsInTransition;
+                (rewards.TopViewController as PrizeWheelViewController)?.OnContinueClick();
+                return rewards.TopViewController is RewardViewController && !rewards.IsInTransition;
             });
             game.Frames(30);
             Assert.False(spinAgain.activeSelf);
