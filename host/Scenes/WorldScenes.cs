@@ -265,6 +265,24 @@ public static class WorldScenes
                 .Set("iapPackPopupPanel", Make<IAPPackView>("IAPPackPopupPanel", results))
                 .Set("iapStoreitemPopupPanel", Make<IAPStoreView>("IAPStoreItemPopupPanel", results));
         }
+        // The multiplayer results show the match's two players, own first, a panel each.
+        var multiplayerResults = hud.Get<ResultsViewController>("resultsMultiplayerViewController");
+        var playerPanels = new System.Collections.Generic.List<ResultsViewController.ResultsPlayerObject>();
+        for (int i = 1; i <= 2; i++)
+        {
+            var panel = Make<RectTransform>("PlayerPanel" + i, multiplayerResults);
+            playerPanels.Add(new ResultsViewController.ResultsPlayerObject
+            {
+                textPlayerName = Make<UnityEngine.UI.Text>("TextPlayerName", panel),
+                textDistance = Make<UnityEngine.UI.Text>("TextDistance", panel),
+                imagePlayerAvatar = Make<UnityEngine.UI.Image>("ImagePlayerAvatar", panel),
+                imageRide = Make<UnityEngine.UI.Image>("ImageRide", panel),
+                imageCharacter = Make<UnityEngine.UI.Image>("ImageCharacter", panel),
+                textWinScore = Make<UnityEngine.UI.Text>("TextWinScore", panel),
+                textLoseScore = Make<UnityEngine.UI.Text>("TextLoseScore", panel)
+            });
+        }
+        multiplayerResults.Set("playerObjects", playerPanels);
         // The tutorial's guide steps shown over the race and its results; the power-ups' one beside
         // the screens, as the power-up screen asks for it before it first shows.
         MenuScenes.AddSteps(hud, "step_3", "step_4", "step_16");

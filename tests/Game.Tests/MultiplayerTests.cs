@@ -154,6 +154,10 @@ public class MultiplayerTests : IDisposable
                 var results = FallToResults(game);
                 var own = Multiplayer.CurrentMatch.GetOwnPlayer();
                 Assert.Equal(1, own.Wins + own.Losses);
+                // The results show both players, the recording's distance beside the other's name.
+                var panels = results.Get<System.Collections.Generic.List<ResultsViewController.ResultsPlayerObject>>("playerObjects");
+                Assert.Equal(Multiplayer.CurrentMatch.GetOtherPlayer(own).PlayerName, panels[1].textPlayerName.text);
+                Assert.Equal(Mathf.RoundToInt(Multiplayer.CurrentMatch.GetOtherPlayer(own).Distance) + "m", panels[1].textDistance.text);
 
                 results.OnNextButtonClick();
                 game.RunUntil(() => Multiplayer.MultiplayerState == MultiplayerStateType.RecordingExistingMatch && LevelManager.Instance != null
