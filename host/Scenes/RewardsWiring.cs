@@ -50,7 +50,10 @@ public static class RewardsWiring
             var view = Make<ChestRewardView>("RewardView" + counts[n - 1], chestScreen);
             chestScreen.Set("rewardView" + counts[n - 1], view.Set("chestRewards", ChestPanels(view, n)));
         }
-        Screen<LevelUpViewController>(rewards, "levelUpViewController", navigation);
+        // The level-up screen shows the level's rewards (up to diamonds, gold, tickets and a wheel) in panels too.
+        var levelUp = Screen<LevelUpViewController>(rewards, "levelUpViewController", navigation);
+        var levelUpRewards = Make<ChestRewardView>("LevelUpRewardView", levelUp);
+        levelUp.Set("rewardsView", levelUpRewards.Set("chestRewards", ChestPanels(levelUpRewards, 4)));
         Screen<DailyBonusViewController>(rewards, "dailyBonusViewController", navigation);
     }
 

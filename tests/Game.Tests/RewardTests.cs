@@ -304,6 +304,10 @@ public class RewardTests
             game.RunUntil(() => rewards.TopViewController is LevelUpViewController && !rewards.IsInTransition);
             Assert.True(results.gameObject.activeInHierarchy);
             Assert.Equal(5, Player.Experience.PlayerLevel);
+            // It shows the level's rewards.
+            var shown = rewards.TopViewController.GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text).ToList();
+            Assert.Contains(level5.rewardData.goldAmount.ToString(), shown);
+            Assert.Contains(level5.rewardData.diamondAmount.ToString(), shown);
             ((LevelUpViewController)rewards.TopViewController).OnContinueClick();
             game.RunUntil(() => rewards.TopViewController is PrizeWheelViewController && !rewards.IsInTransition);
             var wheel = Find<PrizeWheelInteractionController>();
