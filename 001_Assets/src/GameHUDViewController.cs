@@ -615,7 +615,7 @@ public sealed class GameHUDViewController : TSViewController
 			textMultiplayerInfoAgainst.text = TSLocalization.Instance.GetTranslation("title_recording_race_for_random");
         }
 
-        if (Singleton<MultiplayerController>.Instance.CurrentMatch == null || Singleton<MultiplayerController>.Instance.CurrentMatch.GetOtherPlayer(null) == null)
+        if (Singleton<MultiplayerController>.Instance.CurrentMatch == null)
         {
             return;
         }

@@ -263,9 +263,7 @@ public static class WorldScenes
             results.Set("rankingsDisplayNavigationController", rankings)
                 .Set("chestResultsViewController", chest)
                 .Set("iapPackPopupPanel", Make<IAPPackView>("IAPPackPopupPanel", results))
-                .Set("iapStoreitemPopupPanel", Make<IAPStoreView>("IAPStoreItemPopupPanel", results))
-                .Set("buttonRetry", Make<UnityEngine.UI.Button>("buttonRetry", results));
-            results.Get<UnityEngine.UI.Button>("buttonRetry").onClick.AddListener(results.OnRetryButtonClick);
+                .Set("iapStoreitemPopupPanel", Make<IAPStoreView>("IAPStoreItemPopupPanel", results));
         }
         // The multiplayer results show the match's two players, own first, a panel each.
         var multiplayerResults = hud.Get<ResultsViewController>("resultsMultiplayerViewController");

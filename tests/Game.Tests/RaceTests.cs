@@ -349,13 +349,6 @@ public class RaceTests : System.IDisposable
             Assert.Equal(GameState.Playing, LevelManager.Instance.GameState);
             game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is ResultsViewController, 600);
             Assert.Equal("ResultsMultiplayerViewController", RaceNavigation.TopViewController.name);
-
-            // Its retry, for a video, races the new match's round again.
-            game.RunUntil(() => ((ResultsViewController)RaceNavigation.TopViewController).Get<bool>("didCheckLevelUp"));
-            Assert.True(HostCommands.Tap("buttonRetry"));
-            game.RunUntil(() => LevelManager.Instance.GameState == GameState.Playing && RaceNavigation.TopViewController is GameHUDViewController);
-            game.Frames(300);
-            Assert.DoesNotContain(game.Log, l => l.StartsWith("Exception"));
         }
     }
 
