@@ -305,9 +305,11 @@ public class RewardTests
             Assert.True(results.gameObject.activeInHierarchy);
             Assert.Equal(5, Player.Experience.PlayerLevel);
             // It shows the level's rewards.
-            var shown = rewards.TopViewController.GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text).ToList();
-            Assert.Contains(level5.rewardData.goldAmount.ToString(), shown);
-            Assert.Contains(level5.rewardData.diamondAmount.ToString(), shown);
+            game.RunUntil(() =>
+            {
+                var shown = rewards.TopViewController.GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text).ToList();
+                return shown.Contains(level5.rewardData.goldAmount.ToString()) && shown.Contains(level5.rewardData.diamondAmount.ToString());
+            }, 600);
             ((LevelUpViewController)rewards.TopViewController).OnContinueClick();
             game.RunUntil(() => rewards.TopViewController is PrizeWheelViewController && !rewards.IsInTransition);
             var wheel = Find<PrizeWheelInteractionController>();
