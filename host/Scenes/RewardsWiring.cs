@@ -71,6 +71,19 @@ public static class RewardsWiring
         // What a chest skip without enough diamonds offers.
         Replace(levelSelection, "buyDiamondPopupView", Make<IAPInstantBuyCurrencyPopupView>("IAPInstantBuyCurrencyPopupView", levelSelection));
         Replace(levelSelection, "storeIAPPopupView", Make<IAPStoreView>("IAPStoreView", levelSelection));
+        Engine.FillPlaceholders();
+        // A slot's texts sit in the object of their state, a timed chest's countdown on its not-ready
+        // button, shown and hidden with them.
+        foreach (var slot in slots)
+        {
+            slot.Get<Text>("textTapToUnlockTime").transform.SetParent(slot.Get<GameObject>("slotTapToUnlock").transform, false);
+            slot.Get<Text>("textTimerTimeLeft").transform.SetParent(slot.Get<GameObject>("slotTimer").transform, false);
+            slot.Get<Text>("textTimerDiamondCost").transform.SetParent(slot.Get<GameObject>("slotTimer").transform, false);
+        }
+        foreach (FreeChestController chest in new FreeChestController[] { levelSelection.Get<TimeChestView>("timeChestView"), levelSelection.Get<TimeAdChestView>("adChestView") })
+        {
+            chest.Get<Text>("textCountdownForChest").transform.SetParent(chest.Get<GameObject>("chestNotReadyButton").transform, false);
+        }
     }
 
     /// A reward screen of the manager, made under the navigation in place of its placeholder.

@@ -114,6 +114,13 @@ public class RewardTests
         return (LevelSelectionViewController)Navigation.TopViewController;
     }
 
+    /// The texts a chest slot shows.
+    static string[] SlotTexts(int slot)
+    {
+        return HostCommands.Find("ChestSlot" + slot).GetComponentsInChildren<UnityEngine.UI.Text>()
+            .Where(t => t.gameObject.activeInHierarchy && t.text.Length > 0).Select(t => t.text).ToArray();
+    }
+
     [Fact]
     public void A_gold_chest_in_a_slot_is_timed_skipped_for_diamonds_and_its_ride_saved()
     {
@@ -126,11 +133,15 @@ public class RewardTests
             string ride = Sheet.Rides.GetNextLockedRideIdentifier();
             Assert.NotNull(ride);
             OpenWorldMap(game);
+            // The slot shows only its state's texts: the first gold chest's hours, then the timer and its cost.
+            Assert.Equal(new[] { "1 hours" }, SlotTexts(0));
 
             Assert.True(HostCommands.Send("ChestSlot0", "OnTapToUnlockClick", null));
             Assert.Equal(PlayerChestDataModel.SlotState.Timer, Player.Chests.GetSlot(0).slotState);
             Assert.Equal(1, Player.Chests.GetNumberOfGoldChestsOpened());
             game.Frames(2);
+            Assert.Equal("6", SlotTexts(0).Last());
+            Assert.DoesNotContain("1 hours", SlotTexts(0));
 
             // An hour's timer at 600 seconds a diamond.
             int diamonds = Diamonds;
@@ -138,6 +149,8 @@ public class RewardTests
             Assert.Equal(diamonds - 6, Diamonds);
             Assert.Equal(PlayerChestDataModel.SlotState.Empty, Player.Chests.GetSlot(0).slotState);
             Assert.NotNull(Player.RideUnlocks.GetRideById(ride));
+            game.Frames(2);
+            Assert.Empty(SlotTexts(0));
 
             RunUntilTop<ChestRewardViewController>(game);
             var chestScreen = (ChestRewardViewController)Navigation.TopViewController;
