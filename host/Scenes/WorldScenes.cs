@@ -45,13 +45,7 @@ public static class WorldScenes
             // The popup's panel, with the level's top 5, a row of texts each.
             var panel = Make<LevelSelectViewPanel>("NormalPanel", levelPopup);
             levelPopup.Set("normalPanel", panel);
-            panel.rankingGroup = new VisualRankingGroup { ranksInGroup = new VisualRankingGroup.Rank[5] };
-            for (int i = 0; i < 5; i++)
-            {
-                var row = Make<RectTransform>("Rank" + (i + 1), panel);
-                panel.rankingGroup.ranksInGroup[i] = new VisualRankingGroup.Rank().Set("rankText", Make<UnityEngine.UI.Text>("TextRank", row))
-                    .Set("nameText", Make<UnityEngine.UI.Text>("TextName", row)).Set("scoreText", Make<UnityEngine.UI.Text>("TextScore", row));
-            }
+            panel.rankingGroup = TopFive(panel);
             // The world map's own limited-time offer buttons and their popups, in place of the placeholder.
             UnityEngine.Object.DestroyImmediate(levelSelection.Get<LimitedTimeOfferView>("timedPackView").gameObject);
             var offers = Make<LimitedTimeOfferView>("LimitedTimeOfferView", levelSelection);
@@ -251,13 +245,7 @@ public static class WorldScenes
         var rankings = Make<TSNavigationController>("RankingsNavigationController", navigation);
         var rankingsScreen = Make<RankingsDisplayViewController>("RankingsDisplayViewController", rankings);
         rankings.rootViewController = rankingsScreen;
-        rankingsScreen.Set("rankingGroup", new VisualRankingGroup { ranksInGroup = new VisualRankingGroup.Rank[5] });
-        for (int i = 0; i < 5; i++)
-        {
-            var row = Make<RectTransform>("Rank" + (i + 1), rankingsScreen);
-            rankingsScreen.Get<VisualRankingGroup>("rankingGroup").ranksInGroup[i] = new VisualRankingGroup.Rank().Set("rankText", Make<UnityEngine.UI.Text>("TextRank", row))
-                .Set("nameText", Make<UnityEngine.UI.Text>("TextName", row)).Set("scoreText", Make<UnityEngine.UI.Text>("TextScore", row));
-        }
+        rankingsScreen.Set("rankingGroup", TopFive(rankingsScreen));
         foreach (var results in navigation.GetComponentsInChildren<ResultsViewController>(true))
         {
             results.Set("rankingsDisplayNavigationController", rankings)
@@ -327,5 +315,18 @@ public static class WorldScenes
         // The rankings' and the rewards' navigations stay, their screens hidden until pushed.
         rankings.gameObject.SetActive(true);
         rewardNavigation.gameObject.SetActive(true);
+    }
+
+    /// A top 5 of rows under the parent, each row a rank, a name and a score text.
+    static VisualRankingGroup TopFive(Component parent)
+    {
+        var group = new VisualRankingGroup { ranksInGroup = new VisualRankingGroup.Rank[5] };
+        for (int i = 0; i < 5; i++)
+        {
+            var row = Make<RectTransform>("Rank" + (i + 1), parent);
+            group.ranksInGroup[i] = new VisualRankingGroup.Rank().Set("rankText", Make<UnityEngine.UI.Text>("TextRank", row))
+                .Set("nameText", Make<UnityEngine.UI.Text>("TextName", row)).Set("scoreText", Make<UnityEngine.UI.Text>("TextScore", row));
+        }
+        return group;
     }
 }
