@@ -347,6 +347,7 @@ public sealed class GameHUDViewController : TSViewController
             if(TutorialManager.TutorialState == TutorialType.Tutorial_7_Powerup)
             {
                 buttonPowerupTutorial.SetActive(false);
+                TutorialManager.TutorialState = 15;
             }
         }
         else

@@ -1128,6 +1128,7 @@ public sealed class SelectionViewController : TSViewController
         if (TutorialManager.TutorialState == 11)
         {
             Singleton<TutorialManager>.Instance.HideStep("step_11");
+            TutorialManager.TutorialState = 12;
         }
 
         PackHighlightEffect.SetHighlightEffect(false);
@@ -1140,6 +1141,7 @@ public sealed class SelectionViewController : TSViewController
         if (TutorialManager.TutorialState == 11)
         {
             Singleton<TutorialManager>.Instance.HideStep("step_11");
+            TutorialManager.TutorialState = 12;
         }
 
         PackHighlightEffect.SetHighlightEffect(false);
@@ -1169,6 +1171,10 @@ public sealed class SelectionViewController : TSViewController
         PackHighlightEffect.SetHighlightEffect(true);
         selectionBoostView.Hide();
         selectionBoostView.OnBoostViewCloseRequest -= OnBoostViewCloseRequest;
+        if (TutorialManager.TutorialState == 12)
+        {
+            Singleton<TutorialManager>.Instance.ShowStep("step_13", 13);
+        }
     }
 
     public void HideRecommendedBoostView()

@@ -109,10 +109,12 @@ public class MenuTests
     }
 
     [Fact]
-    public void The_first_race_finished_guides_through_its_results_and_the_world_map_to_the_ride_screen()
+    public void The_guides_followed_without_the_skip_lead_through_level_2_to_the_end_of_the_tutorial()
     {
+        string dataDir;
         using (var game = StartNewPlayer())
         {
+            dataDir = game.DataDir;
             var tutorial = Menu.Get<TutorialViewController>("tutorialCharacterSelectViewController");
             RunUntilShown(game, tutorial);
             tutorial.OnMaleButtonClick();
@@ -121,6 +123,8 @@ public class MenuTests
             game.RunUntil(() => Singleton<TutorialManager>.Instance.IsShowing("step_3"));
             HostCommands.Send("step_3", "OkButtonPressed", null);
             game.RunUntil(() => LevelManager.Instance.GameState == GameState.Playing);
+            // A time raced, so level 1 counts as played and level 2 opens.
+            game.Frames(60);
             Assert.True(HostCommands.Send("FinishLine", "OnTriggerEnter", "PhysicalPlayer"));
             var race = LevelManager.Instance.gameHUDViewController.NavigationController;
             game.RunUntil(() =>
@@ -136,7 +140,33 @@ public class MenuTests
             RunUntilShown(game, Menu.Get<LevelSelectionViewController>("levelSelectionViewController"));
             Assert.True(HostCommands.Tap("Level 2"));
             game.RunUntil(() => Singleton<TutorialManager>.Instance.IsShowing("step_9"));
-            Assert.False(Player.didPlayTutorial);
+            // The ride screen's guides go from a stat raised by video to its Back, then level 2 is started again.
+            var rides = Menu.Get<SelectionViewController>("selectionViewController");
+            RunUntilShown(game, rides);
+            HostCommands.Send("step_9", "OkButtonPressed", null);
+            rides.PurchaseStatWithAd(1);
+            game.RunUntil(() => Singleton<TutorialManager>.Instance.IsShowing("step_13"));
+            rides.Back();
+            RunUntilShown(game, Menu.Get<LevelSelectionViewController>("levelSelectionViewController"));
+            Assert.True(HostCommands.Tap("Level 2"));
+            RunUntilShown(game, rides);
+            Assert.True(HostCommands.Tap("ButtonSelectionStart"));
+            // The power-up screen's guide gives a power-up; its use in the race leads to the diamond's guide.
+            game.RunUntil(() => Singleton<TutorialManager>.Instance.IsShowing("step_14"));
+            var powerups = Object.FindObjectOfType<PowerupViewController>();
+            powerups.OnBuyDiamondsButtonClicked(powerups.Get<System.Collections.Generic.List<DataPowerup>>("activePowerupData").FindIndex(p => p.isConsumable));
+            game.RunUntil(() => LevelManager.Instance.GameState == GameState.Playing);
+            LevelManager.Instance.gameHUDViewController.OnButtonPowerupPressTutorial(true);
+            game.RunUntil(() => TutorialManager.TutorialState == 15);
+            Assert.True(HostCommands.Send("Pickup#1", "OnTriggerEnter", "PhysicalPlayer"));
+            Assert.True(Singleton<TutorialManager>.Instance.IsShowing("step_16"));
+            Assert.True(HostCommands.Send("FinishLine", "OnTriggerEnter", "PhysicalPlayer"));
+            game.RunUntil(() => Player.didPlayTutorial);
+            Assert.Equal(-1, TutorialManager.TutorialState);
+        }
+        using (var game = GameSession.Start(dataDir))
+        {
+            Assert.True(Player.didPlayTutorial);
         }
     }
 
