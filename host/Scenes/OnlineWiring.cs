@@ -35,7 +35,7 @@ public static class OnlineWiring
                 dailyChallenge.Get<UnityEngine.UI.Text>(text).transform.SetParent(notice, false);
             }
             // Its own popup for diamonds, shown over it.
-            dailyChallenge.Set("instantBuyDiamondPopupView", Make<IAPInstantBuyCurrencyPopupView>("IAPInstantBuyCurrencyPopupView", dailyChallenge));
+            dailyChallenge.Set("instantBuyDiamondPopupView", StoreWiring.InstantBuyPopup(dailyChallenge));
 
             // Signs a player with a stored login token back in to Facebook at start; it outlives
             // the scene, so the menu makes it only when none is left from an earlier load.

@@ -72,7 +72,7 @@ public static class RewardsWiring
         Replace(levelSelection, "raceChestView", Make<RaceChestView>("RaceChestView", levelSelection).Set("chestType", ChestType.Race));
         Replace(levelSelection, "adChestView", Make<TimeAdChestView>("AdChestView", levelSelection).Set("chestType", ChestType.Time));
         // What a chest skip without enough diamonds offers.
-        Replace(levelSelection, "buyDiamondPopupView", Make<IAPInstantBuyCurrencyPopupView>("IAPInstantBuyCurrencyPopupView", levelSelection));
+        Replace(levelSelection, "buyDiamondPopupView", StoreWiring.InstantBuyPopup(levelSelection));
         Replace(levelSelection, "storeIAPPopupView", Make<IAPStoreView>("IAPStoreView", levelSelection));
         Engine.FillPlaceholders();
         // A slot's texts sit in the object of their state, a timed chest's countdown on its not-ready

@@ -20,7 +20,7 @@ public static class StoreWiring
         SelectionViewController selection = mainMenu.Get<SelectionViewController>("selectionViewController");
         selection.Set("storeViewController", store);
         mainMenu.Get<LevelSelectionViewController>("levelSelectionViewController").Set("storeViewController", store);
-        selection.Set("instantBuyCurrencyPopupView", Make<IAPInstantBuyCurrencyPopupView>("IAPInstantBuyCurrencyPopupView", selection))
+        selection.Set("instantBuyCurrencyPopupView", InstantBuyPopup(selection))
             .Set("storeIAPPopupView", Make<IAPStoreView>("IAPStoreView", selection))
             .Set("iapPackView", Make<IAPPackView>("IAPPackView", selection))
             .Set("packPreviewView", PackPreview(selection))
@@ -74,6 +74,15 @@ public static class StoreWiring
         return preview;
     }
 
+    /// A not-enough-diamonds popup, with the two purchase buttons of its diamond offer.
+    internal static IAPInstantBuyCurrencyPopupView InstantBuyPopup(Component parent)
+    {
+        var popup = Make<IAPInstantBuyCurrencyPopupView>("IAPInstantBuyCurrencyPopupView", parent);
+        FillNested(popup, "buttonBuyWithMoney");
+        FillNested(popup, "buttonBuyWithDiscount");
+        return popup;
+    }
+
     /// The promo popups shown on return to the menu: the pack preview popup with its pack view.
     static PromoScreenShower BuildPromoShower(Component parent)
     {
@@ -102,7 +111,7 @@ public static class StoreWiring
         var handler = Make<StoreTableViewHandler>("StoreTableViewHandler", store);
         var cell = Make<StoreTableViewCell>("StoreTableViewCell", handler);
         var packCell = Make<StoreTableViewCell>("StorePackTableViewCell", handler);
-        handler.instantBuyDiamondsPopupView = Make<IAPInstantBuyCurrencyPopupView>("IAPInstantBuyCurrencyPopupView", store);
+        handler.instantBuyDiamondsPopupView = InstantBuyPopup(store);
         handler.storeIAPPopupView = Make<IAPStoreView>("IAPStoreView", store);
         handler.Set("storeViewController", store)
             .Set("cellPrefab", cell)

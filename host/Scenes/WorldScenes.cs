@@ -38,7 +38,7 @@ public static class WorldScenes
             levelPopup.transform.SetParent(navigation.transform, false);
             // The early unlock's popups for diamonds are its own, shown over the popup (the world map is hidden).
             levelPopup.Set("earlyunlockPanel", Make<EarlyUnlockNextLevelViewPanel>("EarlyUnlockPanel", levelPopup)
-                    .Set("instantBuyCurrencyView", Make<IAPInstantBuyCurrencyPopupView>("IAPInstantBuyCurrencyPopupView", levelPopup))
+                    .Set("instantBuyCurrencyView", StoreWiring.InstantBuyPopup(levelPopup))
                     .Set("storeIAPPopupView", Make<IAPStoreView>("IAPStoreView", levelPopup)))
                 .Set("selectionViewController", mainMenu.Get<SelectionViewController>("selectionViewController"));
             levelSelection.Set("packIAPPopupView", Make<IAPPackView>("IAPPackView", levelSelection));
@@ -237,7 +237,7 @@ public static class WorldScenes
             }
         }
         // Its own popups for too few diamonds, shown over it.
-        powerups.Set("instantBuyDiamondsView", Make<IAPInstantBuyCurrencyPopupView>("IAPInstantBuyCurrencyPopupView", powerups))
+        powerups.Set("instantBuyDiamondsView", StoreWiring.InstantBuyPopup(powerups))
             .Set("storeIAPPopupView", Make<IAPStoreView>("IAPStoreView", powerups));
         // The results screens go on to one chest screen beside them; each shows its own offer popups.
         var chest = Make<ChestResultViewController>("ChestResultViewController", navigation);

@@ -392,6 +392,7 @@ public class OnlineTests : IDisposable
             Assert.Equal(0, (int)Player.Currencies.currencyData.diamondAmount);
             game.Frames(2);
             Assert.True(screen.Get<IAPInstantBuyCurrencyPopupView>("instantBuyDiamondPopupView").IsShowing);
+            Assert.Equal("NOT ENOUGH DIAMONDS", screen.Get<IAPInstantBuyCurrencyPopupView>("instantBuyDiamondPopupView").Get<UnityEngine.UI.Text>("titleText").text);
         }
     }
 

@@ -304,6 +304,11 @@ public class RaceTests : System.IDisposable
             var offer = early.Get<IAPStoreView>("storeIAPPopupView");
             var instantBuy = early.Get<IAPInstantBuyCurrencyPopupView>("instantBuyCurrencyView");
             Assert.True(offer.IsShowing ? offer.gameObject.activeInHierarchy : instantBuy.IsShowing && instantBuy.gameObject.activeInHierarchy);
+            // Once the limited diamond offer is over, the diamond popup with its own offer.
+            offer.Hide();
+            Player.CooldownTimes.SetCooldown("limited_offer_diamonds", System.DateTime.MinValue);
+            early.OnUnlockLevelWithDiamondsButtonClicked();
+            Assert.Equal("NOT ENOUGH DIAMONDS", instantBuy.Get<UnityEngine.UI.Text>("titleText").text);
             Player.Currencies.AddDiamonds(GameController.DataSheet.Settings.GetInt("level_unlock_diamond_cost"), "test", "test");
             early.OnUnlockLevelWithDiamondsButtonClicked();
             game.RunUntil(() => !Find<WorldLevelNode>("Level 4").Locked);
@@ -468,6 +473,11 @@ public class RaceTests : System.IDisposable
             // The screen's own popup offers diamonds.
             game.Frames(2);
             Assert.True(screen.Get<IAPStoreView>("storeIAPPopupView").IsShowing || screen.Get<IAPInstantBuyCurrencyPopupView>("instantBuyDiamondsView").IsShowing);
+            // Once the limited diamond offer is over, the diamond popup with its own offer.
+            screen.Get<IAPStoreView>("storeIAPPopupView").Hide();
+            Player.CooldownTimes.SetCooldown("limited_offer_diamonds", System.DateTime.MinValue);
+            screen.OnBuyDiamondsButtonClicked(0);
+            Assert.Equal("NOT ENOUGH DIAMONDS", screen.Get<IAPInstantBuyCurrencyPopupView>("instantBuyDiamondsView").Get<UnityEngine.UI.Text>("titleText").text);
         }
     }
 

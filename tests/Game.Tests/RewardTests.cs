@@ -195,6 +195,11 @@ public class RewardTests
             game.Frames(30);
             Assert.True(worldMap.Get<IAPInstantBuyCurrencyPopupView>("buyDiamondPopupView").IsShowing
                 || worldMap.Get<IAPStoreView>("storeIAPPopupView").IsShowing);
+            // Once the limited diamond offer is over, the diamond popup with its own offer.
+            worldMap.Get<IAPStoreView>("storeIAPPopupView").Hide();
+            Player.CooldownTimes.SetCooldown("limited_offer_diamonds", DateTime.MinValue);
+            Assert.True(HostCommands.Send("ChestSlot0", "OnTimerClick", null));
+            Assert.Equal("NOT ENOUGH DIAMONDS", worldMap.Get<IAPInstantBuyCurrencyPopupView>("buyDiamondPopupView").Get<UnityEngine.UI.Text>("titleText").text);
         }
         finally
         {

@@ -199,6 +199,7 @@ public class StoreTests
             game.Frames(30);
             var instantBuy = handler.instantBuyDiamondsPopupView;
             Assert.True(instantBuy.IsShowing);
+            Assert.Equal("NOT ENOUGH DIAMONDS", instantBuy.Get<UnityEngine.UI.Text>("titleText").text);
             Assert.Equal(gold, Gold);
             Assert.Equal(0, Diamonds);
 
