@@ -222,13 +222,13 @@ public class RewardTests
             RunUntilTop<ChestRewardViewController>(game);
             var chestScreen = (ChestRewardViewController)Navigation.TopViewController;
             int goldAfterChest = Gold;
-            chestScreen.OnOpenChestClick();
+            Assert.True(HostCommands.Tap("buttonChest"));
             game.Frames(300);
             // The opened chest shows the amounts it gave.
             Assert.Contains(chestScreen.GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.text.Length > 0 && t.text.All(char.IsDigit));
             // The doubler grants the chest's gold again (its XP too).
             Assert.Equal(goldAfterChest - gold, (int)chestScreen.Get<DataReward>("rewardDoublerDataObject").goldAmount);
-            chestScreen.OnDoubleRewardsButtonClick();
+            Assert.True(HostCommands.Tap("buttonDoubleRewards"));
             game.RunUntil(() => Gold != goldAfterChest || goldAfterChest == gold);
             Assert.Equal(gold + 2 * (goldAfterChest - gold), Gold);
             game.RunUntil(() =>
