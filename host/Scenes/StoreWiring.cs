@@ -34,6 +34,11 @@ public static class StoreWiring
         var table = selection.Get<SelectableTableViewHandler>("tableView");
         table.Get<SelectableTableViewCell>("cellPrefab").gameObject.SetActive(false);
         table.Get<SelectableTableViewCell>("packCellPrefab").gameObject.SetActive(false);
+        // A cell's sale text sits in its sale banner, shown and hidden with it.
+        foreach (var cell in new[] { table.Get<SelectableTableViewCell>("cellPrefab"), table.Get<SelectableTableViewCell>("packCellPrefab") })
+        {
+            cell.Get<UnityEngine.UI.Text>("textOnSale").transform.SetParent(cell.Get<GameObject>("onSaleBanner").transform, false);
+        }
         // The ride screen's Start, a button as the scene wires it. A menu built again finds the
         // selection screen of the one before, its Start already wired.
         var start = selection.Get<SelectionStartController>("selectionStartController");

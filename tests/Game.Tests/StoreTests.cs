@@ -347,6 +347,8 @@ public class StoreTests
             var packCell = table.Get<System.Collections.Generic.List<DataSelectable>>("selectables").First(d => d.cellPackIndex == 1);
             // Its cell's sale banner reads the discount, translated.
             Assert.Contains(Object.FindObjectsOfType<SelectableTableViewCell>(), c => c.Data == packCell && c.Get<UnityEngine.UI.Text>("textOnSale").text == "-50%");
+            // No ride of the data sheet is on sale: no cell reads SALE.
+            Assert.DoesNotContain("\"SALE\"", HostCommands.Look());
             table.OnCellClicked(packCell);
             game.Frames(5);
             var packView = selection.Get<IAPPackView>("iapPackView");
