@@ -50,11 +50,17 @@ public static class RewardsWiring
             var view = Make<ChestRewardView>("RewardView" + counts[n - 1], chestScreen);
             chestScreen.Set("rewardView" + counts[n - 1], view.Set("chestRewards", ChestPanels(view, n)));
         }
-        // A tap on a chest (its hit area's button) opens it; the double-rewards button doubles the reward by video.
-        Engine.FillPlaceholders();
-        foreach (var chest in new[] { "time", "race", "bronze", "silver", "gold" }.Select(c => chestScreen.Get<ChestContainerObject>(c)).Distinct())
+        // A chest of its own for each kind; a tap on it (its hit area's button) opens it, and the
+        // double-rewards button doubles the reward by video.
+        string[] chests = { "time", "race", "bronze", "silver", "gold" };
+        foreach (string chest in chests)
         {
-            chest.buttonChest.Get<Button>("owningButton").onClick.AddListener(chestScreen.OnOpenChestClick);
+            chestScreen.Set(chest, Make<ChestContainerObject>(chest, chestScreen));
+        }
+        Engine.FillPlaceholders();
+        foreach (string chest in chests)
+        {
+            chestScreen.Get<ChestContainerObject>(chest).buttonChest.Get<Button>("owningButton").onClick.AddListener(chestScreen.OnOpenChestClick);
         }
         chestScreen.Get<GameObject>("buttonDoubleRewards").AddComponent<Button>().onClick.AddListener(chestScreen.OnDoubleRewardsButtonClick);
         // The level-up screen shows the level's rewards (up to diamonds, gold, tickets and a wheel) in panels too.

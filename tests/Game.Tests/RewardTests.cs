@@ -484,6 +484,11 @@ public class RewardTests
             Assert.True(HostCommands.Send("RaceChestView", "OnReadyClick", null));
             Assert.Equal(0, (int)Player.Chests.racesCount);
             RunUntilTop<ChestRewardViewController>(game);
+            // Only the free chests' rewards double by video.
+            var chestScreen = (ChestRewardViewController)Navigation.TopViewController;
+            chestScreen.OnOpenChestClick();
+            game.Frames(300);
+            Assert.False(chestScreen.Get<GameObject>("buttonDoubleRewards").activeSelf);
             CloseChestScreen(game);
 
             // The ad chest: ready once the world map has found a video; the video opens it.
