@@ -136,22 +136,39 @@ public static class HostCommands
         }
     }
 
-    /// The shown screen of each navigation with its labels, then the active objects a tap reaches and
+    /// The shown screen of each navigation with its labels, the tutorial step that shows and the
+    /// popups shown over the screens (each with its labels), then the active objects a tap reaches and
     /// the cells of the lists (which a scene-wired button sends to), each with the NAME#N
     /// that reaches it where the name is shared and the labels under it.
     public static string Look()
     {
         var text = new StringBuilder();
+        Func<GameObject, bool> untapped = label => ExecuteEvents.GetEventHandler<IPointerClickHandler>(label) == null;
         foreach (TSNavigationController navigation in Object.FindObjectsOfType<TSNavigationController>())
         {
             TSViewController screen = navigation.TopViewController;
             if (screen != null && screen.gameObject.activeInHierarchy && !(screen is TSNavigationController))
             {
-                text.AppendLine("screen " + screen.name + Labels(screen.gameObject, label =>
-                    ExecuteEvents.GetEventHandler<IPointerClickHandler>(label) == null));
+                text.AppendLine("screen " + screen.name + Labels(screen.gameObject, untapped));
+            }
+        }
+        foreach (TutorialStep step in Object.FindObjectsOfType<TutorialStep>())
+        {
+            if (step.gameObject.activeInHierarchy && Singleton<TutorialManager>.Instance.IsShowing(step.Get<string>("identifier")))
+            {
+                text.AppendLine("step " + step.Get<string>("identifier") + Labels(step.gameObject, untapped));
             }
         }
         List<GameObject> shown = Hierarchy().ToList();
+        var popups = new List<Transform>();
+        foreach (GameObject popup in shown.Where(o => o.GetComponents<MonoBehaviour>().Any(IsPopupShown)))
+        {
+            if (!popups.Any(outer => popup.transform.IsChildOf(outer)))
+            {
+                popups.Add(popup.transform);
+                text.AppendLine("popup " + popup.name + Labels(popup, untapped));
+            }
+        }
         foreach (GameObject target in shown)
         {
             List<GameObject> named = shown.Where(o => o.name == target.name).ToList();
@@ -164,6 +181,14 @@ public static class HostCommands
             }
         }
         return text.ToString();
+    }
+
+    /// A popup shown over a screen: one of PopupController's (active only while shown), or a view that
+    /// tells it shows (IsShowing: the offer, pack, currency and try-out popups).
+    static bool IsPopupShown(MonoBehaviour view)
+    {
+        PropertyInfo showing = view.GetType().GetProperty("IsShowing", typeof(bool));
+        return view is PopupViewController || showing != null && (bool)showing.GetValue(view);
     }
 
     static string Labels(GameObject root, Func<GameObject, bool> shows)

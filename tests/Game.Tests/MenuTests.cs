@@ -186,8 +186,9 @@ public class MenuTests
             Assert.Equal("CH_Girl", (string)Player.CharacterSkinSelections.mainSelectedSkin.identifier);
             game.Frames(30);
             tutorial.OnContinueButtonClick();
-            // The first race's guide holds its countdown until the guide's OK.
+            // The first race's guide holds its countdown until the guide's OK, and look tells it.
             game.RunUntil(() => Singleton<TutorialManager>.Instance.IsShowing("step_3"));
+            Assert.Contains("step step_3", HostCommands.Look());
             Assert.True(HostCommands.Send("step_3", "OkButtonPressed", null));
             game.RunUntil(() => LevelManager.Instance != null && LevelManager.Instance.GameState == GameState.Playing);
             Assert.Equal(1, (int)Player.selectedLevelIndex);

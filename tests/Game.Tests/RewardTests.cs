@@ -444,6 +444,7 @@ public class RewardTests
             var popup = StartLevelWithoutTickets(game);
             Assert.IsType<MoreTicketsPopupController>(popup);
             game.Frames(30);
+            Assert.Contains("popup " + TicketUtil.C_POPUP_MORE_TICKETS, HostCommands.Look());
             Assert.True(HostCommands.Send(TicketUtil.C_POPUP_MORE_TICKETS, "OnNo", null));
             RunUntilTop<StoreViewController>(game);
             game.RunUntil(() => !popup.gameObject.activeSelf);
