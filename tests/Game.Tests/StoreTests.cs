@@ -135,7 +135,7 @@ public class StoreTests
     }
 
     [Fact]
-    public void On_return_to_the_menu_the_promos_show_in_turn_pack_preview_then_rate()
+    public void On_return_to_the_menu_the_promos_show_in_turn_pack_preview_then_rate_then_app_promo()
     {
         using (var game = StartAfterTutorial())
         {
@@ -157,13 +157,21 @@ public class StoreTests
             Assert.True(Player.HasSeenUserRateAppToday);
             Assert.Equal(2, Player.PromotypeToShowIndex);
 
-            // The player rates; at the rate promo's next turn, on a later day, the pack preview shows in its place.
+            // The player rates; the app promo has its turn next.
             rate.OnPlayClicked();
             game.Frames(60);
+            ReturnToMenu(game);
+            AppPromoViewController app = null;
+            game.RunUntil(() => (app = Object.FindObjectOfType<AppPromoViewController>()) != null && !app.NavigationController.IsInTransition);
+            Assert.Equal(3, Player.PromotypeToShowIndex);
+            app.OnNoThanksClicked();
+            game.Frames(60);
+
+            // At the rate promo's next turn, on a later day, the app promo shows in its place.
             Player.HasSeenUserRateAppToday = false;
             Player.PromotypeToShowIndex = 1;
             ReturnToMenu(game);
-            ClosePackPreview(game);
+            game.RunUntil(() => Object.FindObjectOfType<AppPromoViewController>() != null);
             Assert.Null(Object.FindObjectOfType<RateAppPromoViewController>());
         }
     }
