@@ -416,7 +416,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Settings_open_the_privacy_and_terms_links_and_offer_restore_purchases_on_iOS_only()
+    public void Settings_open_the_privacy_and_terms_links_offer_restore_purchases_on_iOS_only_and_no_Facebook_connect_offline()
     {
         using (var game = StartAfterTutorial())
         {
@@ -427,6 +427,12 @@ public class MenuTests
             settings.OnTermsOfUseButtonClick();
             Assert.Contains(game.Log, l => l.StartsWith("Log: OpenURL: ") && l.Contains("privacy-policy"));
             Assert.Contains(game.Log, l => l.StartsWith("Log: OpenURL: ") && l.Contains("terms-of-use"));
+
+            // Without a server there is no network: Facebook connect shows the no-internet popup and signs in no one.
+            Assert.True(HostCommands.Send("SettingsViewController", "OnConnectWithFacebookButtonClick", null));
+            game.RunUntil(() => HostCommands.Look().Contains("popup error_nointernet"));
+            Assert.False(SocialNetworkWrapper.Instance.IsLoggedInToNetwork(TSSocialNetwork.Facebook));
+            Assert.True(HostCommands.Send("error_nointernet", "OnClose", null));
 
             // Restoring is the App Store's: elsewhere its button is hidden.
             Assert.NotEqual(RuntimePlatform.IPhonePlayer, Application.platform);

@@ -567,6 +567,8 @@ public class RaceTests : System.IDisposable
     [Fact]
     public void After_a_finish_double_coins_by_video_pays_the_race_gold_again_and_next_returns_to_the_world_map_with_the_next_level_open()
     {
+        // A video needs a network: the game's server is set.
+        using var server = TestServer.Start();
         using (var game = StartPastTutorial())
         {
             StartLevel(2);

@@ -289,6 +289,8 @@ public class RewardTests
     [Fact]
     public void A_race_reaching_level_five_shows_the_level_up_over_its_results_then_spins_its_prize_wheel()
     {
+        // A video needs a network: the game's server is set.
+        using var server = TestServer.Start();
         var game = StartAtMenu();
         try
         {
@@ -438,6 +440,8 @@ public class RewardTests
     [Fact]
     public void Without_tickets_the_more_tickets_popup_leads_to_the_store_or_to_a_race_for_a_video()
     {
+        // A video needs a network: the game's server is set.
+        using var server = TestServer.Start();
         var game = StartAtMenu();
         try
         {
@@ -466,6 +470,8 @@ public class RewardTests
     [Fact]
     public void The_race_chest_opens_after_its_races_and_the_ad_chest_after_a_video()
     {
+        // A video needs a network: the game's server is set.
+        using var server = TestServer.Start();
         var game = StartAtMenu();
         try
         {

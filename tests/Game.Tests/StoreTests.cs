@@ -60,11 +60,11 @@ public class StoreTests
             Player.Currencies.AddDiamonds(25, "test", "test");
             gold = Gold;
             diamonds = Diamonds;
-            // The fifth of the store's cells, as `look` lists them, sells gold for diamonds.
-            var item = HostCommands.Find("StoreTableViewCell#5").GetComponent<StoreTableViewCell>().Get<StoreProductData>("cachedData");
+            // The fourth of the store's cells, as `look` lists them without a network (no video cell), sells gold for diamonds.
+            var item = HostCommands.Find("StoreTableViewCell#4").GetComponent<StoreTableViewCell>().Get<StoreProductData>("cachedData");
             Assert.Equal("gold", item.category);
             Assert.Equal(10, (int)item.diamondCost);
-            Assert.True(HostCommands.Send("StoreTableViewCell#5", "OnPurchaseClicked", null));
+            Assert.True(HostCommands.Send("StoreTableViewCell#4", "OnPurchaseClicked", null));
             game.Frames(120);
             Assert.Equal(diamonds - 10, Diamonds);
             Assert.Equal(gold + 1000, Gold);
@@ -240,6 +240,8 @@ public class StoreTests
     [Fact]
     public void The_store_video_rewards_once_then_waits_out_its_cooldown()
     {
+        // A video needs a network: the game's server is set.
+        using var server = TestServer.Start();
         using (var game = StartAfterTutorial())
         {
             OpenStore(game);
@@ -296,6 +298,8 @@ public class StoreTests
     [Fact]
     public void A_ride_unlockable_by_video_is_unlocked_for_free_after_the_video()
     {
+        // A video needs a network: the game's server is set.
+        using var server = TestServer.Start();
         using (var game = StartAfterTutorial())
         {
             var selection = OpenRideSelection(game);
@@ -439,6 +443,8 @@ public class StoreTests
     [Fact]
     public void A_locked_ride_tried_out_after_a_video_is_raced_then_offered_and_bought_with_diamonds()
     {
+        // A video needs a network: the game's server is set.
+        using var server = TestServer.Start();
         using (var game = StartAfterTutorial())
         {
             var selection = OpenRideSelectionForLevel(game, 1);

@@ -13,7 +13,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             targetFrameRate = -1;
-            internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         }
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
@@ -76,7 +75,16 @@ namespace UnityEngine
             get { return "com.example.game"; }
         }
 
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        /// A network where the game's server is set (GAME_SERVER_URL), none where it is unset.
+        public static NetworkReachability internetReachability
+        {
+            get
+            {
+                return string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL"))
+                    ? NetworkReachability.NotReachable
+                    : NetworkReachability.ReachableViaLocalAreaNetwork;
+            }
+        }
 
         public static SystemLanguage systemLanguage
         {
