@@ -210,6 +210,8 @@ public class RewardTests
     [Fact]
     public void The_free_timed_chest_opens_once_per_cooldown_and_its_reward_doubles_by_video()
     {
+        // A video needs a network: the game's server is set.
+        using var server = TestServer.Start();
         var game = StartAtMenu();
         try
         {
