@@ -126,6 +126,7 @@ public sealed class ChestRewardViewController : TSViewController
 
         isReadyToContinue = false;
         isReadyToShowDoubleRewardsButton = false;
+        SetAdAvailability(isAdAvailable);
         doubleRewardsFadeInEffect.ResetTweensManual();
         doubleRewardsTextFadeInEffect.ResetTweensManual();
     }

@@ -63,6 +63,8 @@ public static class RewardsWiring
             chestScreen.Get<ChestContainerObject>(chest).buttonChest.Get<Button>("owningButton").onClick.AddListener(chestScreen.OnOpenChestClick);
         }
         chestScreen.Get<GameObject>("buttonDoubleRewards").AddComponent<Button>().onClick.AddListener(chestScreen.OnDoubleRewardsButtonClick);
+        // It shows only once the screen has found it allowed.
+        chestScreen.Get<GameObject>("buttonDoubleRewards").SetActive(false);
         // The level-up screen shows the level's rewards (up to diamonds, gold, tickets and a wheel) in panels too.
         var levelUp = Screen<LevelUpViewController>(rewards, "levelUpViewController", navigation);
         var levelUpRewards = Make<ChestRewardView>("LevelUpRewardView", levelUp);

@@ -224,6 +224,8 @@ public class RewardTests
             RunUntilTop<ChestRewardViewController>(game);
             var chestScreen = (ChestRewardViewController)Navigation.TopViewController;
             int goldAfterChest = Gold;
+            // The double shows only once the chest is opened.
+            Assert.False(HostCommands.Tap("buttonDoubleRewards"));
             Assert.True(HostCommands.Tap("buttonChest"));
             game.Frames(300);
             // The opened chest shows the amounts it gave.
@@ -489,12 +491,18 @@ public class RewardTests
             Assert.Equal(diamonds, Diamonds);
             Assert.False(SingleSceneSingleton<RewardManager>.Instance.RewardScreenIsShowing);
 
+            // The free chest opened, its double left unused.
+            Assert.True(HostCommands.Send("TimeChestView", "OnReadyClick", null));
+            RunUntilTop<ChestRewardViewController>(game);
+            CloseChestScreen(game);
+
             Player.Chests.IncrementRaceCount();
             Assert.True(HostCommands.Send("RaceChestView", "OnReadyClick", null));
             Assert.Equal(0, (int)Player.Chests.racesCount);
             RunUntilTop<ChestRewardViewController>(game);
             // Only the free chests' rewards double by video.
             var chestScreen = (ChestRewardViewController)Navigation.TopViewController;
+            Assert.False(chestScreen.Get<GameObject>("buttonDoubleRewards").activeSelf);
             chestScreen.OnOpenChestClick();
             game.Frames(300);
             Assert.False(chestScreen.Get<GameObject>("buttonDoubleRewards").activeSelf);
