@@ -176,9 +176,9 @@ public sealed class PowerupViewController : TSViewController
 		}
 
 
+		container.objectDiscountBanner.SetActive(!string.IsNullOrEmpty(powerup.saleBanner));
 		if (!string.IsNullOrEmpty(powerup.saleBanner))
 		{
-			container.objectDiscountBanner.SetActive(!string.IsNullOrEmpty(powerup.saleBanner));
 			container.textDiscount.text = powerup.saleBanner;
 		}
 

@@ -235,10 +235,16 @@ public static class WorldScenes
             {
                 button.transform.SetParent(offer.buttonContainer.transform, false);
             }
+            // Its sale text sits in its sale banner.
+            offer.textDiscount.transform.SetParent(offer.objectDiscountBanner.transform, false);
         }
         // Its own popups for too few diamonds, shown over it.
         powerups.Set("instantBuyDiamondsView", StoreWiring.InstantBuyPopup(powerups))
             .Set("storeIAPPopupView", Make<IAPStoreView>("IAPStoreView", powerups));
+        // The out-of-lives screen's too, for its refill by diamonds.
+        var outOfLives = hud.Get<OutOfLivesViewController>("outOfLivesViewController");
+        outOfLives.Set("instantBuyDiamondPopupView", StoreWiring.InstantBuyPopup(outOfLives))
+            .Set("storeIAPPopupView", Make<IAPStoreView>("IAPStoreView", outOfLives));
         // The results screens go on to one chest screen beside them; each shows its own offer popups.
         var chest = Make<ChestResultViewController>("ChestResultViewController", navigation);
         // Their Rankings button pushes a navigation of its own, whose one screen shows a top 5.

@@ -444,6 +444,17 @@ public class RaceTests : System.IDisposable
             var offers = screen.Get<System.Collections.Generic.List<DataPowerup>>("activePowerupData");
             offers.Clear();
             offers.AddRange(new[] { "PU_SuperTurbo", "PU_Shield", "PU_CoinDoubler" }.Select(type => GameController.DataSheet.Powerups.data.First(p => p.type == type)));
+            // The sale banner shows on an offer the sheet puts on sale, and only there.
+            var showOffer = typeof(PowerupViewController).GetMethod("UpdatePowerup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var slot = screen.Get<PowerupViewController.PowerupContainer>("powerupTwo");
+            var onSale = GameController.DataSheet.Powerups.data.First(p => !string.IsNullOrEmpty(p.saleBanner));
+            offers[1] = onSale;
+            showOffer.Invoke(screen, new object[] { slot, 1, false });
+            Assert.True(slot.objectDiscountBanner.activeSelf);
+            Assert.Equal(onSale.saleBanner, slot.textDiscount.text);
+            offers[1] = GameController.DataSheet.Powerups.data.First(p => p.type == "PU_Shield" && string.IsNullOrEmpty(p.saleBanner));
+            showOffer.Invoke(screen, new object[] { slot, 1, false });
+            Assert.False(slot.textDiscount.gameObject.activeInHierarchy);
             var offered = offers[0];
             int owned = Player.Powerups.GetById(offered.type) == null ? 0 : (int)Player.Powerups.GetById(offered.type).powerupAmount;
             screen.OnBuyDiamondsButtonClicked(0);
@@ -520,6 +531,12 @@ public class RaceTests : System.IDisposable
             outOfLives.OnRefillByDiamondsClick();
             game.Frames(10);
             Assert.Equal("0", LevelManager.Instance.VisualPlayerLivesRemaining);
+            // The screen's own popup offers diamonds: the limited offer while it runs, else the diamond popup.
+            Assert.True(outOfLives.Get<IAPStoreView>("storeIAPPopupView").IsShowing || outOfLives.Get<IAPInstantBuyCurrencyPopupView>("instantBuyDiamondPopupView").IsShowing);
+            outOfLives.Get<IAPStoreView>("storeIAPPopupView").Hide();
+            Player.CooldownTimes.SetCooldown("limited_offer_diamonds", System.DateTime.MinValue);
+            outOfLives.OnRefillByDiamondsClick();
+            Assert.Equal("NOT ENOUGH DIAMONDS", outOfLives.Get<IAPInstantBuyCurrencyPopupView>("instantBuyDiamondPopupView").Get<UnityEngine.UI.Text>("titleText").text);
 
             Player.Currencies.AddDiamonds(cost, "test", "test");
             outOfLives.OnRefillByDiamondsClick();
