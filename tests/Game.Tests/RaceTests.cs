@@ -56,6 +56,17 @@ public class RaceTests : System.IDisposable
         get { return Find<TSNavigationController>("RewardGUI"); }
     }
 
+    /// A buy with too few diamonds shows the screen's own diamond offer: the limited offer while it runs,
+    /// else the not-enough-diamonds popup, which a second buy shows once the limited offer is over.
+    static void AssertOffersDiamonds(IAPStoreView offer, IAPInstantBuyCurrencyPopupView instantBuy, System.Action buy)
+    {
+        Assert.True(offer.IsShowing ? offer.gameObject.activeInHierarchy : instantBuy.IsShowing && instantBuy.gameObject.activeInHierarchy);
+        offer.Hide();
+        Player.CooldownTimes.SetCooldown("limited_offer_diamonds", System.DateTime.MinValue);
+        buy();
+        Assert.Equal("NOT ENOUGH DIAMONDS", instantBuy.Get<UnityEngine.UI.Text>("titleText").text);
+    }
+
     /// What the ride screen's start does for a campaign level picked on the world map.
     static void StartLevel(int level, System.Action notEnoughTickets = null)
     {
@@ -301,14 +312,7 @@ public class RaceTests : System.IDisposable
             Player.Currencies.AddDiamonds(-(int)Player.Currencies.currencyData.diamondAmount, "test", "test");
             early.OnUnlockLevelWithDiamondsButtonClicked();
             game.Frames(2);
-            var offer = early.Get<IAPStoreView>("storeIAPPopupView");
-            var instantBuy = early.Get<IAPInstantBuyCurrencyPopupView>("instantBuyCurrencyView");
-            Assert.True(offer.IsShowing ? offer.gameObject.activeInHierarchy : instantBuy.IsShowing && instantBuy.gameObject.activeInHierarchy);
-            // Once the limited diamond offer is over, the diamond popup with its own offer.
-            offer.Hide();
-            Player.CooldownTimes.SetCooldown("limited_offer_diamonds", System.DateTime.MinValue);
-            early.OnUnlockLevelWithDiamondsButtonClicked();
-            Assert.Equal("NOT ENOUGH DIAMONDS", instantBuy.Get<UnityEngine.UI.Text>("titleText").text);
+            AssertOffersDiamonds(early.Get<IAPStoreView>("storeIAPPopupView"), early.Get<IAPInstantBuyCurrencyPopupView>("instantBuyCurrencyView"), early.OnUnlockLevelWithDiamondsButtonClicked);
             Player.Currencies.AddDiamonds(GameController.DataSheet.Settings.GetInt("level_unlock_diamond_cost"), "test", "test");
             early.OnUnlockLevelWithDiamondsButtonClicked();
             game.RunUntil(() => !Find<WorldLevelNode>("Level 4").Locked);
@@ -483,12 +487,7 @@ public class RaceTests : System.IDisposable
             Assert.Equal(ownedNow, (int)Player.Powerups.GetById(offered.type).powerupAmount);
             // The screen's own popup offers diamonds.
             game.Frames(2);
-            Assert.True(screen.Get<IAPStoreView>("storeIAPPopupView").IsShowing || screen.Get<IAPInstantBuyCurrencyPopupView>("instantBuyDiamondsView").IsShowing);
-            // Once the limited diamond offer is over, the diamond popup with its own offer.
-            screen.Get<IAPStoreView>("storeIAPPopupView").Hide();
-            Player.CooldownTimes.SetCooldown("limited_offer_diamonds", System.DateTime.MinValue);
-            screen.OnBuyDiamondsButtonClicked(0);
-            Assert.Equal("NOT ENOUGH DIAMONDS", screen.Get<IAPInstantBuyCurrencyPopupView>("instantBuyDiamondsView").Get<UnityEngine.UI.Text>("titleText").text);
+            AssertOffersDiamonds(screen.Get<IAPStoreView>("storeIAPPopupView"), screen.Get<IAPInstantBuyCurrencyPopupView>("instantBuyDiamondsView"), () => screen.OnBuyDiamondsButtonClicked(0));
         }
     }
 
@@ -531,12 +530,8 @@ public class RaceTests : System.IDisposable
             outOfLives.OnRefillByDiamondsClick();
             game.Frames(10);
             Assert.Equal("0", LevelManager.Instance.VisualPlayerLivesRemaining);
-            // The screen's own popup offers diamonds: the limited offer while it runs, else the diamond popup.
-            Assert.True(outOfLives.Get<IAPStoreView>("storeIAPPopupView").IsShowing || outOfLives.Get<IAPInstantBuyCurrencyPopupView>("instantBuyDiamondPopupView").IsShowing);
-            outOfLives.Get<IAPStoreView>("storeIAPPopupView").Hide();
-            Player.CooldownTimes.SetCooldown("limited_offer_diamonds", System.DateTime.MinValue);
-            outOfLives.OnRefillByDiamondsClick();
-            Assert.Equal("NOT ENOUGH DIAMONDS", outOfLives.Get<IAPInstantBuyCurrencyPopupView>("instantBuyDiamondPopupView").Get<UnityEngine.UI.Text>("titleText").text);
+            // The screen's own popup offers diamonds.
+            AssertOffersDiamonds(outOfLives.Get<IAPStoreView>("storeIAPPopupView"), outOfLives.Get<IAPInstantBuyCurrencyPopupView>("instantBuyDiamondPopupView"), outOfLives.OnRefillByDiamondsClick);
 
             Player.Currencies.AddDiamonds(cost, "test", "test");
             outOfLives.OnRefillByDiamondsClick();
