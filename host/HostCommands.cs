@@ -147,7 +147,7 @@ public static class HostCommands
         foreach (TSNavigationController navigation in Object.FindObjectsOfType<TSNavigationController>())
         {
             TSViewController screen = navigation.TopViewController;
-            if (screen != null && screen.gameObject.activeInHierarchy && !(screen is TSNavigationController))
+            if (screen != null && screen.gameObject.activeInHierarchy)
             {
                 text.AppendLine("screen " + screen.name + Labels(screen.gameObject, untapped));
             }
