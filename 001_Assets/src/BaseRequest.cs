@@ -23,7 +23,7 @@ public class StringRequest : BaseRequest
 
     public override string GetUrlParameterString(HttpRequestMethod requestMethod)
     {
-        return string.Format("?LoginToken={0}&data={1}", LoginToken, data);
+        return string.Format("?LoginToken={0}&data={1}", LoginToken, Uri.EscapeDataString(data ?? String.Empty));
     }
 }
 

@@ -11,7 +11,7 @@ namespace GameServer
 {
     /// <summary>
     /// GET fields come from the query string as BaseRequest.GetUrlParameterString writes it
-    /// (?LoginToken=..&data=.., not escaped). POST fields come from the body: JSON (as
+    /// (?LoginToken=..&data=.., data escaped). POST fields come from the body: JSON (as
     /// BaseRequest.GetDataString writes it) when it starts with '{', else a form/query string.
     /// The login token is the LoginToken field, or a LoginToken header, or "Authorization: Bearer ..".
     /// </summary>
