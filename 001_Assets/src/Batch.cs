@@ -5,7 +5,7 @@ public class Batch : MonoBehaviour {
 
 	private void Awake () {
 
-        if (batchChildren == null)
+        if (batchChildren == null || batchChildren.Length == 0)
         {
             StaticBatchingUtility.Combine(this.gameObject);
         }
