@@ -46,6 +46,10 @@ public class CanvasGroupUtil : MonoBehaviour
         {
             canvasGroup.alpha = targetAlpha;
             isSwitchingAlphaState = false;
+            if (targetAlpha > 0.8 && !canvasGroup.blocksRaycasts)
+            {
+                canvasGroup.blocksRaycasts = true;
+            }
             if (targetAlpha == 0)
             {
                 gameObject.SetActive(false);
@@ -61,7 +65,7 @@ public class CanvasGroupUtil : MonoBehaviour
         targetAlpha = 0f;
         startFadeTime = Time.unscaledTime;
 
-        // Hide cuts off input at once, while after Show input is turned back on during the fade,
+        // Hide cuts off input at once, while after Show input is turned back on during or at the end of the fade,
         // once the target is above 0.8.
         canvasGroup.blocksRaycasts = false;
     }
