@@ -102,7 +102,7 @@ public class Character : MonoBehaviour {
         if (animator == null)
             animator = GetComponent<Animator>();
 
-        for (int i = 1; i < Limbs.Length; i++)
+        for (int i = 0; i < Limbs.Length; i++)
             Limbs[i].detectCollisions = false;
 
         UpdateStats();
