@@ -2,8 +2,8 @@
  * Scroller cell that draws either a playable character or, when the entry's cellPackIndex is not
  * -1, an offer pack placed in the same list. SetData fills every element for whichever kind it
  * gets and clears the pack-only elements on character entries, because the scroller reuses cells.
- * RefreshCellView re-reads the selection from the owning handler and the unlock state from player
- * data without reloading sprites. Clicks go back to the owner, throttled by a timestamp that all
+ * RefreshCellView re-reads, for a character entry, the selection from the owning handler and the
+ * unlock state from player data without reloading sprites. Clicks go back to the owner, throttled by a timestamp that all
  * cells share.
  */
 using EnhancedUI.EnhancedScroller;
@@ -139,6 +139,8 @@ public class CharacterTableViewCell : EnhancedScrollerCellView
     public override void RefreshCellView()
     {
         base.RefreshCellView();
+        if (cachedData.cellPackIndex != -1)
+            return;
         // Selection is asked of the handler, so a change made through UpdateSelectedIcon shows
         // without calling SetData again.
         imageSelectedIndicator.SetActive(owner.IsSelected(cachedData.identifier));
