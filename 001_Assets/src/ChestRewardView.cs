@@ -33,7 +33,7 @@ public class ChestRewardView : MonoBehaviour
             //SetSingleReward
             Sprite rewardSprite = RewardManager.GetSprite(RewardManager.SpriteSize.Small, singleReward.rewardType, s);
             chestReward.imageReward.sprite = rewardSprite;
-            if (singleReward.rewardType != s || singleReward.rewardType == "prizewheel")
+            if (singleReward.rewardType != s || singleReward.rewardType == "prizewheel" || singleReward.rewardType == "ticket_refill")
             {
                 chestReward.textRewardValue.text = string.Empty;
             }

@@ -45,7 +45,7 @@ public sealed class FacebookConnectRewardsPopupController : PopupViewController 
       } else {
         Debug.Log("Unable to get sprite! rewardType = " + singleReward.rewardType + ", rewardValue = " + singleReward.rewardValue + ", iconValue = " + iconValue);
       }
-      if (singleReward.rewardType != iconValue || singleReward.rewardType == "prizewheel") {
+      if (singleReward.rewardType != iconValue || singleReward.rewardType == "prizewheel" || singleReward.rewardType == "ticket_refill") {
         rewardContainers[rewardIndex].amount.text = string.Empty;
       } else {
         rewardContainers[rewardIndex].amount.text = parsingResult.ToString();
