@@ -135,6 +135,7 @@ internal class DailyChallengeController : Singleton<DailyChallengeController>
 
         ServerTimerRoutine = StartCoroutine(TimerRoutine(response.content.CurrentDateTimeUTCNow));
 
+        YesterdaysTopPlayerList.Clear();
         YesterdaysTopPlayerList.AddRange(response.content.YesterdayTop3Players);
     }
 
