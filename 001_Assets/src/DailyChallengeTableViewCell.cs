@@ -105,6 +105,10 @@ public class DailyChallengeTableViewCell : EnhancedScrollerCellView
         {
             playername.text = cachedData.Name;
         }
+        else
+        {
+            playername.text = string.Empty;
+        }
 
         distance.text = Mathf.Round(cachedData.Score) + "m";
         rank.text = cachedData.Rank.ToString();
