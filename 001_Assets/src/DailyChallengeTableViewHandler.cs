@@ -73,7 +73,7 @@ public class DailyChallengeTableViewHandler : MonoBehaviour, IEnhancedScrollerDe
             if (data.IsUser)
             {
                 foundUser = true;
-                userFoundIndex = i;
+                userFoundIndex = cellData.Count;
             }
             cellData.Add(cell);
         }
