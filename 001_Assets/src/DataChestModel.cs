@@ -126,10 +126,16 @@ public class DataChestModel
                     tempRow = this.GetRandomChestRow(chestType);
                     break;
                 case ChestType.Silver:
-                    tempRow = new DataChestRewardRow(this.DataSheet.Characters.GetNextLockedCharacterIdentifier(), 1);
+                    if (tempRowReward.Count == 0)
+                    {
+                        tempRow = new DataChestRewardRow(this.DataSheet.Characters.GetNextLockedCharacterIdentifier(), 1);
+                    }
                     break;
                 case ChestType.Gold:
-                    tempRow = new DataChestRewardRow( this.DataSheet.Rides.GetNextLockedRideIdentifier(), 1 );
+                    if (tempRowReward.Count == 0)
+                    {
+                        tempRow = new DataChestRewardRow( this.DataSheet.Rides.GetNextLockedRideIdentifier(), 1 );
+                    }
                     break;
                 default:
                     break;
