@@ -234,7 +234,7 @@ public class DataDailyChallengeLeaguesModel
     {
         string leagueThatWasJustUnlockedIdentifier = this.GetIdentifierForPlayerLevel( playerLevel );
 
-        if ( string.IsNullOrEmpty( leagueThatWasJustUnlockedIdentifier ) )
+        if ( string.IsNullOrEmpty( leagueThatWasJustUnlockedIdentifier ) || leagueThatWasJustUnlockedIdentifier == this.GetIdentifierForPlayerLevel( this.PlayerData.Experience.PreviousLevel ) )
         {
             return levelUpRewards;
         }
