@@ -76,6 +76,10 @@ public class DataGeneralModel
         }
 
         int starCount = 0;
+        if ( requirements == null )
+        {
+            return starCount;
+        }
         for ( ; starCount < requirements.Length ; starCount++ )
         {
             if ( !this.CheckStarAwarded( levelType, value, requirements[starCount] ) )
