@@ -216,6 +216,16 @@ public class DataManager : Singleton<DataManager>
         {
             RequestOnlineCampaignLevelsDownload(this.onlineRequestCampaignLevelsDownloadCallback);
         }
+
+        if (this.onlineRequestPlayerDataUploadCallback != null)
+        {
+            UploadPlayerData(this.onlineRequestPlayerDataUploadCallback);
+        }
+
+        if (this.onlineRequestPlayerDataDownloadCallback != null)
+        {
+            DownloadPlayerData(this.onlineRequestPlayerDataDownloadCallback);
+        }
     }
 
     /// <summary>
@@ -241,6 +251,16 @@ public class DataManager : Singleton<DataManager>
         if (this.requestPlayerDataDownload != null)
         {
             this.requestPlayerDataDownload.Abort();
+        }
+
+        if (this.requestCampaignLevelsVersion != null)
+        {
+            this.requestCampaignLevelsVersion.Abort();
+        }
+
+        if (this.requestCampaignLevelsDownload != null)
+        {
+            this.requestCampaignLevelsDownload.Abort();
         }
 
         base.OnDestroy();
@@ -683,6 +703,7 @@ public class DataManager : Singleton<DataManager>
     /// <returns>A routine.</returns>
     private IEnumerator RequestOnlineCampaignLevelsDownloadRoutine()
     {
+        bool success = false;
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             Debug.LogWarning("Unable to get online campaign levels, the user is not connected!");
@@ -701,10 +722,11 @@ public class DataManager : Singleton<DataManager>
             }
 
             var response = this.requestCampaignLevelsDownload.GetResponse();
-            if (response != null && string.IsNullOrEmpty(response.Error) && !string.IsNullOrEmpty(response.content.data))
+            if (response != null && string.IsNullOrEmpty(response.Error) && response.content != null && !string.IsNullOrEmpty(response.content.data))
             {
                 Debug.Log("Downloaded online campaign levels, parsing...");
                 this.SaveCampaignLevels(response.content.data);
+                success = true;
             }
             else
             {
@@ -714,7 +736,7 @@ public class DataManager : Singleton<DataManager>
 
         if (this.onlineRequestCampaignLevelsDownloadCallback != null)
         {
-            this.onlineRequestCampaignLevelsDownloadCallback(true);
+            this.onlineRequestCampaignLevelsDownloadCallback(success);
         }
 
         this.onlineRequestCampaignLevelsDownloadCallback = null;
@@ -827,6 +849,7 @@ public class DataManager : Singleton<DataManager>
     /// <returns>A routine.</returns>
     private IEnumerator RequestOnlineDataSheetDownloadRoutine()
     {
+        bool success = false;
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             Debug.LogWarning("Unable to get online datasheet, the user is not connected!");
@@ -846,10 +869,11 @@ public class DataManager : Singleton<DataManager>
             }
 
             var response = this.requestDataSheetDownload.GetResponse();
-            if (response != null && string.IsNullOrEmpty(response.Error) && !string.IsNullOrEmpty(response.content.data))
+            if (response != null && string.IsNullOrEmpty(response.Error) && response.content != null && !string.IsNullOrEmpty(response.content.data))
             {
                 Debug.Log("Downloaded online data sheet, parsing...");
                 this.ParseDataSheet(response.content.data);
+                success = true;
             }
             else
             {
@@ -859,7 +883,7 @@ public class DataManager : Singleton<DataManager>
 
         if (this.onlineRequestDataSheetDownloadCallback != null)
         {
-            this.onlineRequestDataSheetDownloadCallback(true);
+            this.onlineRequestDataSheetDownloadCallback(success);
         }
 
         this.onlineRequestDataSheetDownloadCallback = null;
@@ -937,6 +961,15 @@ public class DataManager : Singleton<DataManager>
 
                     this.onlineRequestPlayerDataDownloadCallback = null;
                 });
+            }
+            else
+            {
+                if (this.onlineRequestPlayerDataDownloadCallback != null)
+                {
+                    this.onlineRequestPlayerDataDownloadCallback(null);
+                }
+
+                this.onlineRequestPlayerDataDownloadCallback = null;
             }
         }
         else if (response != null && response.Error == "no_data")
@@ -1020,6 +1053,13 @@ public class DataManager : Singleton<DataManager>
         else
         {
             Debug.LogError("An error occurred uploading the playerdata!");
+
+            if (this.onlineRequestPlayerDataUploadCallback != null)
+            {
+                this.onlineRequestPlayerDataUploadCallback(false);
+            }
+
+            this.onlineRequestPlayerDataUploadCallback = null;
         }
     }
 
