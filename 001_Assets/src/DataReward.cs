@@ -194,6 +194,7 @@ public class DataReward {
 			if (otherPrizes.StartsWithFast("RI_")) { return C_RIDE; }
 			if (otherPrizes.StartsWithFast("PW_")) { return C_PRIZEWHEEL; }
 			if (otherPrizes.StartsWithFast("PACK_")) { return C_PACK; }
+			if (otherPrizes.StartsWithFast("com.uphillrush.unlockallw")) { return C_UNLOCKALLWORLDS; }
 			if (otherPrizes.StartsWithFast("DCL_")) { return C_DAILYCHALLENGELEAGUE; }
 			return C_TRACKPIECE;
 		}
@@ -233,6 +234,7 @@ public class DataReward {
 			if (otherPrizes.StartsWithFast("RI_")) { return C_RIDE; }
 			if (otherPrizes.StartsWithFast("PW_")) { return C_PRIZEWHEEL; }
 			if (otherPrizes.StartsWithFast("PACK_")) { return C_PACK; }
+			if (otherPrizes.StartsWithFast("com.uphillrush.unlockallw")) { return C_UNLOCKALLWORLDS; }
 			if (otherPrizes.StartsWithFast("DCL_")) { return C_DAILYCHALLENGELEAGUE; }
 			return C_TRACKPIECE;
 		}
