@@ -278,8 +278,10 @@ public class Destructible : ResettableComponent {
         this.velocity = Vector3.zero;
         this.isDestroyed = false;
 
-        if (this.ownCollider)
+        if (this.ownCollider) {
             this.ownCollider.enabled = true;
+            this.ownCollider.isTrigger = true;
+        }
 
         gameObject.SetActive( true );
     }
