@@ -18,7 +18,7 @@ namespace ExtensionMethods
 
         public static bool IsInRange<T>(this List<T> source, int index)
         {
-            return index < source.Count;
+            return index >= 0 && index < source.Count;
         }
     }
 
