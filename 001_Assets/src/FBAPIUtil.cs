@@ -88,10 +88,13 @@ public static class FBAPIUtil
         if (www.error != null)
         {
             Debug.LogError(www.error);
+            www.Dispose();
             yield break;
         }
 
-        callback(www.texture);
+        Texture2D texture = www.texture;
+        www.Dispose();
+        callback(texture);
     }
 
     public static string DeserializePictureURL(object userObject)
