@@ -40,12 +40,17 @@ public class FacebookTableViewCell : EnhancedScrollerCellView
             var texture = owner.FriendImages[fbPlayerId];
             Rect rect = new Rect(0, 0, texture.width, texture.height);
             imageAvatar.sprite = Sprite.Create(owner.FriendImages[fbPlayerId], rect, Vector2.zero);
+            fbPlayerData = new FacebookPlayerData(fbName, fbPlayerId, texture);
         }
         else
         {
+            fbPlayerData = null;
             string url = DeserializePictureURL(facebookPlayer);
+            string id = fbPlayerId;
             StartCoroutine(FBAPIUtil.LoadImgEnumerator(url, (tex) => {
-                owner.FriendImages[fbPlayerId] = tex;
+                owner.FriendImages[id] = tex;
+                if (id != fbPlayerId)
+                    return;
                 
                 Rect rect = new Rect(0, 0, tex.width, tex.height);
                 imageAvatar.sprite = Sprite.Create(tex, rect, Vector2.zero);
