@@ -43,6 +43,12 @@ public abstract class FreeChestController : MonoBehaviour
         if (tooltipRoutine != null)
         {
             StopCoroutine(tooltipRoutine);
+            tooltipRoutine = null;
+
+            if (chestNotReadyTooltip != null)
+            {
+                chestNotReadyTooltip.SetActive(false);
+            }
         }
         
         UpdateChestState();
