@@ -712,7 +712,7 @@ public sealed class GameHUDViewController : TSViewController
         }
 
         // Never call StartCoroutine if the gameObject is inactive.
-        if (this.gameObject.activeSelf)
+        if (this.gameObject.activeInHierarchy)
         {
             return StartCoroutine(PlayOutEffectDelayedRoutine(effectContainer));
         }
