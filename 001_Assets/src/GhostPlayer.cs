@@ -157,6 +157,7 @@ public class GhostPlayer : MonoBehaviour
             CharInstance.RideIK = RideInstance.GetComponent<RideIKController>();
             CharInstance.InitIK();
 
+            ghostRenderers.Clear();
             Renderer[] charRenderers = CharInstance.GetComponentsInChildren<Renderer>();
             for (int i = 0; i < charRenderers.Length; i++)
             {
@@ -167,7 +168,8 @@ public class GhostPlayer : MonoBehaviour
                         if (!StringExt.StringUtil.StartsWithFast(charRenderers[i].materials[j].name, "NULL"))
                         {
                             charRenderers[i].materials[j].shader = ghostShader;
-                            ghostRenderers.Add(charRenderers[i]);
+                            if (!ghostRenderers.Contains(charRenderers[i]))
+                                ghostRenderers.Add(charRenderers[i]);
                         }
                     }
                 }
@@ -183,7 +185,8 @@ public class GhostPlayer : MonoBehaviour
                         if (!StringExt.StringUtil.StartsWithFast(rideRenderers[i].materials[j].name, "NULL"))
                         {
                             rideRenderers[i].materials[j].shader = ghostShader;
-                            ghostRenderers.Add(rideRenderers[i]);
+                            if (!ghostRenderers.Contains(rideRenderers[i]))
+                                ghostRenderers.Add(rideRenderers[i]);
                         }
                     }
                 }
@@ -407,12 +410,15 @@ public class GhostPlayer : MonoBehaviour
     [SerializeField]
     private List<DeathCurves> ghostDeathCurves = new List<DeathCurves>();
 
+    private Coroutine playRecordingRoutine;
+
     public void PlayRecording()
     {
         if (loadedRecording.Count == 0) return;
         if (isPlaying) return;
         isPlaying = true;
-        StartCoroutine(PlayRecordingRoutine());
+        if (playRecordingRoutine != null) return;
+        playRecordingRoutine = StartCoroutine(PlayRecordingRoutine());
     }
 
     public void UnpauseRecording()
@@ -430,6 +436,11 @@ public class GhostPlayer : MonoBehaviour
     {
         while (true)
         {
+            if (!isPlaying)
+            {
+                yield return null;
+                continue;
+            }
             if (!DidFinishGhost)
             {
 
