@@ -542,6 +542,14 @@ public class IAPProductManager : IStoreListener
     {
         if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.tvOS)
         {
+            if (extensionProvider == null)
+            {
+                if (callback != null)
+                {
+                    callback.Invoke(false);
+                }
+                return;
+            }
             extensionProvider.GetExtension<IAppleExtensions>().RestoreTransactions((bool success) =>
             {
                 if (callback != null)
