@@ -208,7 +208,7 @@ public class IAPPackView : MonoBehaviour {
       price = Singleton<TSLocalization>.Instance.GetTranslation("common_buy_btn");
     }
     if (oldIapProductData != null) {
-      oldPrice = oldIapProductData.metadata.localizedPrice.ToString();
+      oldPrice = oldIapProductData.metadata.localizedPriceString;
       oldPriceDecimal = oldIapProductData.metadata.localizedPrice;
     } else {
       oldPrice = null;

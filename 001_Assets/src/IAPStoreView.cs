@@ -172,7 +172,7 @@ public class IAPStoreView : MonoBehaviour
         if (originalProduct != null)
         {
             originalPriceValue = originalProduct.metadata.localizedPrice;
-            originalPricingString = originalProduct.metadata.localizedPrice.ToString();
+            originalPricingString = originalProduct.metadata.localizedPriceString;
         }
         else
         {

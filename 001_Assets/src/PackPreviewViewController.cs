@@ -165,7 +165,7 @@ public class PackPreviewViewController : MonoBehaviour
 		string text3 = string.Empty;
 		string text4 = string.Empty;
 		text3 = ((productByIAPId == null) ? Singleton<TSLocalization>.Instance.GetTranslation("common_buy_btn") : productByIAPId.metadata.localizedPriceString);
-		text4 = ((productByIAPId2 == null) ? null : productByIAPId2.metadata.localizedPrice.ToString());
+		text4 = ((productByIAPId2 == null) ? null : productByIAPId2.metadata.localizedPriceString);
 		bool flag = !string.IsNullOrEmpty(text4);
 		buttonPurchaseNormal.gameObject.SetActive(!flag);
 		buttonPurchaseSale.gameObject.SetActive(flag);

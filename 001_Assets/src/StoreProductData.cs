@@ -58,7 +58,7 @@ public class StoreProductData
 
             if (oldIapItem != null)
             {
-                oldMoneyCost = oldIapItem.metadata.localizedPrice.ToString();
+                oldMoneyCost = oldIapItem.metadata.localizedPriceString;
             }
         }
         else
@@ -155,7 +155,7 @@ public class StoreProductData
         description = iapItem.metadata.localizedDescription;
         if (oldIapItem != null)
         {
-            oldMoneyCost = iapItem.metadata.localizedPrice.ToString();
+            oldMoneyCost = iapItem.metadata.localizedPriceString;
             iap = oldIapItem.definition.id;
             moneyCost = oldIapItem.metadata.localizedPriceString;
         }
