@@ -30,7 +30,7 @@ public class ImageNumberTimer : MonoBehaviour {
       cents = 0;
     }
 
-    var firstMinute = minutes / 10;
+    var firstMinute = (minutes / 10) % 10;
     var secondMinute = minutes % 10;
     var firstSecond = seconds / 10;
     var secondSecond = seconds % 10;
