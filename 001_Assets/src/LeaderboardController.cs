@@ -74,7 +74,7 @@ public class LeaderboardController : Singleton<LeaderboardController>
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             Debug.LogWarning("Unable to submit score, user is not connected!");
-            callback(null);
+            callback("Unable to submit score, user is not connected!");
             yield break;
         }
 
