@@ -633,8 +633,12 @@ public class LevelManager : SingleSceneSingleton<LevelManager>
 		PhysicalPlayer.InputController.ResetInput();//Prevent player from expecting input while paused
 	}
 	
+	bool isResumingFromPause = false;
+
 	public void HidePause () {
+		isResumingFromPause = true;
 		StartGame(checkForPowerup: false);
+		isResumingFromPause = false;
 	}
 	
 	public void StartGame (bool checkForPowerup = false) {
@@ -648,7 +652,7 @@ public class LevelManager : SingleSceneSingleton<LevelManager>
 		}
 
 		// check if user started endless daily challenge
-		if(GameController.GameMode == GameMode.DailyChallenge)
+		if(GameController.GameMode == GameMode.DailyChallenge && !isResumingFromPause)
 		{
 			PlayerData.NumberOfTimesStartedDailyChallenge = PlayerData.NumberOfTimesStartedDailyChallenge + 1;
 		}
