@@ -57,6 +57,6 @@ public class LightProbeFader : MonoBehaviour {
 	
 	private float WeightFunction(float value)
 	{
-		return 1 / Mathf.Pow(value, 4);
+		return 1 / Mathf.Max(Mathf.Pow(value, 4), 1e-30f);
 	}
 }
