@@ -38,7 +38,7 @@ public class ParsedLocalizationRow
 
 	public string Get(bool emptyStringIfNotExists = false)
 	{
-		string convertedString = value;
+		string convertedString = value ?? string.Empty;
 		if (string.IsNullOrEmpty(convertedString) && !emptyStringIfNotExists)
 		{
 			return translationKey;
@@ -139,6 +139,10 @@ public class DaltavikLocalizationRow
 		if (convertedString == null && !emptyStringIfNotExists)
 		{
 			return stringName;
+		}
+		if (convertedString == null)
+		{
+			convertedString = string.Empty;
 		}
 
 		if (lengthRestriction > 0 && convertedString.Length > lengthRestriction)
