@@ -1,9 +1,10 @@
 /*
- * Moves and re-aims the main camera toward queued target cameras over a fade, queues shake
- * requests, and scales game time by the product of active warp curves. Callers add work through
- * SetCamera, Shake and WarpTime, and LateUpdate then works through the blend and warp lists each
- * frame. Blends write blendTransform and the cached Camera's field of view, while warps write
- * Time.timeScale and Time.fixedDeltaTime. Reset empties all three lists.
+ * Moves and re-aims the main camera toward queued target cameras over a fade, shakes it by queued
+ * shake requests, and scales game time by the product of active warp curves. Callers add work through
+ * SetCamera, Shake and WarpTime, and LateUpdate then works through the blend, shake and warp lists
+ * each frame. Blends write blendTransform and the cached Camera's field of view, shakes write
+ * shakeTransform's rotation, while warps write Time.timeScale and Time.fixedDeltaTime. Reset empties
+ * all three lists.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -218,6 +219,14 @@ public class MainCamera : MonoBehaviour
             blenders.RemoveRange(0, j);
 
         shakeTransform.localRotation = Quaternion.identity;
+        for (int i = shakers.Count - 1; i >= 0; i--)
+        {
+            shakeTransform.localRotation *= shakers[i].Evaluate();
+            if (shakers[i].IsDone)
+            {
+                shakers.RemoveAt(i);
+            }
+        }
         if (timeWarps.Count > 0)
         {
             float k = 1;
