@@ -30,8 +30,11 @@ public class MobileDragTreshold : MonoBehaviour
         if(eventSystem != null)
         {
             // Converts centimetres to pixels through dpi. At 320 dpi, 0.5 × 320 / 2.54 ≈ 62.99,
-            // which truncates to 62. A dpi of 0 gives a threshold of 0.
-            eventSystem.pixelDragThreshold = (int)( dragThresholdCM * Screen.dpi / inchToCm );
+            // which truncates to 62. An unknown dpi of 0 keeps the existing threshold.
+            if(Screen.dpi > 0)
+            {
+                eventSystem.pixelDragThreshold = (int)( dragThresholdCM * Screen.dpi / inchToCm );
+            }
         }
     }
 }
