@@ -108,6 +108,11 @@ public class NotificationsRewardHandler : Singleton<NotificationsRewardHandler> 
                 triggerDeltaDate = new TimeSpan(dateData.triggerDeltaDate);
             } catch (Exception e) {
                 Debug.LogException(e);
+                dateData = null;
+                firstStartupDate = firstStartup ? DateTime.Now : DateTime.Now.AddDays(-5);
+                notificationTriggerDate = new DateTime();
+                triggerDeltaDate = new TimeSpan(1, 0, 0, 0);
+                SaveDateData();
             }
         } else {
 
