@@ -59,6 +59,10 @@ public sealed class OutOfLivesViewController : TSViewController {
 
 	private IEnumerator ReFocusAdAvailable() {
 		yield return CoroutineUtil.WaitForSecondsRealtime(1);
+		LevelManager levelManager = SingleSceneSingleton<LevelManager>.Instance;
+		if (levelManager != null && levelManager.LivesRefilledWithVideoWatched) {
+			yield break;
+		}
 		SpilAds.RequestAvailable(SpilGames.Unity.Base.SDK.enumAdType.RewardVideo, RequestAvailableResponse);
 	}
 
