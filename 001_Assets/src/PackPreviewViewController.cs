@@ -291,6 +291,7 @@ public class PackPreviewViewController : MonoBehaviour
 			if (num < 1)
 			{
 				PlaySaleHideEffects();
+				shouldShowLimitedOffer = false;
 			}
 			string empty = string.Empty;
 			empty = ((num >= 3600) ? TimeToStringUtil.SecondsToStringHHMMSS(num) : TimeToStringUtil.SecondsToStringMMSS(num));
