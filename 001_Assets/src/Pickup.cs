@@ -42,7 +42,7 @@ public class Pickup : ResettableComponent
 
 	private void OnTriggerEnter(Collider other)
 	{
-		if (other.gameObject.layer << UphillRushHash.LAYER_RIDE != 0)
+		if (other.gameObject.layer == UphillRushHash.LAYER_RIDE || other.gameObject.layer == UphillRushHash.LAYER_CHARACTER)
 		{
 			OnPickup();
 		}
