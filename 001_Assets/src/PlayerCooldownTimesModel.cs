@@ -57,7 +57,9 @@ public class PlayerCooldownTimesModel
         PlayerCooldownTime cooldownTime = GetById(identifier);
         if (cooldownTime != null)
         {
-            TimeSpan span = DataSheet.CooldownTimes.GetTimeById(identifier);
+            TimeSpan span = identifier == "gold_chest_open_duration"
+                ? DataSheet.CooldownTimes.GetGoldChestTimePerTimesOpened(PlayerData.Chests.GetNumberOfGoldChestsOpened())
+                : DataSheet.CooldownTimes.GetTimeById(identifier);
             if (DateTime.UtcNow < new DateTime(cooldownTime.timestamp) + span)
             {
                 //cooldown time not elapsed
@@ -154,7 +156,7 @@ public class PlayerCooldownTimesModel
 
                 if (serverDate > localDate)
                 {
-                    result.cooldownTimes[j].timestamp = serverDate;
+                    result.cooldownTimes[j] = secondary.cooldownTimes[i];
                 }
             }
             else
