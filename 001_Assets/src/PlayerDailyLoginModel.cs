@@ -34,9 +34,9 @@ public class PlayerDailyLoginModel
 
         PlayerData.CooldownTimes.SetCooldown("dailylogin", DateTime.Now);
 
-        // Reset count if month changed
+        // Reset count if month or year changed
         int currMonth = DateTime.Now.Month;
-        if (dailyLoginData.dailyLoginMonth == 0 || dailyLoginData.dailyLoginMonth != currMonth)
+        if (dailyLoginData.dailyLoginMonth == 0 || dailyLoginData.dailyLoginMonth != currMonth || daily.Year != DateTime.Now.Year)
         {
             dailyLoginData.dailyLoginMonth = DateTime.Now.Month;
             dailyLoginData.dailyLoginCount = 0;
