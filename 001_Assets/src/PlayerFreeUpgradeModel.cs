@@ -79,7 +79,7 @@ public class PlayerFreeUpgradeModel
         if (freeUpgradeResetTimeStamp < DateTime.Now)
         {
             // If it is a new day then reset the daily limit and pick a new free upgrade
-            if(freeUpgradeResetTimeStamp.Day != DateTime.Now.Day)
+            if(freeUpgradeResetTimeStamp.Date != DateTime.Now.Date)
             {
                 FreeUpgradesLeftToday = C_FreeUpgradesPerDay;
                 freeUpgradeResetTimeStamp = DateTime.Now;
