@@ -136,7 +136,8 @@ public class PlayerLevelScoreModel
 	/// <summary>
 	/// Starts from a copy of primary's list, whose records are shared rather than cloned, and drops
 	/// zero-time entries on both sides. It then adds secondary levels that primary lacks; for
-	/// levels present in both, it takes secondary's time and score only when strictly faster.
+	/// levels present in both, it takes secondary's time and score only when strictly faster, and
+	/// keeps the diamond if either side collected it.
 	/// Example: primary 30s and secondary 28s for level 5 give 28s with secondary's score.
 	/// </summary>
 	public static PlayerLevelScoreModel Merge(PlayerLevelScoreModel primary, PlayerLevelScoreModel secondary)
@@ -165,10 +166,17 @@ public class PlayerLevelScoreModel
 			{
 				playerLevelScoreModel.levelScores.Add(list[k]);
 			}
-			else if (list[k].fastestTime < playerLevelScoreModel.levelScores[num].fastestTime)
+			else
 			{
-				playerLevelScoreModel.levelScores[num].fastestTime = list[k].fastestTime;
-				playerLevelScoreModel.levelScores[num].highScore = list[k].highScore;
+				if (list[k].didCollectDiamond)
+				{
+					playerLevelScoreModel.levelScores[num].didCollectDiamond = true;
+				}
+				if (list[k].fastestTime < playerLevelScoreModel.levelScores[num].fastestTime)
+				{
+					playerLevelScoreModel.levelScores[num].fastestTime = list[k].fastestTime;
+					playerLevelScoreModel.levelScores[num].highScore = list[k].highScore;
+				}
 			}
 		}
 		return playerLevelScoreModel;
@@ -204,19 +212,19 @@ public class PlayerLevelScoreModel
 		switch (selectedWorldIndex)
 		{
 		case 1:
-			for (int j = 1; j < 20; j++)
+			for (int j = 1; j <= 20; j++)
 			{
 				list.Add(GetById(j));
 			}
 			break;
 		case 2:
-			for (int k = 21; k < 40; k++)
+			for (int k = 21; k <= 40; k++)
 			{
 				list.Add(GetById(k));
 			}
 			break;
 		case 3:
-			for (int i = 41; i < 60; i++)
+			for (int i = 41; i <= 60; i++)
 			{
 				list.Add(GetById(i));
 			}
@@ -242,7 +250,7 @@ public class PlayerLevelScoreModel
 	public int GetLastUnlockedLevelBasedOnPlayerLevelAndScores()
 	{
 		int playerLevel = PlayerData.Experience.PlayerLevel;
-		int result = 0;
+		int result = Math.Max(DataSheet.Levels.levels.Count - 1, 0);
 		for (int i = 0; i < DataSheet.Levels.levels.Count; i++)
 		{
 			if (playerLevel < DataSheet.Levels.levels[i].levelsToPlay)
@@ -281,9 +289,9 @@ public class PlayerLevelScoreModel
 				num += DataSheet.Levels.GetLevelStarCountByTime(playerLevelScore.levelIdentifier, playerLevelScore.fastestTime);
 			}
 		}
-		if (num == -1 && num2 > 0)
+		if (num2 > 0)
 		{
-			num = 0;
+			num++;
 		}
 		if (UphillRushConsoleCommands.StarCountCheatValue != 0)
 		{
