@@ -126,7 +126,8 @@ public class PlayerRideUnlockModel
     }
 
     /// <summary>
-    /// Owning the ride already returns true with nothing spent. Otherwise the cost is passed
+    /// Owning the ride already returns true with nothing spent, and a ride missing from the sheet
+    /// returns false with nothing spent. Otherwise the cost is passed
     /// negated to AddGold or AddDiamonds, and only if that reports the spend does UnlockRide run;
     /// its result chooses between sending and resetting the wallet queue for this reason.
     /// </summary>
@@ -136,6 +137,10 @@ public class PlayerRideUnlockModel
         if (playerRideUnlock == null)
         {
             DataRide dataRide = GameController.DataSheet.Rides.GetRideById(identifier);
+            if (dataRide == null)
+            {
+                return false;
+            }
             bool didSpend = false;
             if (buyWithGold)
             {
