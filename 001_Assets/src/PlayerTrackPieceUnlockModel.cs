@@ -64,7 +64,7 @@ public class PlayerTrackPieceUnlockModel
     }
 
     /// <summary>
-    /// Appends an entry on each call without looking for an existing one. Pieces the sheet won't
+    /// Sets the flag on an existing entry, or appends a new one if there is none. Pieces the sheet won't
     /// unlock return false with nothing added or queued.
     /// </summary>
     public bool UnlockPiece(string identifier, string reason, string location)
@@ -75,8 +75,15 @@ public class PlayerTrackPieceUnlockModel
             return false;
         }
 
-        PlayerTrackPieceUnlock unlock = new PlayerTrackPieceUnlock(identifier, true);
-        data.Add(unlock);
+        PlayerTrackPieceUnlock unlock = GetById(identifier);
+        if (unlock != null)
+        {
+            unlock.isUnlocked = true;
+        }
+        else
+        {
+            data.Add(new PlayerTrackPieceUnlock(identifier, true));
+        }
 
         //Add temp wallet event - may be many, and not tied to server response.
         SpilWalletUtil.QueueWalletInventoryEvent(reason, location, identifier, 1, 1, SpilWalletUtil.TrackingItemType.Permanent);
@@ -86,12 +93,15 @@ public class PlayerTrackPieceUnlockModel
 
     public void UnlockAllPieces(string reason, string location)
     {
-        // Sends every sheet piece through UnlockPiece, which skips pieces that are not unlockable.
+        // Sends every sheet piece not yet unlocked through UnlockPiece, which skips pieces that are not unlockable.
         var pieces = GameController.DataSheet.TrackPieces.data;
 
         for (int i = 0; i < pieces.Count; i++)
         {
-            UnlockPiece(pieces[i].identifier, reason, location);
+            if (!IsPieceUnlocked(pieces[i].identifier))
+            {
+                UnlockPiece(pieces[i].identifier, reason, location);
+            }
         }
     }
 
