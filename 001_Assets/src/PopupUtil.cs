@@ -8,7 +8,7 @@ public class PopupUtil
     {
         if (PopupController.Instance != null)
         {
-            PopupController.Instance.ShowNewPopup(identifier, true, null, null, onClose);
+            PopupController.Instance.ShowNewPopup(identifier, animated, null, null, onClose);
         }
         else if (onClose != null)
         {
@@ -20,7 +20,7 @@ public class PopupUtil
     {
         if (PopupController.Instance != null)
         {
-            PopupController.Instance.ShowNewPopup(identifier, true, onYes, onNo, null);
+            PopupController.Instance.ShowNewPopup(identifier, animated, onYes, onNo, null);
         }
         else if (onNo != null)
         {
@@ -32,7 +32,7 @@ public class PopupUtil
     {
         if (PopupController.Instance != null)
         {
-            PopupController.Instance.ShowNewPopup(identifier, true, onYes, onNo, onCancel);
+            PopupController.Instance.ShowNewPopup(identifier, animated, onYes, onNo, onCancel);
         }
         else if (onCancel != null)
         {
