@@ -396,6 +396,7 @@ public class PreviewModeHandler : MonoBehaviour
     {
         var characters = DataSheet.Characters.AvailableCharacters;
         dataCharacterBatches = characters.ChunkBy(numberOfItemsInABatch);
+        currentCharacterBatchIndex = 0;
         var batchList = dataCharacterBatches[currentCharacterBatchIndex];
         for (int i = 0; i < batchList.Count; i++)
         {
@@ -407,6 +408,7 @@ public class PreviewModeHandler : MonoBehaviour
     {
         var rides = DataSheet.Rides.AvailableRides;
         dataRidesBatches = rides.ChunkBy(numberOfItemsInABatch);
+        currentRideBatchIndex = 0;
         var batchList = dataRidesBatches[currentRideBatchIndex];
         for (int i = 0; i < batchList.Count; i++)
         {
@@ -421,7 +423,14 @@ public class PreviewModeHandler : MonoBehaviour
             return;
         }
 
+        var keptRides = dataRidesBatches.Count == 0 ? new List<string>(ridesInPack) : null;
+
         UnloadPool();
+
+        if (keptRides != null)
+        {
+            ridesInPack.AddRange(keptRides);
+        }
 
         if (dataCharacterBatches.Count > 0)
         {
