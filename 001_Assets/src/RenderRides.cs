@@ -24,6 +24,7 @@ public sealed class RenderRides : MonoBehaviour {
             Ride rideComponent = newRide.GetComponent<Ride>();
             if (rideComponent == null) {
                 Debug.LogError("Ńo ride component was foound in this ride! ");
+                Destroy(newRide);
                 continue;
             }
             rideComponent.FollowingCamera = null;
