@@ -73,7 +73,7 @@ public class DailyChallengePrizeShowController : MonoBehaviour
                 string smallImagePath = characterById.GetSmallImagePath();
                 sprite = ((!string.IsNullOrEmpty(smallImagePath)) ? Resources.Load<Sprite>(smallImagePath) : null);
                 this.characterImage.sprite = sprite;
-                ((Component)this.characterImage).gameObject.SetActive(true);
+                ((Component)this.characterImage).gameObject.SetActive(sprite != null);
             }
             else if (IdentifierUtil.IsRideId(text))
             {
@@ -81,7 +81,7 @@ public class DailyChallengePrizeShowController : MonoBehaviour
                 string smallImagePath2 = rideById.GetSmallImagePath();
                 sprite = ((!string.IsNullOrEmpty(smallImagePath2)) ? Resources.Load<Sprite>(smallImagePath2) : null);
                 this.rideImage.sprite = sprite;
-                ((Component)this.rideImage).gameObject.SetActive(true);
+                ((Component)this.rideImage).gameObject.SetActive(sprite != null);
             }
         }
         this.lastSetLeague = highestUnlockedLeague;

@@ -721,7 +721,7 @@ public class ResultsViewController : TSViewController
 					string characterIconPath = character.GetSmallImagePath();
 					Sprite iconCharacter = string.IsNullOrEmpty( characterIconPath ) ? null : Resources.Load<Sprite>( characterIconPath );
 
-					if( character != null )
+					if( iconCharacter != null )
 					{
 						configPlayerObject.imageCharacter.sprite = iconCharacter;
 						configPlayerObject.imageCharacter.enabled = true;
@@ -734,7 +734,7 @@ public class ResultsViewController : TSViewController
 					string rideIconPath = ride.GetSmallImagePath();
 					Sprite iconRide = string.IsNullOrEmpty( rideIconPath ) ? null : Resources.Load<Sprite>( rideIconPath );
 
-					if( ride != null )
+					if( iconRide != null )
 					{
 						configPlayerObject.imageRide.sprite = iconRide;
 						configPlayerObject.imageRide.enabled = true;
