@@ -146,6 +146,9 @@ public class RideTableViewCell : EnhancedScrollerCellView {
     {
         base.RefreshCellView ();
 
+        if (cachedData.cellPackIndex != -1)
+            return;
+
         this.imageSelectedIndicator.SetActive (owner.IsSelected ((string)cachedData.identifier));
 
         // update available
