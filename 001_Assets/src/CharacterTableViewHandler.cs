@@ -99,7 +99,7 @@ public sealed class CharacterTableViewHandler : MonoBehaviour, IEnhancedScroller
         // The auto-open runs only for a player with no purchase. It needs either tutorial state -1
         // with the starter pack never shown, or the pack countdown asking for it. The first pack
         // entry in list order is then scrolled to and clicked, and the countdown is reset. With no
-        // pack entries, nothing is scrolled.
+        // pack entries, the list scrolls to the selected character.
         if (!PlayerData.purchasedAnyIAP && (legacyFirstShow || shouldShowAutomatically))
         {
             for (int i = 0; i < characters.Count; i++)
@@ -116,10 +116,8 @@ public sealed class CharacterTableViewHandler : MonoBehaviour, IEnhancedScroller
                 }
             }
         }
-        else
-        {
-            JumpToCell(playerSelectedCharacterCell, true);
-        }
+
+        JumpToCell(playerSelectedCharacterCell, true);
     }
 
     public void UpdateSelectedIcon()

@@ -91,8 +91,10 @@ public sealed class RideTableViewHandler : MonoBehaviour, IEnhancedScrollerDeleg
             !this.PlayerData.didShowStarterPackFirstTime;
         bool shouldShowAutomatically = this.PlayerData.Packs.ShouldShowPackAutomatically ();
         if (!this.PlayerData.purchasedAnyIAP && (legacyFirstShow || shouldShowAutomatically)) {
+            bool jumpedToPack = false;
             for (int i = 0; i < rides.Count; ++i) {
                 if (rides [i].cellPackIndex != -1) {
+                    jumpedToPack = true;
                     JumpToCell ((string)rides [i].identifier, true);
                     OnCellClicked (rides [i]);
                     this.PlayerData.didShowStarterPackFirstTime = true;
@@ -100,6 +102,8 @@ public sealed class RideTableViewHandler : MonoBehaviour, IEnhancedScrollerDeleg
                     break;
                 }
             }
+            if (!jumpedToPack)
+                JumpToCell (playerSelectedRideCell, true);
         } else {
             JumpToCell (playerSelectedRideCell, true);
         }
