@@ -39,6 +39,10 @@ public class SOEndlessLevelTracks : ScriptableObject
                 tracksPerCurrentPool += remainingTracks;
             }
 
+            HashSet<String> unusedTracks = new HashSet<String>(pool.tracks);
+            unusedTracks.ExceptWith(trackList);
+            tracksPerCurrentPool = Math.Min(tracksPerCurrentPool, unusedTracks.Count);
+
             while (poolTracksCount < tracksPerCurrentPool)
             {
                 pickedTrackIndex = Random.Range(0, pool.tracks.Length);
