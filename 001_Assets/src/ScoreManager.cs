@@ -312,7 +312,7 @@ public class ScoreManager : MonoBehaviour
             checkpointScoreData = new ScoreData();
             checkpointScoreData.retriesDone = retryCount;
 
-            startGameTime = Time.time;
+            startGameTime = Time.unscaledTime;
         }
         else
         {
