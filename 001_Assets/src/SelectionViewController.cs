@@ -1338,6 +1338,7 @@ public sealed class SelectionViewController : TSViewController
             SingleSceneSingleton<RewardManager>.Instance.Reward(RewardSource.IAP, data, "Ride Selection");
             currentVisualData = GetDataSelectable(identifier);
             currentViewingSkinIdentifier = currentVisualData.identifier;
+            currentPlayerSelectableUnlock = GetUnlockSelectable(currentVisualData.identifier);
             Select();
             UpdateUserValues();
         }
