@@ -70,6 +70,7 @@ public class SocialLeaderboards : Singleton<SocialLeaderboards>
             if (!success)
             {
                 Debug.Log("SubmitScore::Cannot load scores because user is not authenticated");
+                callback?.Invoke(null);
                 return;
             }
 
