@@ -221,7 +221,7 @@ public sealed class SocialNetworkFacebook : BaseSocialNetwork
                 Debug.Log(perm);
             }
 
-            Debug.Log(facebookAccessTokenData.TokenString);
+            Debug.Log("Access token received");
 
             LoginToServer();
         }
@@ -325,6 +325,9 @@ public sealed class SocialNetworkFacebook : BaseSocialNetwork
         else if(response.Error == "invalid_access_token")
         {
             GameController.PlayerData.SetLoginToken(null);
+            didLoseFocusDuringLogin = false;
+            didRegainFocusDuringLogin = false;
+            loseRegainFocusLoginTime = 0.0f;
 
 			isFBLoggingIn = true;
 			FB.LogInWithReadPermissions(facebookLoginOptions, AuthCallback);
