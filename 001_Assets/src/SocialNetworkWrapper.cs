@@ -76,7 +76,7 @@ public class SocialNetworkWrapper : Singleton<SocialNetworkWrapper>
 
     public void LogoutOfNetwork(TSSocialNetwork network)
     {
-        if (!IsLoggedInToNetwork(network))
+        if (!IsLoggedInToNetwork(network) && !IsLoggingInToNetwork(network))
             return;
 
         for (int i = 0; i < loadingSocialNetworks.Count; i++)
