@@ -115,6 +115,8 @@ public sealed class SpilAds : Singleton<SpilAds> {
 		bool available = CurrentTime < interstitialAvailableTimestamp.AddSeconds(invalidateAvailableTimeInSeconds);
 		if(available) {
 			interstitialAvailableTimestamp = DateTime.Now;
+		} else if(refreshIfNotAvailable) {
+			RequestAvailable(enumAdType.Interstitial, null);
 		}
 		return available;
 	}
@@ -133,11 +135,12 @@ public sealed class SpilAds : Singleton<SpilAds> {
 	/// availability, reports failure to every pending show callback and then clears them.
 	/// </summary>
 	void CheckAdTimeoutRoutine() {
+		bool wasPausedByAds = GamePausedByAds;
 		if(GamePausedByAds) {
 			SetGameState(true);
 		}
 
-		if(isShowingAd && GamePausedByAds) {
+		if(isShowingAd && wasPausedByAds) {
 			isShowingAd = false;
 
 			videoAvailableTimestamp = new DateTime();
@@ -297,7 +300,7 @@ public sealed class SpilAds : Singleton<SpilAds> {
 				if(showMoreAppsCallback != null)
 					showMoreAppsCallback(showCallbackResults);
 				showMoreAppsCallback = null;
-				videoAvailableTimestamp = CurrentTime;
+				moreAppsAvailableTimeStamp = CurrentTime;
 				break;
 			default:
 				Debug.LogWarning("Unknown ad type finished");
