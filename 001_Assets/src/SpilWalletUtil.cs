@@ -163,7 +163,7 @@ public class SpilWalletUtil {
                 name = identifier,
                 amount = amount,
                 delta = delta,
-                type = -1
+                type = (int)type
             };
             trackingItems.Add(trackingItem);
         }
