@@ -28,6 +28,11 @@ public class TSLabelLocalization : MonoBehaviour
 
 		if (!TSLocalization.IsLocalizationEnabled || !TSLocalization.IsLanguagesSet)
 		{
+			text = gameObject.GetComponent<Text>();
+			if (text != null)
+			{
+				TSLocalization.OnLocalizationUpdated += UpdateText;
+			}
 			return;
 		}
 
