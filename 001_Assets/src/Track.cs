@@ -204,6 +204,8 @@ public class Track
             {
                 return GetWorldIndexForLocalTrack("ucl_downloaded");
             }
+
+            return 1;
         }
 
         JsonTrack loadedData = JsonUtility.FromJson<JsonTrack>(json);
