@@ -193,6 +193,7 @@ public class TrackPiece : Piece
 			else
 			{
 				SetNeighbor(null, true);
+				SetNeighbor(null, false);
 			}
 		}
 		else if (endSnap != Vector3.zero && endSnap.sqrMagnitude < SnapDistance * SnapDistance)
@@ -204,6 +205,8 @@ public class TrackPiece : Piece
 		else
 		{
 			SetNeighbor(null, false);
+			if (startSnap != Vector3.zero)
+				SetNeighbor(null, true);
 		}
 	}
 
@@ -253,6 +256,7 @@ public class TrackPiece : Piece
 			if (!Neighbors[0].Curve)
 			{
 				Debug.LogError("Trackpiece has no Curve");
+				return Curve.EvaluateUpFrameED(x / MeshLength);
 			}
 			Matrix4x4 n2l = transform.worldToLocalMatrix * Neighbors[0].transform.localToWorldMatrix;
 			return n2l * Neighbors[0].Curve.EvaluateUpFrameED(x / Neighbors[0].MeshLength + 1);
@@ -262,6 +266,7 @@ public class TrackPiece : Piece
 			if (!Neighbors[1].Curve)
 			{
 				Debug.LogError("Trackpiece has no Curve");
+				return Curve.EvaluateUpFrameED(x / MeshLength);
 			}
 			Matrix4x4 n2l = transform.worldToLocalMatrix * Neighbors[1].transform.localToWorldMatrix;
 			return n2l * Neighbors[1].Curve.EvaluateUpFrameED((x - MeshLength) / Neighbors[1].MeshLength);
@@ -355,6 +360,14 @@ public class TrackPiece : Piece
 		}
 
 		filterMesh.CombineMeshes(materialCombines.ToArray(), false, false);
+
+		for (var i = 0; i < materialCombines.Count; ++i)
+		{
+			if (Application.isPlaying)
+				Destroy(materialCombines[i].mesh);
+			else
+				DestroyImmediate(materialCombines[i].mesh);
+		}
 
 		Vector3[] vertices = filterMesh.vertices;
 		Vector3[] normals = filterMesh.normals;
@@ -574,6 +587,9 @@ public class TrackPiece : Piece
 
 	void OnValidate()
 	{
+		if (WorldSettings.Count == 0)
+			WorldSettings.Add(new WorldSpecificSettings());
+
 		if (Knots.Count == 0)
 			Knots.Add(TrackSegmentKnot.Default);
 
