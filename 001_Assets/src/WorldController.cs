@@ -224,6 +224,11 @@ public class WorldController : SingleSceneSingleton<WorldController>, IBeginDrag
         {
             var node = Nodes[i];
 
+            if (node == null)
+            {
+                continue;
+            }
+
             node.Reset();
         }
 
