@@ -22,7 +22,7 @@ namespace FENRIREX
             ShowProperties = 0x2,
             BlockUnityNamespace = 0x4,
             BlockInheritedProperties = 0x8,
-            BlockNonExposedProperties = 0x16,
+            BlockNonExposedProperties = 0x10,
             ShowAll = ShowFields | ShowProperties,
             OnlyInstanceProperties = ShowProperties | BlockInheritedProperties,
             FENRIREXMode = ShowProperties | BlockUnityNamespace | BlockInheritedProperties | BlockNonExposedProperties,
