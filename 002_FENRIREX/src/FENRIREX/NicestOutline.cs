@@ -70,6 +70,9 @@ namespace FENRIREX
 			if (!IsActive())
 				return;
 
+			if (cachedOutlineCount != Outlines.Count)
+				Awake();
+
 			vh.GetUIVertexStream(source);
 
 			int count = source.Count;
