@@ -483,7 +483,7 @@ namespace FENRIREX
             {
                 Play(false);
             }
-            else if (alsoPlayReverse && triggerCondition == CustomEventTriggerType.OnDrop)
+            else if (triggerCondition == CustomEventTriggerType.OnDrop)
             {
                 Play(true);
             }
@@ -599,7 +599,7 @@ namespace FENRIREX
                 {
                     Play(false);
                 }
-                else if (alsoPlayReverse && triggerCondition == CustomEventTriggerType.OnDeselect || triggerCondition == CustomEventTriggerType.OnHoverEnter)
+                else if (triggerCondition == CustomEventTriggerType.OnDeselect)
                 {
                     Play(true);
                 }
@@ -610,7 +610,7 @@ namespace FENRIREX
                 {
                     Play(false);
                 }
-                else if (alsoPlayReverse && triggerCondition == CustomEventTriggerType.OnDeselect)
+                else if (triggerCondition == CustomEventTriggerType.OnDeselect)
                 {
                     Play(true);
                 }
