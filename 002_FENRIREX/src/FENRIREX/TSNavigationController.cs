@@ -56,6 +56,7 @@ namespace FENRIREX
             public TransitionType transitionType;
             public TSBaseViewController baseViewController = null;
             public bool animated = true;
+            public bool transitionOutCurrent = true;
         }
         /// <summary>
         /// The previous state of the graphic raycaster before this Navigator was interacting.
@@ -255,7 +256,7 @@ namespace FENRIREX
             {
                 if ( allowTransitionQueueing )
                 {
-                    transitionQueue.Add( new TransitionCommand( TransitionCommand.TransitionType.PushNavigation, newNavigationController, animated) );
+                    transitionQueue.Add( new TransitionCommand( TransitionCommand.TransitionType.PushNavigation, newNavigationController, animated) { transitionOutCurrent = transitionOutCurrent } );
                     FENRIREXDebug.Log("Adding " + transitionQueue[transitionQueue.Count - 1].transitionType + " to queue");
                 }
                 else
@@ -279,6 +280,7 @@ namespace FENRIREX
                 FENRIREXDebug.LogWarning("Pushed navigationcontroller is already on a different navigationStack!");
                 return null;
             }
+            SetIsInTransition(true);
             return StartCoroutine( PushNavigationControllerRoutine( newNavigationController, transitionOutCurrent, animated ) );
         }
         /// <summary>
@@ -480,8 +482,8 @@ namespace FENRIREX
             }
             //Transition out of last Item
             yield return StartCoroutine( TransitionOutNavigationControllerRoutine(this, animated));
-            navigationStack.Clear();
             PopAllFromStack();
+            navigationStack.Clear();
 
             //Remove last controller to stack
             NavigationController.navigationStack.Remove( this );
@@ -503,6 +505,7 @@ namespace FENRIREX
             NavigationController = null;
 
             nextController.ViewDidAppear(animated);
+            HandleNextQueueItem();
         }
         /// <summary>
         /// Pops off the current viewcontroller from the navigation stack.
@@ -709,11 +712,12 @@ namespace FENRIREX
             }
             yield return StartCoroutine( TransitionOutNavigationControllerRoutine(this, animated));
             //set all UI to nonactive in stack, make sure the view states are all nulled as well
-            navigationStack.Clear();
+            PopAllFromStack();
             //Stay on this navigation controller
             if ( NavigationController != null )
             {
                 navigationStack.Add( rootViewController );
+                rootViewController.NavigationController = this;
             }
             //Transition In New Item
             rootViewController.ViewWillAppear(animated);
@@ -969,7 +973,7 @@ namespace FENRIREX
                     PopToViewController( transitionCommand.baseViewController as TSViewController, transitionCommand.animated);
                     break;
                 case TransitionCommand.TransitionType.PushNavigation:
-                    PushNavigationController( transitionCommand.baseViewController as TSNavigationController, transitionCommand.animated, true);
+                    PushNavigationController( transitionCommand.baseViewController as TSNavigationController, transitionCommand.transitionOutCurrent, transitionCommand.animated);
                     break;
                 case TransitionCommand.TransitionType.PopNavigation:
                     PopNavigationController( transitionCommand.animated);
