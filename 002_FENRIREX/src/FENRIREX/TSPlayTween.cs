@@ -59,6 +59,8 @@ namespace FENRIREX
         public static TSPlayTween current;
 
         private int mActive = 0;
+
+        private bool mPlayed = false;
         
         void Start()
 	    {
@@ -179,7 +181,7 @@ namespace FENRIREX
                 return;
             }
 
-            if (whenFinished != DisableCondition.DoNotDisable && tweenGroups != null)
+            if (mPlayed && whenFinished != DisableCondition.DoNotDisable && tweenGroups != null)
 	        {
                 bool allDone = true;
                 bool notDisabled = true;
@@ -200,6 +202,7 @@ namespace FENRIREX
 
                 if (allDone)
                 {
+                    mPlayed = false;
                     if (notDisabled)
                     {
                         tweenTarget.SetActive(false);
@@ -236,6 +239,7 @@ namespace FENRIREX
             else
             {
                 bool activated = false;
+                mPlayed = true;
 
 	            if (playDirection == Direction.Reverse)
                 {
@@ -256,6 +260,7 @@ namespace FENRIREX
 
                     if (playDirection == Direction.Toggle)
                     {
+					    tween.onFinished.RemoveListener(OnFinished);
 					    tween.onFinished.AddListener(OnFinished);
                         tween.Toggle();
                     }
@@ -268,6 +273,7 @@ namespace FENRIREX
                             tween.ResetToBeginning();
                         }
 
+				        tween.onFinished.RemoveListener(OnFinished);
 				        tween.onFinished.AddListener(OnFinished);
                         tween.Play(forward);
                     }
