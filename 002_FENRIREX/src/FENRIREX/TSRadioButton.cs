@@ -8,6 +8,7 @@ using UnityEngine.UI;
 
 namespace FENRIREX
 {
+	[ExecuteInEditMode]
 	[RequireComponent(typeof(Toggle))]
 	public class TSRadioButton : MonoBehaviour
 	{
