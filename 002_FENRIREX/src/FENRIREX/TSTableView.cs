@@ -37,7 +37,7 @@ namespace FENRIREX
         /// <summary>
         /// Added after every row's size when offsets are stepped. Both components apply on each
         /// step, so in a vertical list a nonzero x also shifts each later row sideways. The content
-        /// size built in ReloadData sums only the row sizes, without this spacing.
+        /// size built in ReloadData adds this spacing between rows along the scroll axis.
         /// </summary>
         [Tooltip("Padding between cells")]
         [SerializeField]
@@ -223,9 +223,9 @@ namespace FENRIREX
                 return;
             }
 
-            // Accumulates the content size. Along the scroll axis it sums row sizes; across the
-            // axis it keeps the last row's size. For example, vertical rows of 100x40 and 100x60
-            // give (100, 100).
+            // Accumulates the content size. Along the scroll axis it sums row sizes and the spacing
+            // between them; across the axis it keeps the last row's size. For example, vertical
+            // rows of 100x40 and 100x60 with zero spacing give (100, 100).
             Vector2 maxCellSize = Vector2.zero;
 
             // We will store calculated cell offsets in this variable.
@@ -235,6 +235,7 @@ namespace FENRIREX
 
             // Clear all cells. Recreate them all.
             allCellPositions.Clear();
+            infiniteOffset = Vector3.zero;
             List<TSTableViewCell> activeCellsCopy = new List<TSTableViewCell>(activeCells.Count);
             for (int i = 0; i < activeCells.Count; i++)
             {
@@ -280,14 +281,14 @@ namespace FENRIREX
                     // horizontal, neither branch runs, so every row stays at zero and maxCellSize
                     // stays zero.
                     cellPosition -= new Vector3(0.0f, cellSize.y, 0.0f) + cellSpacing;
-                    maxCellSize = new Vector2(cellSize.x, maxCellSize.y + cellSize.y);
+                    maxCellSize = new Vector2(cellSize.x, maxCellSize.y + cellSize.y + (i > 0 ? cellSpacing.y : 0.0f));
                 }
                 else if (scrollDirection == ScrollRectDirection.Horizontal)
                 {
                     // Horizontal rows run rightward. With widths 80, 80 and 80, rows sit at x 0,
                     // 80 and 160.
                     cellPosition += new Vector3(cellSize.x, 0.0f, 0.0f) + cellSpacing;
-                    maxCellSize = new Vector2(maxCellSize.x + cellSize.x, cellSize.y);
+                    maxCellSize = new Vector2(maxCellSize.x + cellSize.x + (i > 0 ? cellSpacing.x : 0.0f), cellSize.y);
                 }
             }
 
@@ -791,6 +792,14 @@ namespace FENRIREX
 
             cellQueue[cell.CellIdentifier].Add(cell);
             cell.gameObject.SetActive(false);
+
+            // A cell leaving during an animation gets the navigation mode the animation end gives.
+            if (isAnimatingCellMovement)
+            {
+                var nav = new Navigation();
+                nav.mode = UnityEngine.UI.Navigation.Mode.Automatic;
+                cell.SelectionButton.navigation = nav;
+            }
         }
 
         public List<int> GetSelectedCellIndices()
@@ -1147,10 +1156,9 @@ namespace FENRIREX
             float elapsedTime = 0.0f;
             while (elapsedTime <= duration)
             {
-                // Vector3.Slerp treats the positions as directions and interpolates the angle and
-                // length, so the path curves whenever the start and target directions differ.
+                // Vector3.Lerp moves the content along a straight line from the start to the target.
                 float lerpValue = elapsedTime / duration;
-                cellContainer.transform.localPosition = Vector3.Slerp(animatedCellMoveStartingPos, newCellPos, lerpValue);
+                cellContainer.transform.localPosition = Vector3.Lerp(animatedCellMoveStartingPos, newCellPos, lerpValue);
                 elapsedTime += Time.deltaTime;
                 yield return null;
             }
