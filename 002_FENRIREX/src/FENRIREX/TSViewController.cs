@@ -167,6 +167,7 @@ namespace FENRIREX
 				TSEffectsGroup tween = transitionInTween[i];
 				if (tween == null)
 				{
+					OnTransitionFinished();
 					continue;
 				}
 				if (tween.onFinished == null)
@@ -210,6 +211,7 @@ namespace FENRIREX
 				TSEffectsGroup tween = transitionOutTween[i];
 				if (tween == null)
 				{
+					OnTransitionFinished();
 					continue;
 				}
 				if (tween.onFinished == null)
@@ -257,6 +259,10 @@ namespace FENRIREX
 		/// </summary>
 		protected IEnumerator FadeRoutine(float goalAlpha)
 		{
+			if (ViewControllerPanel == null)
+			{
+				yield break;
+			}
 			float startAlpha = ViewControllerPanel.alpha;
 			float duration = 0.2f;
 			float time = 0f;
