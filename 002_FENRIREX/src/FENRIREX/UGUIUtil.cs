@@ -18,8 +18,7 @@ namespace FENRIREX
 		{
 			get
 			{
-				// OnDestroy sets this flag and nothing clears it, so every later lookup returns
-				// null.
+				// OnApplicationQuit sets this flag, so lookups during shutdown return null.
 				if (applicationIsQuitting)
 				{
 					return null;
@@ -60,6 +59,14 @@ namespace FENRIREX
 
 		public virtual void OnDestroy()
 		{
+			if (instance == this)
+			{
+				instance = null;
+			}
+		}
+
+		private void OnApplicationQuit()
+		{
 			applicationIsQuitting = true;
 		}
 
@@ -71,7 +78,10 @@ namespace FENRIREX
 				return;
 			}
 
-			EventSystem.current.SetSelectedGameObject(newSelection);
+			if (EventSystem.current != null)
+			{
+				EventSystem.current.SetSelectedGameObject(newSelection);
+			}
 		}
 		
 		public static bool IsAnythingSelected()
