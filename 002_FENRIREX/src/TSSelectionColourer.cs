@@ -5,7 +5,7 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-public class TSSelectionColourer : ISelectHandler 
+public class TSSelectionColourer : MonoBehaviour, ISelectHandler 
 {
     public CanvasRenderer selectionObject;
     public Color normalColor = Color.blue;
