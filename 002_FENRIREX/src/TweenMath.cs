@@ -13,7 +13,7 @@ public class TweenMath
         // Frames longer than one second are clamped to 1 s.
         if (deltaTime > 1) deltaTime = 1f;
 
-        float dampeningFactor = (1f - strength * 0.001f);
+        float dampeningFactor = Mathf.Max(0f, 1f - strength * 0.001f);
         int ms = Mathf.RoundToInt(deltaTime * 1000f);
         // Velocity is multiplied by 1 - strength/1000 for each millisecond, done in one Pow call.
         // For example, strength 10 and deltaTime 0.1 give a factor of 0.99 over 100 ms, about
@@ -21,7 +21,7 @@ public class TweenMath
         float totalDampening = Mathf.Pow(dampeningFactor, ms);
         // This is the integral of the decaying velocity over the step. In the example it is (0.366
         // - 1) / ln 0.99 ≈ 63.1, and after the 0.06 scale the movement is about 3.79 × velocity.
-        Vector3 movement = velocity * ((totalDampening - 1f) / Mathf.Log(dampeningFactor));
+        Vector3 movement = velocity * (dampeningFactor == 1f ? ms : (totalDampening - 1f) / Mathf.Log(dampeningFactor));
         velocity *= totalDampening;
         return movement * 0.06f;
     }
@@ -30,10 +30,10 @@ public class TweenMath
     {
         if (deltaTime > 1) deltaTime = 1f;
         
-        float dampeningFactor = (1f - strength * 0.001f);
+        float dampeningFactor = Mathf.Max(0f, 1f - strength * 0.001f);
         int ms = Mathf.RoundToInt(deltaTime * 1000f);
         float totalDampening = Mathf.Pow(dampeningFactor, ms);
-        Vector2 movement = velocity * ((totalDampening - 1f) / Mathf.Log(dampeningFactor));
+        Vector2 movement = velocity * (dampeningFactor == 1f ? ms : (totalDampening - 1f) / Mathf.Log(dampeningFactor));
         velocity *= totalDampening;
         return movement * 0.06f;
     }
