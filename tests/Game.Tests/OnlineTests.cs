@@ -277,6 +277,27 @@ public class OnlineTests : IDisposable
     }
 
     [Fact]
+    public void A_save_online_cut_by_leaving_the_app_reports_back_once_the_app_returns()
+    {
+        Environment.SetEnvironmentVariable("FB_STANDIN_USER_ID", "fb-focus");
+        using (var server = TestServer.Start())
+        using (var game = Start())
+        {
+            EndTutorial(game);
+            Settings().OnConnectWithFacebookButtonClick();
+            Until(game, () => game.Log.Any(l => l.Contains("upload merged playerdata result")));
+
+            // The player leaves the app while the save waits for the server, and comes back.
+            bool? saved = null;
+            Singleton<GameController>.Instance.SavePlayerData(true, ok => saved = ok);
+            Assert.True(HostCommands.Run("focus false"));
+            Assert.True(HostCommands.Run("focus true"));
+            Until(game, () => saved != null);
+            Assert.True(saved);
+        }
+    }
+
+    [Fact]
     public void A_level_time_submitted_after_sign_in_shows_in_the_levels_top_5_from_the_server()
     {
         Environment.SetEnvironmentVariable("FB_STANDIN_USER_ID", "fb-level");
