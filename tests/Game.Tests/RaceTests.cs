@@ -542,6 +542,49 @@ public class RaceTests : System.IDisposable
     }
 
     [Fact]
+    public void Out_of_lives_refills_by_video_once_a_race_also_after_the_app_comes_back()
+    {
+        // A video needs a network: the game's server is set.
+        using var server = TestServer.Start();
+        using (var game = StartPastTutorial())
+        {
+            StartLevel(1);
+            RunUntilRacing(game);
+            Assert.True(HostCommands.Send("CheckPointTrigger", "OnTriggerEnter", "PhysicalPlayer"));
+            int lives = int.Parse(LevelManager.Instance.VisualPlayerLivesRemaining);
+            System.Func<OutOfLivesViewController> loseAllLives = () =>
+            {
+                for (int i = lives; i > 1; i--)
+                {
+                    Assert.True(HostCommands.Send("LevelManager", "OnGameOver", "BelowLevel"));
+                    game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is GameFailedViewController);
+                    Find<GameFailedViewController>().OnRetryButtonClick();
+                    game.RunUntil(() => LevelManager.Instance.GameState == GameState.Playing);
+                }
+                Assert.True(HostCommands.Send("LevelManager", "OnGameOver", "BelowLevel"));
+                game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is OutOfLivesViewController);
+                return Find<OutOfLivesViewController>();
+            };
+            var outOfLives = loseAllLives();
+            game.RunUntil(() => outOfLives.Get<GameObject>("objectVideoNormal").activeSelf);
+            outOfLives.OnRefillByVideoClick();
+            game.RunUntil(() => LevelManager.Instance.GameState == GameState.Playing);
+            Assert.Equal(lives.ToString(), LevelManager.Instance.VisualPlayerLivesRemaining);
+
+            // Out of lives again: the video was used, also once the app has been away and is back.
+            loseAllLives();
+            Assert.True(HostCommands.Run("focus false"));
+            game.Frames(2);
+            Assert.True(HostCommands.Run("focus true"));
+            game.Frames(180);
+            Assert.False(outOfLives.Get<GameObject>("objectVideoNormal").activeSelf);
+            outOfLives.OnRefillByVideoClick();
+            game.Frames(60);
+            Assert.Equal("0", LevelManager.Instance.VisualPlayerLivesRemaining);
+        }
+    }
+
+    [Fact]
     public void A_coin_picked_up_in_a_campaign_race_adds_to_its_score()
     {
         using (var game = StartPastTutorial())
