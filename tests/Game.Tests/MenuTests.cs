@@ -388,6 +388,31 @@ public class MenuTests
     }
 
     [Fact]
+    public void A_broken_dates_file_is_saved_anew_and_the_come_back_ride_still_waits_a_day()
+    {
+        string dataDir;
+        using (var game = StartAfterTutorial())
+        {
+            dataDir = game.DataDir;
+            RunUntilDateDataLoaded(game);
+        }
+
+        // The saved dates were cut off while being written.
+        System.IO.File.WriteAllText(System.IO.Path.Combine(dataDir, "NotificationData", "NotificationData.json"), "{\"firstStartupDate\":");
+        using (var game = GameSession.Start(dataDir))
+        {
+            RunUntilDateDataLoaded(game);
+            string rideId = SingleSceneSingleton<RewardManager>.Instance.GetNextAvailableFreeRideReward().identifier;
+            Assert.True(HostCommands.Run("focus false"));
+            game.Frames(2);
+            Assert.Contains(game.Log, l => l.Contains("AndroidJavaObject.Call ScheduleNotification(5,") && l.EndsWith(", 86400)"));
+            Assert.True(HostCommands.Run("focus true"));
+            game.Frames(2);
+            Assert.Null(Player.RideUnlocks.GetRideById(rideId));
+        }
+    }
+
+    [Fact]
     public void A_start_after_the_trigger_time_grants_the_come_back_ride_once()
     {
         string dataDir, rideId;
