@@ -592,6 +592,9 @@ public class RaceTests : System.IDisposable
             StartLevel(1);
             RunUntilRacing(game);
             long score = Find<ScoreManager>().NormalScore;
+            // The ghost's body, passing through the coin, leaves it to the player.
+            Assert.True(HostCommands.Send("Pickup", "OnTriggerEnter", "GhostPlayerTrigger"));
+            Assert.Equal(score, (long)Find<ScoreManager>().NormalScore);
             Assert.True(HostCommands.Send("Pickup", "OnTriggerEnter", "PhysicalPlayer"));
             Assert.True(Find<ScoreManager>().NormalScore > score);
         }
