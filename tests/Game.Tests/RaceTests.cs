@@ -695,7 +695,10 @@ public class RaceTests : System.IDisposable
             // The results' Rankings show the level's top 5 from the server; Close returns to the results.
             game.RunUntil(() => results.Get<bool>("didCheckLevelUp") && RaceNavigation.TopViewController == results);
             results.OnRankingsButtonClick();
+            // The race's screens take no input until the rankings have come in.
+            Assert.True(RaceNavigation.IsInTransition);
             game.RunUntil(() => RaceNavigation.TopViewController is RankingsDisplayViewController && !RaceNavigation.TopViewController.NavigationController.IsInTransition);
+            Assert.False(RaceNavigation.IsInTransition);
             var rankings = (RankingsDisplayViewController)RaceNavigation.TopViewController;
             var top = rankings.Get<VisualRankingGroup>("rankingGroup").ranksInGroup[0];
             game.RunUntil(() => { System.Threading.Thread.Sleep(2); return top.Get<UnityEngine.UI.Text>("scoreText").text == TimeToStringUtil.SecondsToStringMMSSZZ(best.Value); }, 2000);
