@@ -195,6 +195,26 @@ public class EditorTests
             Assert.Equal(new[] { "BB:Start", "BB:Finish" }, LiveBlocks());
             Assert.Equal(2, tracks.GetTotalBlocksUsed());
 
+            // A quick drag (one move) puts the Finish out of snap reach, its end 4 units above the
+            // Start's beginning: it lets go of the Start it was joined to.
+            var start = (TrackPiece)Piece.Blocks.First(b => b != null && b.name == "BB:Start");
+            var finish = (TrackPiece)Piece.Blocks.First(b => b != null && b.name == "BB:Finish");
+            Assert.Same(start, finish.Neighbors[0]);
+            Piece.Selected = finish;
+            game.Frames(1);
+            float depth = Camera.main.transform.position.z;
+            Vector3 perPixel = Camera.main.ScreenToWorldPoint(new Vector3(0, 0, depth)) - Camera.main.ScreenToWorldPoint(new Vector3(1, 1, depth));
+            var pointer = new PointerEventData(EventSystem.current) { position = new Vector2(400, 300), pressPosition = new Vector2(400, 300) };
+            GameObject handle = HostCommands.Find("MoveHandle");
+            ExecuteEvents.Execute(handle, pointer, ExecuteEvents.beginDragHandler);
+            pointer.position += new Vector2(-20 / perPixel.x, 4 / perPixel.y);
+            ExecuteEvents.Execute(handle, pointer, ExecuteEvents.dragHandler);
+            ExecuteEvents.Execute(handle, pointer, ExecuteEvents.endDragHandler);
+            Assert.Equal(-10f, finish.transform.position.x, 1);
+            Assert.Equal(129f, finish.transform.position.y, 1);
+            Assert.Null(finish.Neighbors[0]);
+            Assert.Null(start.Neighbors[1]);
+
             // World select: the background of the chosen world replaces the old one.
             Assert.True(SceneManager.GetSceneByName("GameBackground_World_1").isLoaded);
             Assert.True(HostCommands.Tap("WorldSelectButton"));
