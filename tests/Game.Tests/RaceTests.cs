@@ -127,6 +127,9 @@ public class RaceTests : System.IDisposable
         float time = Player.LevelScores.GetLevelFastestTimeById(1);
         Assert.InRange(time, 29.5f, 30.5f);
         Assert.Equal(3, GameController.DataSheet.Levels.GetLevelStarCountByTime(1, time));
+        // The world's all-stars achievement counts the level's three stars.
+        Assert.Equal(3 * 100.0 / GameController.DataSheet.Levels.GetTotalStarsForWorld(1),
+            (double)Player.Achievements.GetById((int)UphillRushAchievement.UR_World1AllStars).progress, 6);
         Assert.True(Player.Experience.data.experience >= xp + GameController.DataSheet.General.GetTotalXPRewardForStars(3, GameMode.Normal));
         Assert.True(Player.Currencies.currencyData.goldAmount >= gold + GameController.DataSheet.General.GetTotalGoldRewardForStars(3, GameMode.Normal));
         Assert.Equal(ChestType.Gold, Player.Chests.Slot0.chestType);

@@ -98,6 +98,19 @@ public class RewardTests
             RunUntilTop<DailyBonusViewController>(game);
             Assert.Equal(2, Player.DailyLogins.DailyLoginCount);
             Assert.Equal(gold + dayTwoGold, Gold);
+
+            // Back a year later, in the same month: the month's count starts again with the first day's reward.
+            game.RunUntil(() =>
+            {
+                Find<DailyBonusViewController>()?.OnContinueClick();
+                return Navigation.TopViewController == Menu && !Navigation.IsInTransition;
+            });
+            gold = Gold;
+            Player.CooldownTimes.SetCooldown("dailylogin", DateTime.Now.AddYears(-1));
+            Assert.True(HostCommands.Send("MainMenuViewController", "OnApplicationFocus", "true"));
+            RunUntilTop<DailyBonusViewController>(game);
+            Assert.Equal(1, Player.DailyLogins.DailyLoginCount);
+            Assert.Equal(gold + dayOneGold, Gold);
         }
         finally
         {
