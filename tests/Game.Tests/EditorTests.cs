@@ -1,4 +1,4 @@
-// Job 19, the level creator: the editor scene (place, move, rotate, delete, clear, save, world
+// The level creator: the editor scene (place, move, rotate, delete, clear, save, world
 // select, play-test, share) and the menu's creator lists (Create, New, Top rated, download by code).
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Jobs 2, 4, 5, 6 and 24: main menu routing, settings, the first-run tutorial, translated labels and
+// Main menu routing, settings, the first-run tutorial, translated labels and
 // the come-back reward of the local notifications, run from the start.
 using System;
 using System.Linq;

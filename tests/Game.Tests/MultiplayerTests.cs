@@ -1,4 +1,4 @@
-// Job 20, multiplayer, run from the start against the server stand-in: the lobby lists and finds
+// Multiplayer, run from the start against the server stand-in: the lobby lists and finds
 // matches, a race is recorded and uploaded, the other player races it and records one back, and the
 // first player races that recorded match; the locked button, no server answer, and the round rules.
 using System;

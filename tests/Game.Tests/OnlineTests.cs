@@ -1,5 +1,5 @@
-// Jobs 18, 21, 22 and 23 (daily challenge, Facebook connect, Google Play, save and sync) and the
-// level leaderboard of job 8, from the start against the server stand-in.
+// The daily challenge, Facebook connect, Google Play, save and sync, and the level leaderboard,
+// from the start against the server stand-in.
 using System;
 using System.Collections;
 using System.Collections.Generic;

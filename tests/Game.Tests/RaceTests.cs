@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// Jobs 8 to 11: the world map and its level popup, the campaign race, the endless race and the ghost.
+/// The world map and its level popup, the campaign race, the endless race and the ghost.
 public class RaceTests : System.IDisposable
 {
     /// What a new process would start with: no tutorial state.

@@ -1,4 +1,4 @@
-// Jobs 3, 14, 15, 16 and 17: daily login reward, chests, prize wheel, level up, tickets, run from the start.
+// Daily login reward, chests, prize wheel, level up, tickets, run from the start.
 using System;
 using System.Linq;
 using FENRIREX;

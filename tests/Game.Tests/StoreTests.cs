@@ -1,4 +1,4 @@
-// Jobs 7, 12 and 13: promo popups, character and ride selection, and the store, run from the start.
+// Promo popups, character and ride selection, and the store, run from the start.
 using System.Linq;
 using FENRIREX;
 using UnityEngine;
