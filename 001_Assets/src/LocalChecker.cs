@@ -24,7 +24,7 @@ public class LanguageSetting
 }
 
 [System.Serializable]
-public class DaltavikLocalizationData
+public class SpilLocalizationData
 {
 	public List<ParsedLocalizationRow> CONTENT;
 }
@@ -53,7 +53,7 @@ public class ParsedLocalizationRow
 }
 
 [System.Serializable]
-public class DaltavikLocalizationRow
+public class SpilLocalizationRow
 {
 	public int stringId;
 	public string stringName;

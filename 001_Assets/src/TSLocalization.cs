@@ -178,11 +178,11 @@ public class TSLocalization : Singleton<TSLocalization>
         }
 
         // makes the asset usable thorugh parsed row to whatever u want to use it for.
-        DaltavikLocalizationData currentLocalization = null;
+        SpilLocalizationData currentLocalization = null;
         
         try
         {
-            currentLocalization = JsonUtility.FromJson<DaltavikLocalizationData>(localizationAsset.text);
+            currentLocalization = JsonUtility.FromJson<SpilLocalizationData>(localizationAsset.text);
         }
         catch (Exception e)
         {
@@ -191,7 +191,7 @@ public class TSLocalization : Singleton<TSLocalization>
 
         if (currentLocalization == null)  // the asset text could not be parsed
         {
-            Debug.LogError("Could not convert the asset text to DaltavikLocalizationData");
+            Debug.LogError("Could not convert the asset text to SpilLocalizationData");
             callback(false);
             yield break;
         }
