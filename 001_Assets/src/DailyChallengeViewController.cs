@@ -120,8 +120,7 @@ public class DailyChallengeViewController : TSViewController
     private void OpenMatchList()
     {
         dailychallengeTableviewHandler.gameObject.SetActive(true);
-        var highestUnlockedDailyChallengeLeaugeTuple = DataSheet.DailyChallengeLeagues.GetHighestUnlockedLeague();
-        DailyChallengeLeague highesUnlockedLeague = highestUnlockedDailyChallengeLeaugeTuple;
+        DailyChallengeLeague highesUnlockedLeague = DataSheet.DailyChallengeLeagues.GetHighestUnlockedLeague();
         ClickedLeagueTab(highesUnlockedLeague, forceUpdateValues: true);
     }
 

@@ -56,31 +56,29 @@ public class SpilEvents
     {
         string str = "multiplayer play";
         string str1 = (!hasWon ? "0" : "3");
-        Dictionary<string, string> strs = new Dictionary<string, string>();
-        strs.Add("level", str);
-        strs.Add("score", distance.ToString());
-        strs.Add("stars", str1);
-        Dictionary<string, string> strs1 = strs;
+        Dictionary<string, string> eventParams = new Dictionary<string, string>();
+        eventParams.Add("level", str);
+        eventParams.Add("score", distance.ToString());
+        eventParams.Add("stars", str1);
         if (SpilEvents.LogEvents)
         {
             SpilEvents.EventLog(string.Concat(new object[] { "TrackLevelCompleteEvent: ", str, ", ", distance, ", ", str1 }));
         }
-        SpilEvents.SendCustomEvent("levelComplete", strs1, false);
+        SpilEvents.SendCustomEvent("levelComplete", eventParams, false);
     }
 
     public static void TrackMultiplayerFinishedCreate(float distance = 0f)
     {
         string str = "multiplayer create";
-        Dictionary<string, string> strs = new Dictionary<string, string>();
-        strs.Add("level", str);
-        strs.Add("score", distance.ToString());
-        strs.Add("stars", "3");
-        Dictionary<string, string> strs1 = strs;
+        Dictionary<string, string> eventParams = new Dictionary<string, string>();
+        eventParams.Add("level", str);
+        eventParams.Add("score", distance.ToString());
+        eventParams.Add("stars", "3");
         if (SpilEvents.LogEvents)
         {
             SpilEvents.EventLog(string.Concat(new object[] { "TrackLevelCompleteEvent: ", str, ", ", distance, ", ", 3 }));
         }
-        SpilEvents.SendCustomEvent("levelComplete", strs1, false);
+        SpilEvents.SendCustomEvent("levelComplete", eventParams, false);
     }
 
     public static void TrackLevelStartEvent(GameMode levelType)
@@ -90,11 +88,10 @@ public class SpilEvents
             return;
         }
         string eventLevelName = SpilEvents.GetEventLevelName(levelType);
-        var dictionary = new Dictionary<string, string>();
-        dictionary.Add("level", eventLevelName);
-        dictionary.Add("score", string.Empty);
-        dictionary.Add("stars", string.Empty);
-        Dictionary<string, string> eventParams = dictionary;
+        var eventParams = new Dictionary<string, string>();
+        eventParams.Add("level", eventLevelName);
+        eventParams.Add("score", string.Empty);
+        eventParams.Add("stars", string.Empty);
         if (SpilEvents.LogEvents)
         {
             SpilEvents.EventLog(string.Concat("TrackLevelStartEvent: ", eventLevelName));
@@ -113,12 +110,10 @@ public class SpilEvents
             string eventLevelName = SpilEvents.GetEventLevelName(GameController.GameMode);
             int num = (int)score;
 
-            var dictionary  = new Dictionary<string, string>();
-            dictionary.Add("level", eventLevelName);
-            dictionary.Add("score", num.ToString());
-            dictionary.Add("stars", starsEarned.ToString());
-
-            Dictionary<string, string> eventParams = dictionary;
+            var eventParams  = new Dictionary<string, string>();
+            eventParams.Add("level", eventLevelName);
+            eventParams.Add("score", num.ToString());
+            eventParams.Add("stars", starsEarned.ToString());
 
             if (SpilEvents.LogEvents)
             {
@@ -152,13 +147,12 @@ public class SpilEvents
             int num = 100;
             int num1 = Mathf.CeilToInt(single / (float)num);
 
-            var dictionary = new Dictionary<string, string>();
-            dictionary.Add("level", eventLevelName);
-            dictionary.Add("score", string.Empty);
-            dictionary.Add("stars", string.Empty);
-            dictionary.Add("achievement", num1.ToString());
+            var eventParams = new Dictionary<string, string>();
+            eventParams.Add("level", eventLevelName);
+            eventParams.Add("score", string.Empty);
+            eventParams.Add("stars", string.Empty);
+            eventParams.Add("achievement", num1.ToString());
 
-            Dictionary<string, string> eventParams = dictionary;
             if (SpilEvents.LogEvents)
             {
                 SpilEvents.EventLog(string.Concat("TrackLevelFailedEvent: ", eventLevelName));
@@ -259,10 +253,9 @@ public class SpilEvents
 
 	public static void TrackPlayerLevelUpEvent(int playerLevel)
 	{
-		var strs = new Dictionary<string, string>();
-		strs.Add("level", playerLevel.ToString());
+		var eventParams = new Dictionary<string, string>();
+		eventParams.Add("level", playerLevel.ToString());
 		
-		Dictionary<string, string> eventParams = strs;
 		if (LogEvents)
 		{
 			EventLog("TrackPlayerLevelUpEvent: " + playerLevel);
@@ -272,22 +265,19 @@ public class SpilEvents
 
 	public static void TrackHasWatchedAd(string action, string location)
 	{
-		var strs = new Dictionary<string, string>();
-		strs.Add("action", action);
-		strs.Add("location", location);
-		
-		Dictionary<string, string> eventParams = strs;
+		var eventParams = new Dictionary<string, string>();
+		eventParams.Add("action", action);
+		eventParams.Add("location", location);
 		
 		SendCustomEvent("rewardVideo", eventParams, false);
 	}
 
     public static void TrackUCLCreateEvent(string levelId, string creatorId)
     {
-        var strs = new Dictionary<string, string>();
-        strs.Add("levelId", levelId);
-        strs.Add("creatorId", creatorId);
+        var eventParams = new Dictionary<string, string>();
+        eventParams.Add("levelId", levelId);
+        eventParams.Add("creatorId", creatorId);
         
-        Dictionary<string, string> eventParams = strs;
         if (LogEvents)
         {
             EventLog("TrackUCLCreateEvent: " + levelId + ", " + creatorId);
@@ -297,12 +287,11 @@ public class SpilEvents
 
     public static void TrackUCLDownloadEvent()
     {
-        var strs = new Dictionary<string, string>();
-        strs.Add("levelId", PlayerData.selectedLocalTrackName);
-        strs.Add("rating", PlayerData.selectedLocalTrackRating.ToString());
-        strs.Add("creatorId", PlayerData.selectedLocalTrackCreatorId);
+        var eventParams = new Dictionary<string, string>();
+        eventParams.Add("levelId", PlayerData.selectedLocalTrackName);
+        eventParams.Add("rating", PlayerData.selectedLocalTrackRating.ToString());
+        eventParams.Add("creatorId", PlayerData.selectedLocalTrackCreatorId);
         
-        Dictionary<string, string> eventParams = strs;
         if (LogEvents)
         {
             EventLog("TrackUCLDownloadEvent: " + PlayerData.selectedLocalTrackName + ", " + PlayerData.selectedLocalTrackRating.ToString() + ", " + PlayerData.selectedLocalTrackCreatorId);
@@ -314,12 +303,11 @@ public class SpilEvents
     {
         int rating = isUserRatingUp ? 1 : -1;
         
-        var strs = new Dictionary<string, string>();
-        strs.Add("levelId", PlayerData.selectedLocalTrackName);
-        strs.Add("rating", rating.ToString());
-        strs.Add("creatorId", PlayerData.selectedLocalTrackCreatorId);
+        var eventParams = new Dictionary<string, string>();
+        eventParams.Add("levelId", PlayerData.selectedLocalTrackName);
+        eventParams.Add("rating", rating.ToString());
+        eventParams.Add("creatorId", PlayerData.selectedLocalTrackCreatorId);
         
-        Dictionary<string, string> eventParams = strs;
         if (LogEvents)
         {
             EventLog("TrackUCLRateEvent: " + PlayerData.selectedLocalTrackName + ", " + rating.ToString() + ", " + PlayerData.selectedLocalTrackCreatorId);
