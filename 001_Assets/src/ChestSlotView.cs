@@ -212,7 +212,7 @@ public class ChestSlotView : MonoBehaviour
 			return 50;
 		}
 
-		var ceilDiamondCost              = Mathf.CeilToInt((float)timeLeftOnCooldownInSeconds / (float)secondsPerDiamondCost);
+		var ceilDiamondCost              = Mathf.CeilToInt((float)timeLeftOnCooldownInSeconds / secondsPerDiamondCost);
 
 		return ceilDiamondCost;
 

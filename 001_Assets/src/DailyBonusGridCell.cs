@@ -68,12 +68,12 @@ public class DailyBonusGridCell : MonoBehaviour
         int dailyLoginCount = this.PlayerData.DailyLogins.DailyLoginCount;
         bool flag = dailyLoginCount > dayNumber;
         this.isNewReceivedReward = (dailyLoginCount == dayNumber);
-        ((Component)this.imageDayReceivedBackground).gameObject.SetActive(flag);
-        ((Component)this.imageReceivedBackground).gameObject.SetActive(flag);
-        ((Component)this.imageDayNotReceivedBackground).gameObject.SetActive(!flag);
-        ((Component)this.imageNotReceivedBackground).gameObject.SetActive(!flag);
-        ((Component)this.imageDayNewReceivedBackground).gameObject.SetActive(this.isNewReceivedReward);
-        ((Component)this.imageNewReceivedBackground).gameObject.SetActive(this.isNewReceivedReward);
+        this.imageDayReceivedBackground.gameObject.SetActive(flag);
+        this.imageReceivedBackground.gameObject.SetActive(flag);
+        this.imageDayNotReceivedBackground.gameObject.SetActive(!flag);
+        this.imageNotReceivedBackground.gameObject.SetActive(!flag);
+        this.imageDayNewReceivedBackground.gameObject.SetActive(this.isNewReceivedReward);
+        this.imageNewReceivedBackground.gameObject.SetActive(this.isNewReceivedReward);
         if (rewardData.IsSingleReward())
         {
             this.textRewardValue.text = rewardData.GetSingleRewardAsString(string.Empty);

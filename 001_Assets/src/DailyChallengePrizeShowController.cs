@@ -53,8 +53,8 @@ public class DailyChallengePrizeShowController : MonoBehaviour
 
     private void UpdateImages()
     {
-        ((Component)this.rideImage).gameObject.SetActive(false);
-        ((Component)this.characterImage).gameObject.SetActive(false);
+        this.rideImage.gameObject.SetActive(false);
+        this.characterImage.gameObject.SetActive(false);
         DailyChallengeLeague highestUnlockedLeague = this.DataSheet.DailyChallengeLeagues.GetHighestUnlockedLeague();
         DataDailyChallengeReward byRankAndLeague = this.DataSheet.DailyChallengeRewards.GetByRankAndLeague(1, highestUnlockedLeague);
         if (byRankAndLeague == null)
@@ -73,7 +73,7 @@ public class DailyChallengePrizeShowController : MonoBehaviour
                 string smallImagePath = characterById.GetSmallImagePath();
                 sprite = ((!string.IsNullOrEmpty(smallImagePath)) ? Resources.Load<Sprite>(smallImagePath) : null);
                 this.characterImage.sprite = sprite;
-                ((Component)this.characterImage).gameObject.SetActive(sprite != null);
+                this.characterImage.gameObject.SetActive(sprite != null);
             }
             else if (IdentifierUtil.IsRideId(text))
             {
@@ -81,7 +81,7 @@ public class DailyChallengePrizeShowController : MonoBehaviour
                 string smallImagePath2 = rideById.GetSmallImagePath();
                 sprite = ((!string.IsNullOrEmpty(smallImagePath2)) ? Resources.Load<Sprite>(smallImagePath2) : null);
                 this.rideImage.sprite = sprite;
-                ((Component)this.rideImage).gameObject.SetActive(sprite != null);
+                this.rideImage.gameObject.SetActive(sprite != null);
             }
         }
         this.lastSetLeague = highestUnlockedLeague;

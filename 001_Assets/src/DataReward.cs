@@ -151,7 +151,7 @@ public class DataReward {
 	public static List<SingleReward> GetAllSingleRewardsFromOtherPrizeString(string otherPrizes) {
 		var returnValue = new List<SingleReward>();
 		if (!string.IsNullOrEmpty(otherPrizes)) {
-			var changableValue = otherPrizes as string;
+			var changableValue = otherPrizes;
 			if (changableValue.Contains(", ")) {
 				var split = changableValue.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries);
 				foreach (var splitItem in split) {

@@ -20,7 +20,7 @@ public class GUICamera : MonoBehaviour
         {
             return;
         }
-        ((Behaviour)this.cachedMaincamera).enabled = !LoadSceneLoader.IsLoading;
+        this.cachedMaincamera.enabled = !LoadSceneLoader.IsLoading;
         if (!(this.rect == this.cachedMaincamera.pixelRect))
         {
             Rect pixelRect = this.cachedMaincamera.pixelRect;
@@ -31,10 +31,10 @@ public class GUICamera : MonoBehaviour
                 {
                     this.rect = this.cachedMaincamera.pixelRect;
                     this.camera.orthographicSize = this.rect.height * 0.5f;
-                    Vector3 position = ((Component)this.camera).transform.position;
+                    Vector3 position = this.camera.transform.position;
                     position.x = this.rect.width * 0.5f;
                     position.y = this.rect.height * 0.5f;
-                    ((Component)this.camera).transform.position = position;
+                    this.camera.transform.position = position;
                 }
             }
         }

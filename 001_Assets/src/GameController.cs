@@ -758,7 +758,7 @@ public class GameController : Singleton<GameController>
             }
             else
             {
-                ticketCost = (int)DataSheet.Levels.GetTicketsToPlayById(DataManager.PlayerData.selectedLevelIndex);
+                ticketCost = DataSheet.Levels.GetTicketsToPlayById(DataManager.PlayerData.selectedLevelIndex);
             }
 
             ObscuredBool hasEnough = PlayerData.Currencies.HasEnoughTicketsForValue(ticketCost);

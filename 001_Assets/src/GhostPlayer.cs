@@ -513,7 +513,7 @@ public class GhostPlayer : MonoBehaviour
             }
 
             float progress = time / duration;
-            float val = Mathf.Lerp(0, (float)sampleCount, progress);
+            float val = Mathf.Lerp(0, sampleCount, progress);
 
             int index = Mathf.RoundToInt(val);
 
@@ -605,7 +605,7 @@ public class GhostPlayer : MonoBehaviour
         while (time < duration)
         {
             float progress = time / duration;
-            float val = Mathf.Lerp(0, (float)(sampleCount - 1), progress);
+            float val = Mathf.Lerp(0, sampleCount - 1, progress);
             
             int index = Mathf.RoundToInt(val);
 

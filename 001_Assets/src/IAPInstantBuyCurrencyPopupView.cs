@@ -139,7 +139,7 @@ public class IAPInstantBuyCurrencyPopupView : MonoBehaviour
     private void LoadDiamondCostToPurchaseMoney(int goldCostOfProduct)
     {
         this.amountOfGoldToBuy = goldCostOfProduct - (int)this.PlayerData.Currencies.currencyData.goldAmount;
-        float num = (float)this.amountOfGoldToBuy / 100f;
+        float num = this.amountOfGoldToBuy / 100f;
         this.amountOfDiamondsToBuyGold = Mathf.CeilToInt(num);
         this.UpdateTextAndImages(null);
     }

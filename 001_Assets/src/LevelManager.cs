@@ -485,13 +485,13 @@ public class LevelManager : SingleSceneSingleton<LevelManager>
 
 		if (PlayerPrefab != null) 
 		{
-			playerInstance = (Player)GameObject.Instantiate (PlayerPrefab);
+			playerInstance = GameObject.Instantiate (PlayerPrefab);
 		}
 
 		// no ghost-player while recording a match or in the daily challenge
 		if (GhostPlayerPrefab != null && GhostPlayer == null && !MultiplayerController.IsRecordingAMatch && GameController.GameMode != GameMode.DailyChallenge)
 		{
-			GhostPlayer = (GhostPlayer)GameObject.Instantiate (GhostPlayerPrefab);
+			GhostPlayer = GameObject.Instantiate (GhostPlayerPrefab);
 			if (GhostPlayer != null)
 			{
 				GhostPlayer.gameObject.SetActive(true);
@@ -666,7 +666,7 @@ public class LevelManager : SingleSceneSingleton<LevelManager>
 			}
 			else
 			{
-				if(!GameController.IsEndlessMode() && TutorialManager.TutorialState != (int)TutorialState.FirstStep_Blocking_powerup_1 && TutorialManager.TutorialState != (int)TutorialState.FirstStep_Blocking_powerup_2 && gameHUDViewController != null)
+				if(!GameController.IsEndlessMode() && TutorialManager.TutorialState != TutorialState.FirstStep_Blocking_powerup_1 && TutorialManager.TutorialState != TutorialState.FirstStep_Blocking_powerup_2 && gameHUDViewController != null)
 				{
 					gameHUDViewController.SelectPowerup();
 				}
@@ -707,7 +707,7 @@ public class LevelManager : SingleSceneSingleton<LevelManager>
 				}
 			}));
 		}
-		else if (TutorialManager.TutorialState == (int)TutorialState.SecondStep_Diamond_reward || gameHUDViewController == null)
+		else if (TutorialManager.TutorialState == TutorialState.SecondStep_Diamond_reward || gameHUDViewController == null)
 		{
 			OnCountdownFinished();
 		}
@@ -938,7 +938,7 @@ public class LevelManager : SingleSceneSingleton<LevelManager>
 				yield return null;
 			}
 
-			if (TutorialManager.TutorialState == (int)TutorialState.SecondStep_Diamond_reward || TutorialManager.TutorialState == (int)TutorialState.ThirdStep_Chest_reward)
+			if (TutorialManager.TutorialState == TutorialState.SecondStep_Diamond_reward || TutorialManager.TutorialState == TutorialState.ThirdStep_Chest_reward)
 			{
 				TutorialManager.Instance.EndTutorial();
 			}

@@ -217,7 +217,7 @@ public class PhysicalPlayer : MonoBehaviour
 			rigidbody.AddForce(vector5, mode);
 			if (stuntBoostCounter > 0 && !isSuperTurboEnabled)
 			{
-				float duration = MapStat(Character.Boost, StatRangeBoost) * (float)stuntBoostCounter;
+				float duration = MapStat(Character.Boost, StatRangeBoost) * stuntBoostCounter;
 				StartCoroutine(PerformSuperTurbo(duration));
 				stuntBoostCounter = 0;
 			}
@@ -314,7 +314,7 @@ public class PhysicalPlayer : MonoBehaviour
 
 	public float MapStat(int stars, Vector2 range)
 	{
-		float t = (float)(stars - 1) / 19f;
+		float t = (stars - 1) / 19f;
 		return Mathf.Lerp(range.x, range.y, t);
 	}
 

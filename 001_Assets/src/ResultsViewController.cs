@@ -1137,7 +1137,7 @@ public class ResultsViewController : TSViewController
 		}
 
 		float fullAnimationDuration = duration;
-		float perLevelAnimationDuration = fullAnimationDuration / (float)levelsToGo;
+		float perLevelAnimationDuration = fullAnimationDuration / levelsToGo;
 		float curToProgress = (levelsToGo == 1) ? ( toProgress ) : ( 1f );
 		float curFromProgress = startingProgress;
 

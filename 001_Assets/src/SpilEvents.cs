@@ -145,7 +145,7 @@ public class SpilEvents
             float single = vector31.x - vector3.x;
             single = Mathf.Max(0f, single);
             int num = 100;
-            int num1 = Mathf.CeilToInt(single / (float)num);
+            int num1 = Mathf.CeilToInt(single / num);
 
             var eventParams = new Dictionary<string, string>();
             eventParams.Add("level", eventLevelName);

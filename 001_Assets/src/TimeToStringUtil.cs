@@ -95,7 +95,7 @@ public class TimeToStringUtil : MonoBehaviour
         }
         int seconds = (int)(timeInSeconds) % 60;
         int minutes = (int)(timeInSeconds / 60);
-        int hours = (int)(minutes / 60);
+        int hours = minutes / 60;
         minutes = minutes % 60;
 
         if (previousSeconds != seconds)

@@ -64,15 +64,15 @@ public class TutorialStep : MonoBehaviour
         DataCharacter.Sex characterSex = this.DataSheet.Characters.GetCharacterById((string)this.PlayerData.CharacterSkinSelections.mainSelectedSkin.identifier).sex;
         // The Unity object test skips images that are unassigned or destroyed, and only the image
         // matching the sex stays active.
-        if ((bool)(Object)this.FemaleImage)
+        if ((bool)this.FemaleImage)
             this.FemaleImage.SetActive(characterSex == DataCharacter.Sex.Female);
-        if ((bool)(Object)this.MaleImage)
+        if ((bool)this.MaleImage)
             this.MaleImage.SetActive(characterSex == DataCharacter.Sex.Male);
         for (int index = 0; index < this.inEffects.Count; ++index)
             this.inEffects[index].gameObject.SetActive(true);
-        if ((double)this.minPauseGameOnShowTime != 0.0)
+        if (this.minPauseGameOnShowTime != 0.0)
             this.BlockStepHiding = true;
-        yield return (object)null;
+        yield return null;
         for (int index = 0; index < this.inEffects.Count; ++index)
             this.inEffects[index].Play(true);
         if (this.pauseGameOnShow)
@@ -85,13 +85,13 @@ public class TutorialStep : MonoBehaviour
                 SingleSceneSingleton<LevelManager>.Instance.gameHUDViewController.ShowRotateButtons();
             else if (this.identifier == "step_14")
                 SingleSceneSingleton<LevelManager>.Instance.gameHUDViewController.SelectPowerup();
-            if ((double)this.minPauseGameOnShowTime != 0.0)
-                yield return (object)CoroutineUtil.WaitForSecondsRealtime(this.minPauseGameOnShowTime);
+            if (this.minPauseGameOnShowTime != 0.0)
+                yield return CoroutineUtil.WaitForSecondsRealtime(this.minPauseGameOnShowTime);
             this.BlockStepHiding = false;
             // The check runs every frame until the manager reports the step hidden, for example
             // after OkButtonPressed calls HideStep.
             while (Singleton<TutorialManager>.Instance.IsShowing(this.identifier))
-                yield return (object)null;
+                yield return null;
             SingleSceneSingleton<LevelManager>.Instance.StartGame(false);
         }
         // This also clears the flag when the step shows without pausing.

@@ -193,7 +193,7 @@ public class WorldLevelNode : MonoBehaviour, IPointerClickHandler
 
     public void NeedsToBeLockedCheck()
     {
-        Locked = (bool)DataSheet.Levels.LevelShouldBeLocked(Identifier);
+        Locked = DataSheet.Levels.LevelShouldBeLocked(Identifier);
 
         var levelIsUnlocked = PlayerData.WorldmapUnlocks.GetIsUnlocked(Identifier);
 

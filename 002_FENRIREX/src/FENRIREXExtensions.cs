@@ -46,8 +46,8 @@ public static class FENRIREXExtensions
 
     /// <summary>
     /// A name match counts only if that object also has a T. A same-named object without T is
-    /// passed over, but its subtree is still searched. The casts to Object make == use Unity's
-    /// destroyed-object check on the generic T.
+    /// passed over, but its subtree is still searched. == on the Component-bound T is Unity's
+    /// destroyed-object check.
     /// </summary>
     private static T FindChildWithNameInternal<T>(Transform parent, string childName) where T : Component
     {
@@ -55,12 +55,12 @@ public static class FENRIREXExtensions
 
         foreach (Transform child in parent)
         {
-            if (child.name == childName && (Object)child.GetComponent<T>() != null)
+            if (child.name == childName && child.GetComponent<T>() != null)
             {
                 return child.GetComponent<T>();
             }
             T found = FindChildWithNameInternal<T>(child, childName);
-            if ((Object)found != null)
+            if (found != null)
             {
                 return found;
             }
@@ -83,7 +83,7 @@ public static class FENRIREXExtensions
         foreach (Transform child in parent)
         {
             T c = child.GetComponent<T>();
-            if ((Object)c != null) children.Add(c);
+            if (c != null) children.Add(c);
 
             List<T> newChildren = FindChildrenWithComponent<T>(child);
             children.AddRange(newChildren);
