@@ -66,12 +66,12 @@ public class DailyBonusGridCell : MonoBehaviour
         DataReward rewardData = monthlyLoginDataForDay.rewardData;
         this.textDayNumberValue.text = dayNumber.ToString();
         int dailyLoginCount = this.PlayerData.DailyLogins.DailyLoginCount;
-        bool flag = dailyLoginCount > dayNumber;
+        bool isReceivedReward = dailyLoginCount > dayNumber;
         this.isNewReceivedReward = (dailyLoginCount == dayNumber);
-        this.imageDayReceivedBackground.gameObject.SetActive(flag);
-        this.imageReceivedBackground.gameObject.SetActive(flag);
-        this.imageDayNotReceivedBackground.gameObject.SetActive(!flag);
-        this.imageNotReceivedBackground.gameObject.SetActive(!flag);
+        this.imageDayReceivedBackground.gameObject.SetActive(isReceivedReward);
+        this.imageReceivedBackground.gameObject.SetActive(isReceivedReward);
+        this.imageDayNotReceivedBackground.gameObject.SetActive(!isReceivedReward);
+        this.imageNotReceivedBackground.gameObject.SetActive(!isReceivedReward);
         this.imageDayNewReceivedBackground.gameObject.SetActive(this.isNewReceivedReward);
         this.imageNewReceivedBackground.gameObject.SetActive(this.isNewReceivedReward);
         if (rewardData.IsSingleReward())
@@ -82,11 +82,11 @@ public class DailyBonusGridCell : MonoBehaviour
         {
             Debug.LogError("Expected a single reward for daily login, but there are multiple in the datasheet!");
         }
-        ObscuredString obscuredString = rewardData.GetSingleRewardType();
-        ObscuredString spriteIdentifier = rewardData.HasOtherPrize() ? rewardData.otherPrizes : obscuredString;
+        ObscuredString rewardType = rewardData.GetSingleRewardType();
+        ObscuredString spriteIdentifier = rewardData.HasOtherPrize() ? rewardData.otherPrizes : rewardType;
         if (dayNumber < dailyLoginCount + 7)
         {
-            this.imageForeground.sprite = RewardManager.GetSprite(RewardManager.SpriteSize.Small, obscuredString, spriteIdentifier);
+            this.imageForeground.sprite = RewardManager.GetSprite(RewardManager.SpriteSize.Small, rewardType, spriteIdentifier);
             this.textRewardValue.text = rewardData.GetSingleRewardAsString(string.Empty);
         }
         else

@@ -139,8 +139,8 @@ public class IAPInstantBuyCurrencyPopupView : MonoBehaviour
     private void LoadDiamondCostToPurchaseMoney(int goldCostOfProduct)
     {
         this.amountOfGoldToBuy = goldCostOfProduct - (int)this.PlayerData.Currencies.currencyData.goldAmount;
-        float num = this.amountOfGoldToBuy / 100f;
-        this.amountOfDiamondsToBuyGold = Mathf.CeilToInt(num);
+        float diamondsForGold = this.amountOfGoldToBuy / 100f;
+        this.amountOfDiamondsToBuyGold = Mathf.CeilToInt(diamondsForGold);
         this.UpdateTextAndImages(null);
     }
 
@@ -158,23 +158,23 @@ public class IAPInstantBuyCurrencyPopupView : MonoBehaviour
             {
                 continue;
             }
-            string obscuredString = string.Empty + i;
-            int num = i;
+            string productImagePath = string.Empty + i;
+            int packIndex = i;
             if (i == 0)
             {
-                num = 1;
+                packIndex = 1;
             }
-            if (num < data.Count)
+            if (packIndex < data.Count)
             {
-                DataStoreItem dataStoreItem2 = data[num];
-                if (dataStoreItem2 != null && dataStoreItem2.category == (ObscuredString)"diamonds")
+                DataStoreItem packItem = data[packIndex];
+                if (packItem != null && packItem.category == (ObscuredString)"diamonds")
                 {
-                    obscuredString = string.Empty + num;
-                    this.diamondProduct = new StoreProductData(data[num], obscuredString, false);
+                    productImagePath = string.Empty + packIndex;
+                    this.diamondProduct = new StoreProductData(data[packIndex], productImagePath, false);
                     return this.diamondProduct;
                 }
             }
-            this.diamondProduct = new StoreProductData(dataStoreItem, obscuredString, false);
+            this.diamondProduct = new StoreProductData(dataStoreItem, productImagePath, false);
             return this.diamondProduct;
         }
         return null;
@@ -281,16 +281,16 @@ public class IAPInstantBuyCurrencyPopupView : MonoBehaviour
     private Sprite GetIconSprite(ObscuredString productImagePath)
     {
         string s = productImagePath;
-        int num = 0;
-        if (!int.TryParse(s, out num))
+        int spriteIndex = 0;
+        if (!int.TryParse(s, out spriteIndex))
         {
             return null;
         }
-        if (num > this.storeIcons.Sprites.Length - 1)
+        if (spriteIndex > this.storeIcons.Sprites.Length - 1)
         {
             return null;
         }
-        return this.storeIcons.Sprites[num];
+        return this.storeIcons.Sprites[spriteIndex];
     }
 
     private void ShowPurchaseOverlay()

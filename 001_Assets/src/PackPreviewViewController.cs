@@ -128,7 +128,7 @@ public class PackPreviewViewController : MonoBehaviour
 		{
 			base.gameObject.SetActive(true);
 		}
-		bool flag = pack.iap == (ObscuredString)"com.uphillrush.armypack" || pack.iap == (ObscuredString)"com.uphillrush.lifeguardpack";
+		bool showsStatsPanel = pack.iap == (ObscuredString)"com.uphillrush.armypack" || pack.iap == (ObscuredString)"com.uphillrush.lifeguardpack";
 		IsShowing = true;
 		UpdateValues(numberOfCharacters, numberOfRides, numberOfDiamonds);
 		UpdatePricing(pack);
@@ -140,7 +140,7 @@ public class PackPreviewViewController : MonoBehaviour
 				disableOnShow[i].SetActive(false);
 			}
 		}
-		if (flag)
+		if (showsStatsPanel)
 		{
 			StartCoroutine(ShowStatsPanelEffect());
 		}

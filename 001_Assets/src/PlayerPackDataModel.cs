@@ -60,8 +60,8 @@ public class PlayerPackDataModel
 			return -1;
 		}
 		int result = 6;
-		string text = DataSheet.Settings.Get("pack_showcooldown_total");
-		if (string.IsNullOrEmpty(text) || !int.TryParse(text, out result))
+		string settingValue = DataSheet.Settings.Get("pack_showcooldown_total");
+		if (string.IsNullOrEmpty(settingValue) || !int.TryParse(settingValue, out result))
 		{
 			return result;
 		}
@@ -78,8 +78,8 @@ public class PlayerPackDataModel
 			return -1;
 		}
 		int result = 6;
-		string text = DataSheet.Settings.Get("pack_showcooldown_initial");
-		if (string.IsNullOrEmpty(text) || !int.TryParse(text, out result))
+		string settingValue = DataSheet.Settings.Get("pack_showcooldown_initial");
+		if (string.IsNullOrEmpty(settingValue) || !int.TryParse(settingValue, out result))
 		{
 			return result;
 		}

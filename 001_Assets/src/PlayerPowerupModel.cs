@@ -51,20 +51,20 @@ public class PlayerPowerupModel
 	public ObscuredBool AddPowerupCount(string identifier, int delta, string reason, string location, bool trackDifference = true, bool saveAutomatically = true)
 	{
 		PlayerPowerupData byId = GetById(identifier);
-		int num = byId.powerupAmount;
+		int oldAmount = byId.powerupAmount;
 		if (!byId.HasEnoughPowerupForValue(-delta))
 		{
 			return false;
 		}
-		int num2 = Mathf.Clamp(num + delta, 0, int.MaxValue);
+		int newAmount = Mathf.Clamp(oldAmount + delta, 0, int.MaxValue);
 		if (trackDifference)
 		{
 			// The tracked difference is the clamped change, not the raw delta.
-			int num3 = num2 - num;
-			byId.diffpowerupSinceUpdate += num3;
+			int clampedChange = newAmount - oldAmount;
+			byId.diffpowerupSinceUpdate += clampedChange;
 		}
-		byId.powerupAmount = num2;
-		SpilWalletUtil.QueueWalletInventoryEvent(reason, location, identifier, num2, delta, SpilWalletUtil.TrackingItemType.Consumable);
+		byId.powerupAmount = newAmount;
+		SpilWalletUtil.QueueWalletInventoryEvent(reason, location, identifier, newAmount, delta, SpilWalletUtil.TrackingItemType.Consumable);
 		if (saveAutomatically)
 		{
 			OnPowerupAmountChanged(byId, false, false);
@@ -133,7 +133,7 @@ public class PlayerPowerupModel
 				secondary.data.Add(new PlayerPowerupData(id, 0, false));
 			}
 		}
-		string text = "Merging powerups. \n";
+		string mergeLog = "Merging powerups. \n";
 		for (int k = 0; k < secondary.data.Count; k++)
 		{
 			if (string.IsNullOrEmpty(secondary.data[k].powerupType))
@@ -145,17 +145,17 @@ public class PlayerPowerupModel
 			{
 				if (!string.IsNullOrEmpty(primary.data[l].powerupType) && playerPowerupData.powerupType == primary.data[l].powerupType)
 				{
-					string text2 = text;
-					text = text2 + playerPowerupData.powerupType + " = " + secondary.data[k].powerupAmount + " + " + primary.data[l].powerupAmount + "\n";
-					int num = Mathf.Max(0, playerPowerupData.powerupAmount + primary.data[l].diffpowerupSinceUpdate);
-					playerPowerupModel.data.Add(new PlayerPowerupData(playerPowerupData.powerupType, num, (bool)playerPowerupData.isConsumable));
+					string text2 = mergeLog;
+					mergeLog = text2 + playerPowerupData.powerupType + " = " + secondary.data[k].powerupAmount + " + " + primary.data[l].powerupAmount + "\n";
+					int mergedAmount = Mathf.Max(0, playerPowerupData.powerupAmount + primary.data[l].diffpowerupSinceUpdate);
+					playerPowerupModel.data.Add(new PlayerPowerupData(playerPowerupData.powerupType, mergedAmount, (bool)playerPowerupData.isConsumable));
 					// Each merged type queues a tracking event with primary's difference as the
 					// delta.
-					SpilWalletUtil.QueueWalletInventoryEvent("Client-Server Merge", "Merge", playerPowerupData.powerupType, num, primary.data[l].diffpowerupSinceUpdate, SpilWalletUtil.TrackingItemType.Consumable);
+					SpilWalletUtil.QueueWalletInventoryEvent("Client-Server Merge", "Merge", playerPowerupData.powerupType, mergedAmount, primary.data[l].diffpowerupSinceUpdate, SpilWalletUtil.TrackingItemType.Consumable);
 				}
 			}
 		}
-		Debug.Log(text);
+		Debug.Log(mergeLog);
 		return playerPowerupModel;
 	}
 }

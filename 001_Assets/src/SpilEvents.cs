@@ -54,29 +54,29 @@ public class SpilEvents
 
     public static void TrackMultiplayerFinishedPlay(bool hasWon, float distance = 0f)
     {
-        string str = "multiplayer play";
-        string str1 = (!hasWon ? "0" : "3");
+        string levelName = "multiplayer play";
+        string stars = (!hasWon ? "0" : "3");
         Dictionary<string, string> eventParams = new Dictionary<string, string>();
-        eventParams.Add("level", str);
+        eventParams.Add("level", levelName);
         eventParams.Add("score", distance.ToString());
-        eventParams.Add("stars", str1);
+        eventParams.Add("stars", stars);
         if (SpilEvents.LogEvents)
         {
-            SpilEvents.EventLog(string.Concat(new object[] { "TrackLevelCompleteEvent: ", str, ", ", distance, ", ", str1 }));
+            SpilEvents.EventLog(string.Concat(new object[] { "TrackLevelCompleteEvent: ", levelName, ", ", distance, ", ", stars }));
         }
         SpilEvents.SendCustomEvent("levelComplete", eventParams, false);
     }
 
     public static void TrackMultiplayerFinishedCreate(float distance = 0f)
     {
-        string str = "multiplayer create";
+        string levelName = "multiplayer create";
         Dictionary<string, string> eventParams = new Dictionary<string, string>();
-        eventParams.Add("level", str);
+        eventParams.Add("level", levelName);
         eventParams.Add("score", distance.ToString());
         eventParams.Add("stars", "3");
         if (SpilEvents.LogEvents)
         {
-            SpilEvents.EventLog(string.Concat(new object[] { "TrackLevelCompleteEvent: ", str, ", ", distance, ", ", 3 }));
+            SpilEvents.EventLog(string.Concat(new object[] { "TrackLevelCompleteEvent: ", levelName, ", ", distance, ", ", 3 }));
         }
         SpilEvents.SendCustomEvent("levelComplete", eventParams, false);
     }
@@ -108,11 +108,11 @@ public class SpilEvents
         else
         {
             string eventLevelName = SpilEvents.GetEventLevelName(GameController.GameMode);
-            int num = (int)score;
+            int wholeScore = (int)score;
 
             var eventParams  = new Dictionary<string, string>();
             eventParams.Add("level", eventLevelName);
-            eventParams.Add("score", num.ToString());
+            eventParams.Add("score", wholeScore.ToString());
             eventParams.Add("stars", starsEarned.ToString());
 
             if (SpilEvents.LogEvents)
@@ -132,26 +132,26 @@ public class SpilEvents
         }
         else
         {
-            Vector3 vector3 = Vector3.zero;
-            Vector3 vector31 = Vector3.zero;
+            Vector3 startPosition = Vector3.zero;
+            Vector3 playerPosition = Vector3.zero;
             if (TrackManager.Instance != null)
             {
-                vector3 = TrackManager.Instance.GetStartingPosition(null);
+                startPosition = TrackManager.Instance.GetStartingPosition(null);
             }
             if (LevelManager.Instance != null && LevelManager.Instance.PhysicalPlayer != null)
             {
-                vector31 = LevelManager.Instance.PhysicalPlayer.rigidbody.position;
+                playerPosition = LevelManager.Instance.PhysicalPlayer.rigidbody.position;
             }
-            float single = vector31.x - vector3.x;
-            single = Mathf.Max(0f, single);
-            int num = 100;
-            int num1 = Mathf.CeilToInt(single / num);
+            float distance = playerPosition.x - startPosition.x;
+            distance = Mathf.Max(0f, distance);
+            int stepLength = 100;
+            int stepsReached = Mathf.CeilToInt(distance / stepLength);
 
             var eventParams = new Dictionary<string, string>();
             eventParams.Add("level", eventLevelName);
             eventParams.Add("score", string.Empty);
             eventParams.Add("stars", string.Empty);
-            eventParams.Add("achievement", num1.ToString());
+            eventParams.Add("achievement", stepsReached.ToString());
 
             if (SpilEvents.LogEvents)
             {
@@ -180,16 +180,16 @@ public class SpilEvents
         {
             originalTransactionId = "-";
         }
-        string str = originalPurchaseDate.ToString("yyyy-MM-dd'T'HH:mm:ss.fffK");
-        if (string.IsNullOrEmpty(str))
+        string purchaseDate = originalPurchaseDate.ToString("yyyy-MM-dd'T'HH:mm:ss.fffK");
+        if (string.IsNullOrEmpty(purchaseDate))
         {
-            str = "0";
+            purchaseDate = "0";
         }
         if (LogEvents)
         {
-            SpilEvents.EventLog(string.Concat(new string[] { "TrackIAPRestoredEvent: ", skuId, ", ", originalTransactionId, ", ", str }));
+            SpilEvents.EventLog(string.Concat(new string[] { "TrackIAPRestoredEvent: ", skuId, ", ", originalTransactionId, ", ", purchaseDate }));
         }
-        Spil.Instance.TrackIAPRestoredEvent(skuId, originalTransactionId, str);
+        Spil.Instance.TrackIAPRestoredEvent(skuId, originalTransactionId, purchaseDate);
     }
 
     public static void TrackIAPFailedEvent(string error, string skuId)
@@ -228,12 +228,12 @@ public class SpilEvents
                 SpilEvents.EventLog(string.Concat("SendCustomEvent with params: ", eventName));
             }
         }
-        Dictionary<string, object> strs = new Dictionary<string, object>(eventParams.Count);
+        Dictionary<string, object> spilEventParams = new Dictionary<string, object>(eventParams.Count);
         foreach (KeyValuePair<string, string> eventParam in eventParams)
         {
-            strs.Add(eventParam.Key, eventParam.Value);
+            spilEventParams.Add(eventParam.Key, eventParam.Value);
         }
-        Spil.Instance.SendCustomEvent(eventName, strs);
+        Spil.Instance.SendCustomEvent(eventName, spilEventParams);
     }
 
     public static void TrackWalletInventoryEvent(string reason, string location, List<SpilGames.Unity.Helpers.GameData.TrackingCurrency> trackingCurrencies, List<SpilGames.Unity.Helpers.GameData.TrackingItem> trackingItems)

@@ -200,45 +200,45 @@ public class TryOutRecommandedRideOrCharacterPopup : BoostView
 
 	private void UpdateLevelValues()
 	{
-		int currentStatLevel = PlayerData.CharacterUnlocks.GetCurrentStatLevel(SelectedCharacterId, 1);
-		int currentStatLevel2 = PlayerData.RideUnlocks.GetCurrentStatLevel(SelectedRideId, 1);
-		int currentStatLevel3 = PlayerData.CharacterUnlocks.GetCurrentStatLevel(SelectedCharacterId, 2);
-		int currentStatLevel4 = PlayerData.RideUnlocks.GetCurrentStatLevel(SelectedRideId, 2);
-		int currentStatLevel5 = PlayerData.CharacterUnlocks.GetCurrentStatLevel(SelectedCharacterId, 3);
-		int currentStatLevel6 = PlayerData.RideUnlocks.GetCurrentStatLevel(SelectedRideId, 3);
-		int num = 0;
-		int num2 = 0;
+		int characterStatOneLevel = PlayerData.CharacterUnlocks.GetCurrentStatLevel(SelectedCharacterId, 1);
+		int rideStatOneLevel = PlayerData.RideUnlocks.GetCurrentStatLevel(SelectedRideId, 1);
+		int characterStatTwoLevel = PlayerData.CharacterUnlocks.GetCurrentStatLevel(SelectedCharacterId, 2);
+		int rideStatTwoLevel = PlayerData.RideUnlocks.GetCurrentStatLevel(SelectedRideId, 2);
+		int characterStatThreeLevel = PlayerData.CharacterUnlocks.GetCurrentStatLevel(SelectedCharacterId, 3);
+		int rideStatThreeLevel = PlayerData.RideUnlocks.GetCurrentStatLevel(SelectedRideId, 3);
+		int characterStatGain = 0;
+		int rideStatGain = 0;
 		if (hasRideIdentifier)
 		{
 			DataRide rideById = DataSheet.Rides.GetRideById(rideIdentifier);
-			int num3 = (int)rideById.startingStatOne;
-			int num4 = (int)rideById.startingStatTwo;
-			int num5 = (int)rideById.startingStatThree;
-			num2 = num3 - currentStatLevel2;
-			if (num2 > 0)
+			int rideStartingStatOne = (int)rideById.startingStatOne;
+			int rideStartingStatTwo = (int)rideById.startingStatTwo;
+			int rideStartingStatThree = (int)rideById.startingStatThree;
+			rideStatGain = rideStartingStatOne - rideStatOneLevel;
+			if (rideStatGain > 0)
 			{
 				statOneRide.container.SetActive(true);
-				statOneRide.SetValues(currentStatLevel2, num2);
+				statOneRide.SetValues(rideStatOneLevel, rideStatGain);
 			}
 			else
 			{
 				statOneRide.container.SetActive(false);
 			}
-			num2 = num4 - currentStatLevel4;
-			if (num2 > 0)
+			rideStatGain = rideStartingStatTwo - rideStatTwoLevel;
+			if (rideStatGain > 0)
 			{
 				statTwoRide.container.SetActive(true);
-				statTwoRide.SetValues(currentStatLevel4, num2);
+				statTwoRide.SetValues(rideStatTwoLevel, rideStatGain);
 			}
 			else
 			{
 				statTwoRide.container.SetActive(false);
 			}
-			num2 = num5 - currentStatLevel6;
-			if (num2 > 0)
+			rideStatGain = rideStartingStatThree - rideStatThreeLevel;
+			if (rideStatGain > 0)
 			{
 				statThreeRide.container.SetActive(true);
-				statThreeRide.SetValues(currentStatLevel6, num2);
+				statThreeRide.SetValues(rideStatThreeLevel, rideStatGain);
 			}
 			else
 			{
@@ -248,34 +248,34 @@ public class TryOutRecommandedRideOrCharacterPopup : BoostView
 		else
 		{
 			DataCharacter characterById = DataSheet.Characters.GetCharacterById(characterIdentifier);
-			int num6 = (int)characterById.startingStatOne;
-			int num7 = (int)characterById.startingStatTwo;
-			int num8 = (int)characterById.startingStatThree;
-			num = num6 - currentStatLevel;
-			if (num > 0)
+			int characterStartingStatOne = (int)characterById.startingStatOne;
+			int characterStartingStatTwo = (int)characterById.startingStatTwo;
+			int characterStartingStatThree = (int)characterById.startingStatThree;
+			characterStatGain = characterStartingStatOne - characterStatOneLevel;
+			if (characterStatGain > 0)
 			{
 				statOneCharacter.container.SetActive(true);
-				statOneCharacter.SetValues(currentStatLevel, num);
+				statOneCharacter.SetValues(characterStatOneLevel, characterStatGain);
 			}
 			else
 			{
 				statOneCharacter.container.SetActive(false);
 			}
-			num = num7 - currentStatLevel3;
-			if (num > 0)
+			characterStatGain = characterStartingStatTwo - characterStatTwoLevel;
+			if (characterStatGain > 0)
 			{
 				statTwoCharacter.container.SetActive(true);
-				statTwoCharacter.SetValues(currentStatLevel3, num);
+				statTwoCharacter.SetValues(characterStatTwoLevel, characterStatGain);
 			}
 			else
 			{
 				statTwoCharacter.container.SetActive(false);
 			}
-			num = num8 - currentStatLevel5;
-			if (num > 0)
+			characterStatGain = characterStartingStatThree - characterStatThreeLevel;
+			if (characterStatGain > 0)
 			{
 				statThreeCharacter.container.SetActive(true);
-				statThreeCharacter.SetValues(currentStatLevel5, num);
+				statThreeCharacter.SetValues(characterStatThreeLevel, characterStatGain);
 			}
 			else
 			{
