@@ -145,8 +145,7 @@ public class PlayerPowerupModel
 			{
 				if (!string.IsNullOrEmpty(primary.data[l].powerupType) && playerPowerupData.powerupType == primary.data[l].powerupType)
 				{
-					string text2 = mergeLog;
-					mergeLog = text2 + playerPowerupData.powerupType + " = " + secondary.data[k].powerupAmount + " + " + primary.data[l].powerupAmount + "\n";
+					mergeLog += playerPowerupData.powerupType + " = " + secondary.data[k].powerupAmount + " + " + primary.data[l].powerupAmount + "\n";
 					int mergedAmount = Mathf.Max(0, playerPowerupData.powerupAmount + primary.data[l].diffpowerupSinceUpdate);
 					playerPowerupModel.data.Add(new PlayerPowerupData(playerPowerupData.powerupType, mergedAmount, (bool)playerPowerupData.isConsumable));
 					// Each merged type queues a tracking event with primary's difference as the
