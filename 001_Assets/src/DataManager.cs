@@ -155,7 +155,7 @@ public class DataManager : Singleton<DataManager>
             return;
         }
 
-        if (TutorialManager.TutorialState != -1 || TutorialManager.ShouldPlayTutorial)
+        if (TutorialManager.TutorialState != TutorialState.NONE || TutorialManager.ShouldPlayTutorial)
         {
             return;
         }
@@ -618,7 +618,7 @@ public class DataManager : Singleton<DataManager>
     {
         try
         {
-            if (TutorialManager.TutorialState != -1 || TutorialManager.ShouldPlayTutorial)
+            if (TutorialManager.TutorialState != TutorialState.NONE || TutorialManager.ShouldPlayTutorial)
             {
                 return false;
             }

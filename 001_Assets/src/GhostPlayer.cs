@@ -209,7 +209,7 @@ public class GhostPlayer : MonoBehaviour
 
     public void LoadRecording(byte[] bytes)
     {
-        if (TutorialManager.TutorialState != -1)
+        if (TutorialManager.TutorialState != TutorialState.NONE)
         {
             didFinishLoading = true;
             return;

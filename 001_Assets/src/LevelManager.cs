@@ -344,7 +344,7 @@ public class LevelManager : SingleSceneSingleton<LevelManager>
 		{
 			if (string.IsNullOrEmpty(PlayerData.selectedPowerupIdentifier) == true || powerupCount <= 0) 
 			{
-				if(TutorialManager.TutorialState == -1)
+				if(TutorialManager.TutorialState == TutorialState.NONE)
 				{
 					waitForAd = true;
                     SpilAds.RequestAvailable(SpilGames.Unity.Base.SDK.enumAdType.RewardVideo, (bool success) =>
@@ -448,7 +448,7 @@ public class LevelManager : SingleSceneSingleton<LevelManager>
 		{
 			lifeAmount = DataSheet.Settings.Get("lives_starting_amount_endless");
 		}
-		else if (TutorialManager.TutorialState != -1)
+		else if (TutorialManager.TutorialState != TutorialState.NONE)
 		{
 			lifeAmount = DataSheet.Settings.Get("lives_starting_amount_tutorial");
 		}
@@ -658,7 +658,7 @@ public class LevelManager : SingleSceneSingleton<LevelManager>
 		}
 
 		// if user-created, do not offer powerups
-		if(GameController.GameMode != GameMode.UserCreated && !GameController.IsEndlessMode() && TutorialManager.TutorialState != 2)
+		if(GameController.GameMode != GameMode.UserCreated && !GameController.IsEndlessMode() && TutorialManager.TutorialState != TutorialType.Tutorial_1_Rotate)
 		{
 			if (checkForPowerup) {
 				StartCoroutine(ShowPowerupsWhenReady ());
@@ -693,7 +693,7 @@ public class LevelManager : SingleSceneSingleton<LevelManager>
 		
 		Screen.sleepTimeout = SleepTimeout.NeverSleep;//Keep the screen from going to sleep
 
-		if(TutorialManager.TutorialState == 2)
+		if(TutorialManager.TutorialState == TutorialType.Tutorial_1_Rotate)
 		{
 			StartCoroutine(WaitForTutorialStep3(() => 
 			{
@@ -764,7 +764,7 @@ public class LevelManager : SingleSceneSingleton<LevelManager>
 	
 	public void StartBetterUIFlow(int index)
 	{
-		if(TutorialManager.TutorialState != -1)
+		if(TutorialManager.TutorialState != TutorialState.NONE)
 		{
 			return;
 		}

@@ -450,7 +450,7 @@ public class LevelSelectViewController : TSViewController
     public override void Back()
     {
         // Tutorial override here 
-        if (TutorialManager.TutorialState != -1)
+        if (TutorialManager.TutorialState != TutorialState.NONE)
         {
             return;
         }

@@ -16,7 +16,7 @@ public class LevelSelectionLoader : MonoBehaviour
     private void Awake()
     {
         if (TutorialManager.TutorialState < 3 &&
-            TutorialManager.TutorialState != -1)
+            TutorialManager.TutorialState != TutorialState.NONE)
         {
             return;
         }

@@ -324,7 +324,7 @@ public sealed class LevelSelectionViewController : TSViewController
 
     void CheckToShowWorldmapTease()
     {
-        if (TutorialManager.TutorialState != -1)
+        if (TutorialManager.TutorialState != TutorialState.NONE)
         {
             return;
         }
@@ -636,7 +636,7 @@ public sealed class LevelSelectionViewController : TSViewController
 
     void OnExternalBackButtonClick()
     {
-        if (TutorialManager.TutorialState != -1)
+        if (TutorialManager.TutorialState != TutorialState.NONE)
         {
             return;
         }
@@ -650,7 +650,7 @@ public sealed class LevelSelectionViewController : TSViewController
 
     public override void Back()
     {
-        if (TutorialManager.TutorialState != -1)
+        if (TutorialManager.TutorialState != TutorialState.NONE)
         {
             return;
         }

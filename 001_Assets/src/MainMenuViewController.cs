@@ -221,7 +221,7 @@ public sealed class MainMenuViewController : FENRIREX.TSViewController
 
         if (NavigationController.TopViewController == this && !IsInTransition)
         {
-            if (TutorialManager.ShouldPlayTutorial && TutorialManager.TutorialState == -1)
+            if (TutorialManager.ShouldPlayTutorial && TutorialManager.TutorialState == TutorialState.NONE)
             {
                 NavigationController.PushViewController(tutorialCharacterSelectViewController, true);
 				sceneInitializer.Complete(GetType().Name);
@@ -232,7 +232,7 @@ public sealed class MainMenuViewController : FENRIREX.TSViewController
             {
                 PromoType promoTypeShown = PromoType.Unkown;
 
-                if (PlayerData.navigateToToken != NavigateToType.None && TutorialManager.TutorialState == -1)
+                if (PlayerData.navigateToToken != NavigateToType.None && TutorialManager.TutorialState == TutorialState.NONE)
                 {
                     promoTypeShown = promoscreenShower.ShowPromoPopups(OnPackPopupClosedCallback, PlayerData.PromotypeToShowIndex);
                 }
@@ -579,7 +579,7 @@ public sealed class MainMenuViewController : FENRIREX.TSViewController
 
     public void CheckDailyLogin()
     {
-        if (TutorialManager.TutorialState != -1)
+        if (TutorialManager.TutorialState != TutorialState.NONE)
         {
             return;
         }
@@ -938,7 +938,7 @@ public sealed class MainMenuViewController : FENRIREX.TSViewController
         if (ignoreButtons)
             return;
 
-        if (TutorialManager.TutorialState == -1)
+        if (TutorialManager.TutorialState == TutorialState.NONE)
         {
             Application.Quit();
         }

@@ -119,7 +119,7 @@ public sealed class OutOfLivesViewController : TSViewController {
 
 		if (GameController.IsEndlessMode()) {
 			livesAmountString = DataSheet.Settings.Get("lives_starting_amount_endless");
-		} else if (TutorialManager.TutorialState != -1) {
+		} else if (TutorialManager.TutorialState != TutorialState.NONE) {
 			livesAmountString = DataSheet.Settings.Get("lives_starting_amount_tutorial");
 
 		} else {
@@ -199,7 +199,7 @@ public sealed class OutOfLivesViewController : TSViewController {
 
 	public void OnRetryButtonClick() {
 		int ticketCost = 1;
-		if (TutorialManager.TutorialState != -1) {
+		if (TutorialManager.TutorialState != TutorialState.NONE) {
 			ticketCost = 0;
 		}
 

@@ -31,7 +31,7 @@ public sealed class PausedViewController : TSViewController {
 			return;
 		}
 
-		bool isTutorial = TutorialManager.TutorialState != -1;
+		bool isTutorial = TutorialManager.TutorialState != TutorialState.NONE;
 		bool isEndlessMode = GameController.IsEndlessMode();
 
 		menuMultiplayer.SetActive(isEndlessMode);

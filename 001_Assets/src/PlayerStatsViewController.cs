@@ -184,7 +184,7 @@ public class PlayerStatsViewController : TSViewController
 
 	public void OnGoldAddButtonClick()
 	{
-		if (TutorialManager.TutorialState == -1)
+		if (TutorialManager.TutorialState == TutorialState.NONE)
 		{
 			GoToStore(1);
 		}
@@ -192,7 +192,7 @@ public class PlayerStatsViewController : TSViewController
 
 	public void OnDiamondAddButtonClick()
 	{
-		if (TutorialManager.TutorialState == -1)
+		if (TutorialManager.TutorialState == TutorialState.NONE)
 		{
 			GoToStore(0);
 		}
@@ -200,7 +200,7 @@ public class PlayerStatsViewController : TSViewController
 
 	public void OnTicketAddButtonClick()
 	{
-		if (TutorialManager.TutorialState == -1)
+		if (TutorialManager.TutorialState == TutorialState.NONE)
 		{
 			GoToStore(2);
 		}
@@ -208,7 +208,7 @@ public class PlayerStatsViewController : TSViewController
 
 	public void OnButtonBackClick()
 	{
-		if (TutorialManager.TutorialState == -1 && CurrentBackAction != null)
+		if (TutorialManager.TutorialState == TutorialState.NONE && CurrentBackAction != null)
 		{
 			CurrentBackAction();
 		}

@@ -619,7 +619,7 @@ public class ResultsViewController : TSViewController
 		{ textExperienceRewardValue.text = string.Empty; }
 
 		bool canShowUserCreatedLevelMenu = ( currentLevelType == GameMode.UserCreated );
-		bool tutorialIsActive = TutorialManager.TutorialState != -1 && TutorialManager.TutorialState <= 5;
+		bool tutorialIsActive = TutorialManager.TutorialState != TutorialState.NONE && TutorialManager.TutorialState <= 5;
 
 		canRateLevel = ( canShowUserCreatedLevelMenu && !string.IsNullOrEmpty( PlayerData.LoginToken ) );
 
@@ -997,7 +997,7 @@ public class ResultsViewController : TSViewController
 
 		Time.timeScale = 0f;
 
-		if( TutorialManager.TutorialState == -1 )
+		if( TutorialManager.TutorialState == TutorialState.NONE )
 		{
 			bool shouldShowPackPopup = DataSheet.Settings.ShouldShowTimedPackPopupForLevelIndex( PlayerData.selectedLevelIndex ) || GameController.IsEndlessMode();
 
@@ -1012,7 +1012,7 @@ public class ResultsViewController : TSViewController
 			}
 		}
 
-		if( TutorialManager.TutorialState != -1 && TutorialManager.TutorialState <= 5 )
+		if( TutorialManager.TutorialState != TutorialState.NONE && TutorialManager.TutorialState <= 5 )
 		{
 			Singleton<TutorialManager>.Instance.ShowStep( "step_6", 6 );
 		}
@@ -1039,7 +1039,7 @@ public class ResultsViewController : TSViewController
 		if( iapPackPopupPanel == null || iapStoreitemPopupPanel == null )
 		{ return; }
 
-		if( TutorialManager.TutorialState != -1 )
+		if( TutorialManager.TutorialState != TutorialState.NONE )
 		{
 			return;
 		}
@@ -1078,7 +1078,7 @@ public class ResultsViewController : TSViewController
 
 	private void SetWatchAdButtonsActive( bool isAvailable )
 	{
-		if( TutorialManager.TutorialState == -1 && doubleCoinButton != null )
+		if( TutorialManager.TutorialState == TutorialState.NONE && doubleCoinButton != null )
 		{
 			bool show = isAvailable == true && userHasReceivedDoubleCoinsReward == false;
 			doubleCoinButton.SetActive( show );
@@ -1579,7 +1579,7 @@ public class ResultsViewController : TSViewController
 			return;
 		}
 
-		if( TutorialManager.TutorialState != -1 && TutorialManager.TutorialState <= 6 )
+		if( TutorialManager.TutorialState != TutorialState.NONE && TutorialManager.TutorialState <= 6 )
 		{
 			Singleton<TutorialManager>.Instance.HideStep( "step_6" );
 			TutorialManager.TutorialState = 6;

@@ -87,7 +87,7 @@ public sealed class RideTableViewHandler : MonoBehaviour, IEnhancedScrollerDeleg
         var ride = DataSheet.Rides.GetRideById (id);
         rideSelectionViewController.DidSelect (ride);
 
-        bool legacyFirstShow = TutorialManager.TutorialState == -1 &&
+        bool legacyFirstShow = TutorialManager.TutorialState == TutorialState.NONE &&
             !this.PlayerData.didShowStarterPackFirstTime;
         bool shouldShowAutomatically = this.PlayerData.Packs.ShouldShowPackAutomatically ();
         if (!this.PlayerData.purchasedAnyIAP && (legacyFirstShow || shouldShowAutomatically)) {

@@ -81,7 +81,7 @@ public sealed class SelectionStartController : MonoBehaviour
             return;
         }
 
-        if (levelType == LevelSelectionType.Normal && TutorialManager.TutorialState == -1)
+        if (levelType == LevelSelectionType.Normal && TutorialManager.TutorialState == TutorialState.NONE)
         {
             if (!skipTryOutRecommended && ShouldOfferRecommendedRide())
             {

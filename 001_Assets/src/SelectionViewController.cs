@@ -851,7 +851,7 @@ public sealed class SelectionViewController : TSViewController
         {
             return;
         }
-        if (TutorialManager.TutorialState != -1)
+        if (TutorialManager.TutorialState != TutorialState.NONE)
         {
             return;
         }
@@ -891,7 +891,7 @@ public sealed class SelectionViewController : TSViewController
         {
             return;
         }
-        if (TutorialManager.TutorialState != -1)
+        if (TutorialManager.TutorialState != TutorialState.NONE)
         {
             return;
         }
@@ -941,7 +941,7 @@ public sealed class SelectionViewController : TSViewController
 
     public void ShowRecommendedBoostView()
     {
-        if (TutorialManager.TutorialState != -1)
+        if (TutorialManager.TutorialState != TutorialState.NONE)
         {
             return;
         }
@@ -1475,7 +1475,7 @@ public sealed class SelectionViewController : TSViewController
             return;
         }
 
-        if (TutorialManager.TutorialState != -1 && TutorialManager.TutorialState != 13)
+        if (TutorialManager.TutorialState != TutorialState.NONE && TutorialManager.TutorialState != 13)
         {
             return;
         }
@@ -1519,7 +1519,7 @@ public sealed class SelectionViewController : TSViewController
             {
                 return;
             }
-            if (TutorialManager.TutorialState == 13)
+            if (TutorialManager.TutorialState == TutorialState.STEP_13)
             {
                 tableView.SetScrolling(true);
             }

@@ -367,7 +367,7 @@ public class WorldController : SingleSceneSingleton<WorldController>, IBeginDrag
 
     public void OnDrag(PointerEventData eventData)
     {
-        if (TutorialManager.TutorialState != -1 || cachedCamera == null)
+        if (TutorialManager.TutorialState != TutorialState.NONE || cachedCamera == null)
         {
             return;
         }
@@ -388,7 +388,7 @@ public class WorldController : SingleSceneSingleton<WorldController>, IBeginDrag
     private Coroutine slideCoroutine;
     public void OnEndDrag(PointerEventData eventData)
     {
-        if (TutorialManager.TutorialState != -1)
+        if (TutorialManager.TutorialState != TutorialState.NONE)
         {
             return;
         }
