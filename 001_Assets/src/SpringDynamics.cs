@@ -39,37 +39,37 @@ public class SpringDynamics : MonoBehaviour
 
 	public void UpdateLPosition()
 	{
-		Vector3 vector = base.transform.position - target.position;
-		Vector3 vector2 = vector + Time.deltaTime * lVelocity;
-		float num = Mathf.Exp(-Time.deltaTime * linearSpring);
-		vector2 *= num;
-		float num2 = vector2.magnitude;
-		if (num2 > linearLimit)
+		Vector3 offset = base.transform.position - target.position;
+		Vector3 newOffset = offset + Time.deltaTime * lVelocity;
+		float springDecay = Mathf.Exp(-Time.deltaTime * linearSpring);
+		newOffset *= springDecay;
+		float offsetLength = newOffset.magnitude;
+		if (offsetLength > linearLimit)
 		{
-			vector2 *= linearLimit / num2;
-			num2 = linearLimit;
+			newOffset *= linearLimit / offsetLength;
+			offsetLength = linearLimit;
 		}
-		base.transform.position = target.position + vector2;
-		float num3 = Mathf.Exp(-Time.deltaTime * linearDamping);
-		lVelocity = (vector2 - vector) * num3 / Time.deltaTime;
+		base.transform.position = target.position + newOffset;
+		float dampingDecay = Mathf.Exp(-Time.deltaTime * linearDamping);
+		lVelocity = (newOffset - offset) * dampingDecay / Time.deltaTime;
 	    LocalPosition = target.transform.worldToLocalMatrix.MultiplyPoint3x4(transform.position);
 	}
 
 	public void UpdateAPosition()
 	{
-		Vector3 vector = (Quaternion.Inverse(target.rotation) * base.transform.rotation).AngularMomentum();
-		Vector3 vector2 = vector + Time.deltaTime * aVelocity;
-		float num = Mathf.Exp(-Time.deltaTime * angularSpring);
-		vector2 *= num;
-		float num2 = vector2.magnitude;
-		if (num2 > angularLimit)
+		Vector3 offset = (Quaternion.Inverse(target.rotation) * base.transform.rotation).AngularMomentum();
+		Vector3 newOffset = offset + Time.deltaTime * aVelocity;
+		float springDecay = Mathf.Exp(-Time.deltaTime * angularSpring);
+		newOffset *= springDecay;
+		float offsetLength = newOffset.magnitude;
+		if (offsetLength > angularLimit)
 		{
-			vector2 *= angularLimit / num2;
-			num2 = angularLimit;
+			newOffset *= angularLimit / offsetLength;
+			offsetLength = angularLimit;
 		}
-		base.transform.rotation = target.rotation * vector2.Quaternion();
-		float num3 = Mathf.Exp(-Time.deltaTime * angularDamping);
-		aVelocity = (vector2 - vector) * num3 / Time.deltaTime;
+		base.transform.rotation = target.rotation * newOffset.Quaternion();
+		float dampingDecay = Mathf.Exp(-Time.deltaTime * angularDamping);
+		aVelocity = (newOffset - offset) * dampingDecay / Time.deltaTime;
 	    LocalRotation = Quaternion.Inverse(this.target.rotation) * this.transform.rotation;
 	}
 }
