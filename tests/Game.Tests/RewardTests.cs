@@ -358,7 +358,9 @@ public class RewardTests
             Flick(wheel);
             game.RunUntil(() => wheel.IsDoneSpinning);
             float stop = Mathf.DeltaAngle(0, wheel.Get<RectTransform>("Wheel").rotation.eulerAngles.z);
-            Assert.InRange(stop, ((wheel.DesiredResult + 4) % 8 - 3.5f - 0.45f) * 45f, ((wheel.DesiredResult + 4) % 8 - 3.5f + 0.45f) * 45f);
+            // It aims within 0.4 of a piece (18 degrees) of the piece's middle and stops up to 3 degrees short.
+            float middle = ((wheel.DesiredResult + 4) % 8 - 3.5f) * 45f;
+            Assert.InRange(stop, middle - 0.4f * 45f - 3f, middle + 0.4f * 45f + 3f);
 
             game.RunUntil(() =>
             {
