@@ -175,8 +175,8 @@ public class PhysicalPlayer : MonoBehaviour
 		}
 		UpdateTrackFrame();
 		inputController.UpdateInput();
-		float num = Submersion * 0.5f;
-		if ((num == 1f) ^ fullySubmersed)
+		float submersionFraction = Submersion * 0.5f;
+		if ((submersionFraction == 1f) ^ fullySubmersed)
 		{
 			fullySubmersed = !fullySubmersed;
 			if (fullySubmersed)
@@ -188,33 +188,33 @@ public class PhysicalPlayer : MonoBehaviour
 				Ride.EffectsManager.StopDiveBubbles();
 			}
 		}
-		rigidbody.centerOfMass = Vector3.Lerp(CenterOfMass.localPosition, CenterOfMassFloating.localPosition, num);
-		Vector3 torque = Vector3.Cross(rigidbody.transform.up, Vector3.up) * RightingForce * num;
+		rigidbody.centerOfMass = Vector3.Lerp(CenterOfMass.localPosition, CenterOfMassFloating.localPosition, submersionFraction);
+		Vector3 torque = Vector3.Cross(rigidbody.transform.up, Vector3.up) * RightingForce * submersionFraction;
 		rigidbody.AddTorque(torque, ForceMode.Acceleration);
-		float num2 = Mathf.Pow(20f, 0f - num);
-		Vector3 vector = trackFrame.Binormal() * MapStat(Character.Balance, StatRangeAngularDrift) * ((float)Math.PI / 180f);
-		Vector3 vector2 = Vector3.back * inputController.Rotation * num2 * MapStat(Character.Balance, StatRangeBalance) * ((float)Math.PI / 180f);
-		Vector3 torque2 = (!IsPreviewPlayer) ? (vector2 + vector) : (vector2 + -1f * vector);
-		rigidbody.AddTorque(torque2, ForceMode.Acceleration);
+		float rotationInputScale = Mathf.Pow(20f, 0f - submersionFraction);
+		Vector3 driftTorque = trackFrame.Binormal() * MapStat(Character.Balance, StatRangeAngularDrift) * ((float)Math.PI / 180f);
+		Vector3 inputTorque = Vector3.back * inputController.Rotation * rotationInputScale * MapStat(Character.Balance, StatRangeBalance) * ((float)Math.PI / 180f);
+		Vector3 rotationTorque = (!IsPreviewPlayer) ? (inputTorque + driftTorque) : (inputTorque + -1f * driftTorque);
+		rigidbody.AddTorque(rotationTorque, ForceMode.Acceleration);
 		if (ContactPoints > 0 || IsGrounded || Submersion > 0f)
 		{
-			float num4 = ((!isSuperTurboEnabled) ? 1f : SuperTurbo);
-			Vector3 vector4 = trackFrame.Tangent() * ((!isSuperTurboEnabled) ? inputController.Movement : 1f);
-			float value = Vector3.Dot(vector4, rigidbody.velocity);
-			float num5 = Vector3.Dot(trackFrame.Tangent(), rigidbody.velocity);
+			float turboFactor = ((!isSuperTurboEnabled) ? 1f : SuperTurbo);
+			Vector3 driveDirection = trackFrame.Tangent() * ((!isSuperTurboEnabled) ? inputController.Movement : 1f);
+			float driveSpeed = Vector3.Dot(driveDirection, rigidbody.velocity);
+			float trackSpeed = Vector3.Dot(trackFrame.Tangent(), rigidbody.velocity);
 			if (this.RideBounce != null)
 			{
-				this.RideBounce.speed = num5;
+				this.RideBounce.speed = trackSpeed;
 			}
-			float num6 = MapStat(Ride.Speed, StatRangeSpeed) * num4;
-			if (value < num6)
+			float topSpeed = MapStat(Ride.Speed, StatRangeSpeed) * turboFactor;
+			if (driveSpeed < topSpeed)
 			{
-				float num7 = (1f - Mathf.Exp(0f - (num6 - value))) * MapStat(Ride.Acceleration, StatRangeAcceleration) * num4;
-				rigidbody.AddForce(vector4 * num7, ForceMode.Acceleration);
+				float acceleration = (1f - Mathf.Exp(0f - (topSpeed - driveSpeed))) * MapStat(Ride.Acceleration, StatRangeAcceleration) * turboFactor;
+				rigidbody.AddForce(driveDirection * acceleration, ForceMode.Acceleration);
 			}
-			Vector3 vector5 = trackFrame.Tangent() * waterSpeed - rigidbody.velocity * 0.5f;
+			Vector3 waterForce = trackFrame.Tangent() * waterSpeed - rigidbody.velocity * 0.5f;
 			ForceMode mode = ((!IsMenuPlayer) ? ForceMode.Acceleration : ForceMode.VelocityChange);
-			rigidbody.AddForce(vector5, mode);
+			rigidbody.AddForce(waterForce, mode);
 			if (stuntBoostCounter > 0 && !isSuperTurboEnabled)
 			{
 				float duration = MapStat(Character.Boost, StatRangeBoost) * stuntBoostCounter;
@@ -264,20 +264,20 @@ public class PhysicalPlayer : MonoBehaviour
 		previousUpVector = currentUpVector;
 		if (!IsGrounded && (isBalloonEnabled || isParachuteEnabled))
 		{
-			Vector3 vector6 = _transform.localToWorldMatrix.MultiplyPoint3x4(new Vector3(0f, 2.5f, 0f));
-			Vector3 pointVelocity = rigidbody.GetPointVelocity(vector6);
-			Vector3 vector7 = -Physics.gravity;
+			Vector3 liftPoint = _transform.localToWorldMatrix.MultiplyPoint3x4(new Vector3(0f, 2.5f, 0f));
+			Vector3 pointVelocity = rigidbody.GetPointVelocity(liftPoint);
+			Vector3 liftForce = -Physics.gravity;
 			if (isBalloonEnabled)
 			{
-				vector7.y += 4f;
+				liftForce.y += 4f;
 			}
 			if (isParachuteEnabled)
 			{
-				vector7.y -= 1f;
+				liftForce.y -= 1f;
 			}
-			Vector3 vector8 = new Vector3(5f, 0f, 0f) * inputController.Movement;
-			Vector3 vector9 = -0.5f * pointVelocity;
-			rigidbody.AddForceAtPosition(vector7 + vector9 + vector8, vector6, ForceMode.Acceleration);
+			Vector3 movementForce = new Vector3(5f, 0f, 0f) * inputController.Movement;
+			Vector3 dragForce = -0.5f * pointVelocity;
+			rigidbody.AddForceAtPosition(liftForce + dragForce + movementForce, liftPoint, ForceMode.Acceleration);
 		}
 		if (activePowerupRoutine == null && (inputController.DidPressPowerup || inputController.menuPowerupUsedTutorial))
 		{
@@ -322,8 +322,8 @@ public class PhysicalPlayer : MonoBehaviour
 	{
 		trackRay = new Ray(rigidbody.worldCenterOfMass, -_transform.localToWorldMatrix.Normal() - trackFrame.Normal());
 		int mask = (1 << UphillRushHash.LAYER_TRACK) | (1 << UphillRushHash.LAYER_OBSTACLE) | (1 << UphillRushHash.LAYER_DESTRUCTIBLE);
-		bool flag = Physics.Raycast(trackRay, out hit, float.PositiveInfinity, mask, QueryTriggerInteraction.Ignore);
-		if (Submersion == 0f && flag && hit.collider.gameObject.layer == UphillRushHash.LAYER_TRACK)
+		bool hitSomething = Physics.Raycast(trackRay, out hit, float.PositiveInfinity, mask, QueryTriggerInteraction.Ignore);
+		if (Submersion == 0f && hitSomething && hit.collider.gameObject.layer == UphillRushHash.LAYER_TRACK)
 		{
 			Vector2 textureCoord = hit.textureCoord;
 			Vector2 textureCoord2 = hit.textureCoord2;
@@ -349,36 +349,36 @@ public class PhysicalPlayer : MonoBehaviour
 
 	private void Stabilize()
 	{
-		Matrix4x4 matrix4x = trackFrame.inverse;
-		Quaternion b;
+		Matrix4x4 toTrackFrame = trackFrame.inverse;
+		Quaternion uprightRotation;
 		if (IsGrounded)
 		{
-			b = Quaternion.LookRotation(trackFrame.Binormal(), trackFrame.Normal());
+			uprightRotation = Quaternion.LookRotation(trackFrame.Binormal(), trackFrame.Normal());
 		}
 		else
 		{
-			b = Quaternion.LookRotation(trackFrame.Binormal(), _transform.localToWorldMatrix.Normal());
+			uprightRotation = Quaternion.LookRotation(trackFrame.Binormal(), _transform.localToWorldMatrix.Normal());
 		}
-		Quaternion quaternion = Quaternion.Inverse(b);
-		Vector3 vector = matrix4x.MultiplyPoint3x4(rigidbody.position);
-		Vector3 vector2 = matrix4x.MultiplyVector(rigidbody.velocity);
-		Vector3 vector3 = matrix4x.MultiplyVector(rigidbody.angularVelocity);
-		Quaternion quaternion2 = quaternion * rigidbody.rotation;
-		Vector3 vector4 = vector;
-		Vector3 vector5 = vector2;
-		Vector3 vector6 = vector3;
-		Quaternion quaternion3 = Quaternion.identity;
-		vector4.z = 0f;
-		vector5.z = 0f;
-		vector6.x = 0f;
-		vector6.y = 0f;
-		float t = 1f / (vector.sqrMagnitude + 2f);
+		Quaternion toUpright = Quaternion.Inverse(uprightRotation);
+		Vector3 localPosition = toTrackFrame.MultiplyPoint3x4(rigidbody.position);
+		Vector3 localVelocity = toTrackFrame.MultiplyVector(rigidbody.velocity);
+		Vector3 localAngularVelocity = toTrackFrame.MultiplyVector(rigidbody.angularVelocity);
+		Quaternion localRotation = toUpright * rigidbody.rotation;
+		Vector3 stablePosition = localPosition;
+		Vector3 stableVelocity = localVelocity;
+		Vector3 stableAngularVelocity = localAngularVelocity;
+		Quaternion stableRotation = Quaternion.identity;
+		stablePosition.z = 0f;
+		stableVelocity.z = 0f;
+		stableAngularVelocity.x = 0f;
+		stableAngularVelocity.y = 0f;
+		float t = 1f / (localPosition.sqrMagnitude + 2f);
 		rigidbody.velocity = Vector3.zero;
 		if (IsGrounded)
 		{
-			vector4.y = Mathf.Lerp(vector.y, 0f, t);
-			vector5.y = Mathf.Lerp(vector2.y, 0f, t);
-			vector6.z = Mathf.Lerp(vector3.z, 0f, t);
+			stablePosition.y = Mathf.Lerp(localPosition.y, 0f, t);
+			stableVelocity.y = Mathf.Lerp(localVelocity.y, 0f, t);
+			stableAngularVelocity.z = Mathf.Lerp(localAngularVelocity.z, 0f, t);
 		}
 		else if (!IsMenuPlayer && !IsPreviewPlayer)
 		{
@@ -389,14 +389,14 @@ public class PhysicalPlayer : MonoBehaviour
 			rigidbody.velocity = new Vector3(x, y, Tanh(position.z) * -0.1f);
 		}
 		float t2 = t;
-		vector = Vector3.Lerp(vector, vector4, t2);
-		vector2 = Vector3.Slerp(vector2, vector5, t2);
-		vector3 = Vector3.Slerp(vector3, vector6, t2);
-		quaternion2 = Quaternion.Slerp(quaternion2, quaternion3, t2);
-		rigidbody.MovePosition(trackFrame.MultiplyPoint3x4(vector));
-		rigidbody.velocity += trackFrame.MultiplyVector(vector2);
-		rigidbody.angularVelocity = trackFrame.MultiplyVector(vector3);
-		rigidbody.MoveRotation(b * quaternion2);
+		localPosition = Vector3.Lerp(localPosition, stablePosition, t2);
+		localVelocity = Vector3.Slerp(localVelocity, stableVelocity, t2);
+		localAngularVelocity = Vector3.Slerp(localAngularVelocity, stableAngularVelocity, t2);
+		localRotation = Quaternion.Slerp(localRotation, stableRotation, t2);
+		rigidbody.MovePosition(trackFrame.MultiplyPoint3x4(localPosition));
+		rigidbody.velocity += trackFrame.MultiplyVector(localVelocity);
+		rigidbody.angularVelocity = trackFrame.MultiplyVector(localAngularVelocity);
+		rigidbody.MoveRotation(uprightRotation * localRotation);
 	}
 
 	private void OnCollisionEnter(Collision collisionInfo)
@@ -426,8 +426,8 @@ public class PhysicalPlayer : MonoBehaviour
 
 	private void OnCollision(Collision collisionInfo)
 	{
-		float num = rigidbody.velocity.magnitude - 2f;
-		Vector3 vector = _transform.localToWorldMatrix.Binormal() * 0.5f;
+		float wakeSpeed = rigidbody.velocity.magnitude - 2f;
+		Vector3 wakeSideOffset = _transform.localToWorldMatrix.Binormal() * 0.5f;
 		for (int i = 0; i < collisionInfo.contacts.Length; i++)
 		{
 			if ((bool)Ride && collisionInfo.contacts[i].otherCollider.gameObject.layer == UphillRushHash.LAYER_TRACK && IsOnWaterTrack)
@@ -436,10 +436,10 @@ public class PhysicalPlayer : MonoBehaviour
 				Vector3 normal = collisionInfo.contacts[i].normal;
 				float magnitude = collisionInfo.impulse.magnitude;
 				Ride.EffectsManager.EmitRipple(point + Vector3.up * 0.05f, Quaternion.LookRotation(normal), 0.1f);
-				if (num > 0f)
+				if (wakeSpeed > 0f)
 				{
-					Ride.EffectsManager.EmitWake(point + vector, normal, num, 0f);
-					Ride.EffectsManager.EmitWake(point - vector, normal, num, 0.01f);
+					Ride.EffectsManager.EmitWake(point + wakeSideOffset, normal, wakeSpeed, 0f);
+					Ride.EffectsManager.EmitWake(point - wakeSideOffset, normal, wakeSpeed, 0.01f);
 				}
 				if (magnitude > 1f)
 				{
