@@ -56,34 +56,34 @@ public class PlayerLevelScoreModel
 
 	public ObscuredLong GetLevelHighscoreById(int levelIdentifier)
 	{
-		PlayerLevelScore byId = GetById(levelIdentifier);
-		if (byId == null)
+		PlayerLevelScore levelScore = GetById(levelIdentifier);
+		if (levelScore == null)
 		{
 			return 0L;
 		}
-		return byId.highScore;
+		return levelScore.highScore;
 	}
 
 	public ObscuredFloat GetLevelFastestTimeById(int levelIdentifier)
 	{
-		PlayerLevelScore byId = GetById(levelIdentifier);
-		if (byId == null)
+		PlayerLevelScore levelScore = GetById(levelIdentifier);
+		if (levelScore == null)
 		{
 			// float.MaxValue stands for no recorded time, so any real run compares as faster;
 			// GetLastUnlockedLevelBasedOnPlayerLevelAndScores tests for this value.
 			return float.MaxValue;
 		}
-		return byId.fastestTime;
+		return levelScore.fastestTime;
 	}
 
 	public ObscuredBool GetDiamondCollectedById(int levelIdentifier)
 	{
-		PlayerLevelScore byId = GetById(levelIdentifier);
-		if (byId == null)
+		PlayerLevelScore levelScore = GetById(levelIdentifier);
+		if (levelScore == null)
 		{
 			return false;
 		}
-		return byId.didCollectDiamond;
+		return levelScore.didCollectDiamond;
 	}
 
 	/// <summary>
@@ -92,17 +92,17 @@ public class PlayerLevelScoreModel
 	/// </summary>
 	public ObscuredInt GetTotalLevelStars()
 	{
-		ObscuredInt data = 0;
+		ObscuredInt totalStars = 0;
 		for (int i = 0; i < levelScores.Count; i++)
 		{
-			ObscuredInt data2 = DataSheet.Levels.GetLevelStarCountByTime(levelScores[i].levelIdentifier, levelScores[i].fastestTime);
-			data += data2;
+			ObscuredInt levelStars = DataSheet.Levels.GetLevelStarCountByTime(levelScores[i].levelIdentifier, levelScores[i].fastestTime);
+			totalStars += levelStars;
 		}
 		if (UphillRushConsoleCommands.StarCountCheatValue != 0)
 		{
-			data += UphillRushConsoleCommands.StarCountCheatValue;
+			totalStars += UphillRushConsoleCommands.StarCountCheatValue;
 		}
-		return data;
+		return totalStars;
 	}
 
 	/// <summary>
@@ -113,23 +113,23 @@ public class PlayerLevelScoreModel
 	/// </summary>
 	public bool SetLevelScore(ObscuredInt levelIdentifier, ObscuredLong score, ObscuredFloat time, ObscuredBool didCollectDiamond)
 	{
-		PlayerLevelScore byId = GetById(levelIdentifier);
-		if (byId == null)
+		PlayerLevelScore levelScore = GetById(levelIdentifier);
+		if (levelScore == null)
 		{
 			levelScores.Add(new PlayerLevelScore(levelIdentifier, score, time, didCollectDiamond));
 			return true;
 		}
 		if (didCollectDiamond)
 		{
-			byId.didCollectDiamond = true;
+			levelScore.didCollectDiamond = true;
 		}
 		// A stored time of zero never blocks an update, and an equal time overwrites.
-		if (byId.fastestTime < time && byId.fastestTime != 0f)
+		if (levelScore.fastestTime < time && levelScore.fastestTime != 0f)
 		{
 			return false;
 		}
-		byId.highScore = score;
-		byId.fastestTime = time;
+		levelScore.highScore = score;
+		levelScore.fastestTime = time;
 		return true;
 	}
 
@@ -142,44 +142,44 @@ public class PlayerLevelScoreModel
 	/// </summary>
 	public static PlayerLevelScoreModel Merge(PlayerLevelScoreModel primary, PlayerLevelScoreModel secondary)
 	{
-		PlayerLevelScoreModel playerLevelScoreModel = new PlayerLevelScoreModel();
-		playerLevelScoreModel.levelScores = new List<PlayerLevelScore>(primary.levelScores);
-		List<PlayerLevelScore> list = secondary.levelScores;
-		for (int i = 0; i < playerLevelScoreModel.levelScores.Count; i++)
+		PlayerLevelScoreModel merged = new PlayerLevelScoreModel();
+		merged.levelScores = new List<PlayerLevelScore>(primary.levelScores);
+		List<PlayerLevelScore> secondaryScores = secondary.levelScores;
+		for (int i = 0; i < merged.levelScores.Count; i++)
 		{
-			if (playerLevelScoreModel.levelScores[i].fastestTime == 0f)
+			if (merged.levelScores[i].fastestTime == 0f)
 			{
-				playerLevelScoreModel.levelScores.RemoveAt(i--);
+				merged.levelScores.RemoveAt(i--);
 			}
 		}
-		for (int j = 0; j < list.Count; j++)
+		for (int j = 0; j < secondaryScores.Count; j++)
 		{
-			if (list[j].fastestTime == 0f)
+			if (secondaryScores[j].fastestTime == 0f)
 			{
-				list.RemoveAt(j--);
+				secondaryScores.RemoveAt(j--);
 			}
 		}
-		for (int k = 0; k < list.Count; k++)
+		for (int k = 0; k < secondaryScores.Count; k++)
 		{
-			int num = playerLevelScoreModel.levelScores.FindIndex((PlayerLevelScore score) => score.levelIdentifier == list[k].levelIdentifier);
-			if (num == -1)
+			int mergedIndex = merged.levelScores.FindIndex((PlayerLevelScore score) => score.levelIdentifier == secondaryScores[k].levelIdentifier);
+			if (mergedIndex == -1)
 			{
-				playerLevelScoreModel.levelScores.Add(list[k]);
+				merged.levelScores.Add(secondaryScores[k]);
 			}
 			else
 			{
-				if (list[k].didCollectDiamond)
+				if (secondaryScores[k].didCollectDiamond)
 				{
-					playerLevelScoreModel.levelScores[num].didCollectDiamond = true;
+					merged.levelScores[mergedIndex].didCollectDiamond = true;
 				}
-				if (list[k].fastestTime < playerLevelScoreModel.levelScores[num].fastestTime)
+				if (secondaryScores[k].fastestTime < merged.levelScores[mergedIndex].fastestTime)
 				{
-					playerLevelScoreModel.levelScores[num].fastestTime = list[k].fastestTime;
-					playerLevelScoreModel.levelScores[num].highScore = list[k].highScore;
+					merged.levelScores[mergedIndex].fastestTime = secondaryScores[k].fastestTime;
+					merged.levelScores[mergedIndex].highScore = secondaryScores[k].highScore;
 				}
 			}
 		}
-		return playerLevelScoreModel;
+		return merged;
 	}
 
 	/// <summary>
@@ -188,14 +188,14 @@ public class PlayerLevelScoreModel
 	/// </summary>
 	public bool CheckForNewScoreUnlock(ObscuredInt levelIdentifier)
 	{
-		PlayerLevelScore byId = GetById(levelIdentifier);
-		if (byId == null)
+		PlayerLevelScore levelScore = GetById(levelIdentifier);
+		if (levelScore == null)
 		{
 			return false;
 		}
-		if (byId.shouldShowUnlock)
+		if (levelScore.shouldShowUnlock)
 		{
-			byId.shouldShowUnlock = false;
+			levelScore.shouldShowUnlock = false;
 			return true;
 		}
 		return false;
@@ -208,32 +208,32 @@ public class PlayerLevelScoreModel
 	/// </summary>
 	public ObscuredInt GetEarnedStarsForWorld(int selectedWorldIndex)
 	{
-		List<PlayerLevelScore> list = new List<PlayerLevelScore>();
+		List<PlayerLevelScore> worldScores = new List<PlayerLevelScore>();
 		switch (selectedWorldIndex)
 		{
 		case 1:
 			for (int j = 1; j <= 20; j++)
 			{
-				list.Add(GetById(j));
+				worldScores.Add(GetById(j));
 			}
 			break;
 		case 2:
 			for (int k = 21; k <= 40; k++)
 			{
-				list.Add(GetById(k));
+				worldScores.Add(GetById(k));
 			}
 			break;
 		case 3:
 			for (int i = 41; i <= 60; i++)
 			{
-				list.Add(GetById(i));
+				worldScores.Add(GetById(i));
 			}
 			break;
 		default:
 			Debug.LogWarning("Unable to retrieve stars for unkown world identifier " + selectedWorldIndex);
 			return GetTotalLevelStars();
 		}
-		return GetTotalLevelStarsForLevels(list);
+		return GetTotalLevelStarsForLevels(worldScores);
 	}
 
 	public ObscuredInt GetFinishedLevelCountForWorld(int selectedWorldIndex)
@@ -258,16 +258,16 @@ public class PlayerLevelScoreModel
 				result = i;
 				break;
 			}
-			float levelFastestTimeById = PlayerData.LevelScores.GetLevelFastestTimeById(i + 1);
-			int num = DataSheet.Levels.GetLevelStarCountByTime(i + 1, levelFastestTimeById);
-			int num2 = -1;
+			float fastestTime = PlayerData.LevelScores.GetLevelFastestTimeById(i + 1);
+			int starCount = DataSheet.Levels.GetLevelStarCountByTime(i + 1, fastestTime);
+			int playedStarCount = -1;
 			// This test only separates played levels from unplayed ones; the star count itself
 			// does not have to be positive.
-			if (levelFastestTimeById > 0f && levelFastestTimeById != float.MaxValue)
+			if (fastestTime > 0f && fastestTime != float.MaxValue)
 			{
-				num2 = num;
+				playedStarCount = starCount;
 			}
-			if (num2 < 0)
+			if (playedStarCount < 0)
 			{
 				result = i;
 				break;
@@ -278,25 +278,25 @@ public class PlayerLevelScoreModel
 
 	private int GetTotalLevelStarsForLevels(List<PlayerLevelScore> levelScores)
 	{
-		int num = -1;
-		int num2 = 0;
+		int totalStars = -1;
+		int scoredLevelCount = 0;
 		for (int i = 0; i < levelScores.Count; i++)
 		{
 			PlayerLevelScore playerLevelScore = levelScores[i];
 			if (playerLevelScore != null)
 			{
-				num2++;
-				num += DataSheet.Levels.GetLevelStarCountByTime(playerLevelScore.levelIdentifier, playerLevelScore.fastestTime);
+				scoredLevelCount++;
+				totalStars += DataSheet.Levels.GetLevelStarCountByTime(playerLevelScore.levelIdentifier, playerLevelScore.fastestTime);
 			}
 		}
-		if (num2 > 0)
+		if (scoredLevelCount > 0)
 		{
-			num++;
+			totalStars++;
 		}
 		if (UphillRushConsoleCommands.StarCountCheatValue != 0)
 		{
-			num += UphillRushConsoleCommands.StarCountCheatValue;
+			totalStars += UphillRushConsoleCommands.StarCountCheatValue;
 		}
-		return num;
+		return totalStars;
 	}
 }
