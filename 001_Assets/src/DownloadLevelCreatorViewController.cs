@@ -126,10 +126,10 @@ public sealed class DownloadLevelCreatorViewController : LevelCreatorViewControl
 	{
 		if (content.uclViewData != null)
 		{
-			int num = VersionComparer.CompareVersions(Application.version, content.uclViewData.AppVersion);
+			int versionComparison = VersionComparer.CompareVersions(Application.version, content.uclViewData.AppVersion);
 			
 			// If the current app version is the same as or higher than the track's app version
-			if (num >= 0)
+			if (versionComparison >= 0)
 			{
 				PlayerData.selectedLocalTrackName = content.uclViewData.UclId;
 				PlayerData.selectedLocalTrackRating = content.uclViewData.RatingScore;

@@ -32,8 +32,8 @@ public class Pickup : ResettableComponent
 	{
 		if (!SingleSceneSingleton<LevelManager>.Instance.IsLevelEditor && pickupIdentifier == "pickup_diamond")
 		{
-			bool diamondCollectedById = GameController.PlayerData.LevelScores.GetDiamondCollectedById((int)GameController.PlayerData.selectedLevelIndex);
-			if (diamondCollectedById)
+			bool diamondCollected = GameController.PlayerData.LevelScores.GetDiamondCollectedById((int)GameController.PlayerData.selectedLevelIndex);
+			if (diamondCollected)
 			{
 				base.gameObject.SetActive(false);
 			}
@@ -81,16 +81,16 @@ public class Pickup : ResettableComponent
 
 	public override void ResetComponent()
 	{
-		bool flag = true;
+		bool shouldShow = true;
 		if (!SingleSceneSingleton<LevelManager>.Instance.IsLevelEditor && pickupIdentifier == "pickup_diamond")
 		{
-			bool diamondCollectedById = GameController.PlayerData.LevelScores.GetDiamondCollectedById((int)GameController.PlayerData.selectedLevelIndex);
-			if (diamondCollectedById)
+			bool diamondCollected = GameController.PlayerData.LevelScores.GetDiamondCollectedById((int)GameController.PlayerData.selectedLevelIndex);
+			if (diamondCollected)
 			{
-				flag = false;
+				shouldShow = false;
 			}
 		}
-		if (flag)
+		if (shouldShow)
 		{
 			base.gameObject.SetActive(true);
 		}
