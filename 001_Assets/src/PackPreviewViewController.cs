@@ -185,10 +185,10 @@ public class PackPreviewViewController : MonoBehaviour
 		yield return null;
 		for (int i = 0; i < effectsOnShow.Count; i++)
 		{
-			TSEffectsGroup tSEffectsGroup = effectsOnShow[i];
-			if (!(tSEffectsGroup == null))
+			TSEffectsGroup effectGroup = effectsOnShow[i];
+			if (!(effectGroup == null))
 			{
-				tSEffectsGroup.Play(true);
+				effectGroup.Play(true);
 			}
 		}
 		if (DataSheet.IAPPacks.PackIsOnCooldown(pack))
@@ -218,10 +218,10 @@ public class PackPreviewViewController : MonoBehaviour
 	{
 		for (int i = 0; i < saleEffectsOnHide.Count; i++)
 		{
-			TSEffectsGroup tSEffectsGroup = saleEffectsOnHide[i];
-			if (!(tSEffectsGroup == null))
+			TSEffectsGroup effectGroup = saleEffectsOnHide[i];
+			if (!(effectGroup == null))
 			{
-				tSEffectsGroup.Play(true);
+				effectGroup.Play(true);
 			}
 		}
 	}
@@ -231,10 +231,10 @@ public class PackPreviewViewController : MonoBehaviour
 		yield return null;
 		for (int i = 0; i < effectsOnHide.Count; i++)
 		{
-			TSEffectsGroup tSEffectsGroup = effectsOnHide[i];
-			if (!(tSEffectsGroup == null))
+			TSEffectsGroup effectGroup = effectsOnHide[i];
+			if (!(effectGroup == null))
 			{
-				tSEffectsGroup.Play(true);
+				effectGroup.Play(true);
 			}
 		}
 		if (DataSheet.IAPPacks.PackIsOnCooldown(pack))
@@ -304,13 +304,13 @@ public class PackPreviewViewController : MonoBehaviour
 
 	private void UpdateValues(int numberOfCharacters, int numberOfRides, int numberOfDiamonds)
 	{
-		bool flag = !PlayerData.purchasedAnyIAP;
-		bool flag2 = numberOfDiamonds > 0;
-		bool flag3 = numberOfRides > 0;
-		bool flag4 = numberOfCharacters > 0;
+		bool showsAlsoRemovesAds = !PlayerData.purchasedAnyIAP;
+		bool hasDiamonds = numberOfDiamonds > 0;
+		bool hasRides = numberOfRides > 0;
+		bool hasCharacters = numberOfCharacters > 0;
 		if ((bool)textAlsoRemovesAds)
 		{
-			textAlsoRemovesAds.gameObject.SetActive(flag);
+			textAlsoRemovesAds.gameObject.SetActive(showsAlsoRemovesAds);
 		}
 		if ((bool)textPackName)
 		{
@@ -318,44 +318,44 @@ public class PackPreviewViewController : MonoBehaviour
 		}
 		if ((bool)textCharacters)
 		{
-			textCharacters.gameObject.SetActive(flag4);
+			textCharacters.gameObject.SetActive(hasCharacters);
 		}
 		if ((bool)textCharactersValue)
 		{
-			textCharactersValue.gameObject.SetActive(flag4);
-			if (flag4)
+			textCharactersValue.gameObject.SetActive(hasCharacters);
+			if (hasCharacters)
 			{
 				textCharactersValue.text = numberOfCharacters.ToString();
 			}
 		}
 		if ((bool)textCharactersPlus)
 		{
-			textCharactersPlus.gameObject.SetActive(flag4 && flag3);
+			textCharactersPlus.gameObject.SetActive(hasCharacters && hasRides);
 		}
 		if ((bool)textRides)
 		{
-			textRides.gameObject.SetActive(flag3);
+			textRides.gameObject.SetActive(hasRides);
 		}
 		if ((bool)textRidesValue)
 		{
-			textRidesValue.gameObject.SetActive(flag3);
-			if (flag3)
+			textRidesValue.gameObject.SetActive(hasRides);
+			if (hasRides)
 			{
 				textRidesValue.text = numberOfRides.ToString();
 			}
 		}
 		if ((bool)textRidesPlus)
 		{
-			textRidesPlus.gameObject.SetActive(flag3 && flag2);
+			textRidesPlus.gameObject.SetActive(hasRides && hasDiamonds);
 		}
 		if ((bool)imageDiamond)
 		{
-			imageDiamond.gameObject.SetActive(flag2);
+			imageDiamond.gameObject.SetActive(hasDiamonds);
 		}
 		if ((bool)textDiamondsValue)
 		{
-			textDiamondsValue.gameObject.SetActive(flag2);
-			if (flag2)
+			textDiamondsValue.gameObject.SetActive(hasDiamonds);
+			if (hasDiamonds)
 			{
 				textDiamondsValue.text = numberOfDiamonds.ToString();
 			}
