@@ -308,9 +308,9 @@ public sealed class GameHUDViewController : TSViewController
 
     public void SelectPowerup()
     {
-        var num = PlayerData.GetSelectedPowerupCount();
+        var powerupCount = PlayerData.GetSelectedPowerupCount();
 
-        if(string.IsNullOrEmpty(PlayerData.selectedPowerupIdentifier) || num <= 0)
+        if(string.IsNullOrEmpty(PlayerData.selectedPowerupIdentifier) || powerupCount <= 0)
         {
             buttonPowerup.SetActive(false);
 
@@ -318,7 +318,7 @@ public sealed class GameHUDViewController : TSViewController
         }
 
         buttonPowerup.SetActive(true);
-        textPowerupCounter.text = "" + num;
+        textPowerupCounter.text = "" + powerupCount;
     }
 
     public void ShowPowerups(Action onPowerupSelected)
