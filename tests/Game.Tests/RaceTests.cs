@@ -67,6 +67,21 @@ public class RaceTests : System.IDisposable
         Assert.Equal("NOT ENOUGH DIAMONDS", instantBuy.Get<UnityEngine.UI.Text>("titleText").text);
     }
 
+    /// Falls that use up the race's lives, each game-over screen retried, up to the out-of-lives screen.
+    static OutOfLivesViewController LoseAllLives(GameSession game, int lives)
+    {
+        for (int i = lives; i > 1; i--)
+        {
+            Assert.True(HostCommands.Send("LevelManager", "OnGameOver", "BelowLevel"));
+            game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is GameFailedViewController);
+            Find<GameFailedViewController>().OnRetryButtonClick();
+            game.RunUntil(() => LevelManager.Instance.GameState == GameState.Playing);
+        }
+        Assert.True(HostCommands.Send("LevelManager", "OnGameOver", "BelowLevel"));
+        game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is OutOfLivesViewController);
+        return Find<OutOfLivesViewController>();
+    }
+
     /// What the ride screen's start does for a campaign level picked on the world map.
     static void StartLevel(int level, System.Action notEnoughTickets = null)
     {
@@ -516,16 +531,7 @@ public class RaceTests : System.IDisposable
             RunUntilRacing(game);
             Assert.True(HostCommands.Send("CheckPointTrigger", "OnTriggerEnter", "PhysicalPlayer"));
             int lives = int.Parse(LevelManager.Instance.VisualPlayerLivesRemaining);
-            for (int i = lives; i > 1; i--)
-            {
-                Assert.True(HostCommands.Send("LevelManager", "OnGameOver", "BelowLevel"));
-                game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is GameFailedViewController);
-                Find<GameFailedViewController>().OnRetryButtonClick();
-                game.RunUntil(() => LevelManager.Instance.GameState == GameState.Playing);
-            }
-            Assert.True(HostCommands.Send("LevelManager", "OnGameOver", "BelowLevel"));
-            game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is OutOfLivesViewController);
-            var outOfLives = Find<OutOfLivesViewController>();
+            var outOfLives = LoseAllLives(game, lives);
             int cost = GameController.DataSheet.Settings.GetInt("lives_refill_diamondcost");
 
             // Too few diamonds: nothing is taken and the lives stay spent.
@@ -555,27 +561,14 @@ public class RaceTests : System.IDisposable
             RunUntilRacing(game);
             Assert.True(HostCommands.Send("CheckPointTrigger", "OnTriggerEnter", "PhysicalPlayer"));
             int lives = int.Parse(LevelManager.Instance.VisualPlayerLivesRemaining);
-            System.Func<OutOfLivesViewController> loseAllLives = () =>
-            {
-                for (int i = lives; i > 1; i--)
-                {
-                    Assert.True(HostCommands.Send("LevelManager", "OnGameOver", "BelowLevel"));
-                    game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is GameFailedViewController);
-                    Find<GameFailedViewController>().OnRetryButtonClick();
-                    game.RunUntil(() => LevelManager.Instance.GameState == GameState.Playing);
-                }
-                Assert.True(HostCommands.Send("LevelManager", "OnGameOver", "BelowLevel"));
-                game.RunUntil(() => !RaceNavigation.IsInTransition && RaceNavigation.TopViewController is OutOfLivesViewController);
-                return Find<OutOfLivesViewController>();
-            };
-            var outOfLives = loseAllLives();
+            var outOfLives = LoseAllLives(game, lives);
             game.RunUntil(() => outOfLives.Get<GameObject>("objectVideoNormal").activeSelf);
             outOfLives.OnRefillByVideoClick();
             game.RunUntil(() => LevelManager.Instance.GameState == GameState.Playing);
             Assert.Equal(lives.ToString(), LevelManager.Instance.VisualPlayerLivesRemaining);
 
             // Out of lives again: the video was used, also once the app has been away and is back.
-            loseAllLives();
+            LoseAllLives(game, lives);
             Assert.True(HostCommands.Run("focus false"));
             game.Frames(2);
             Assert.True(HostCommands.Run("focus true"));
