@@ -359,7 +359,7 @@ public class TrackManager : SingleSceneSingleton<TrackManager>
             {
                 newTrackIndex = UnityEngine.Random.Range(0, tracks.Count);
 
-                if (lastUsedTrackIndexes.Contains(newTrackIndex))
+                if (tracks.Count > endlessRepeatQueueSize && lastUsedTrackIndexes.Contains(newTrackIndex))
                     continue;
 
                 lastUsedTrackIndexes.Dequeue();
