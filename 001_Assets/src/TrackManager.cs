@@ -461,7 +461,7 @@ public class TrackManager : SingleSceneSingleton<TrackManager>
 
                 if (normalized >= 0 && normalized < 1)
                 {
-                    float depth = Mathf.Lerp(endlessOffsets[activeEndlessContainers[i].Index], endlessOffsets[activeEndlessContainers[i].Index + 1], normalized);
+                    float depth = Mathf.Lerp(endlessOffsets[activeEndlessContainers[i].Index % endlessPoolSize], endlessOffsets[activeEndlessContainers[i].Index % endlessPoolSize + 1], normalized);
                     SingleSceneSingleton<BackgroundCamera>.Instance.Offset = Vector3.up * depth;
                 }
             }
