@@ -539,7 +539,7 @@ public class TrackManager : SingleSceneSingleton<TrackManager>
     string GetNewLocalTrackName()
     {
         List<string> localTrackNames = Track.GetAllLocalTrackNames();
-        localTrackNames.Sort();
+        localTrackNames.Sort((a, b) => a.Length == b.Length ? string.CompareOrdinal(a, b) : a.Length - b.Length);
 
         if (localTrackNames.Count == 0)
             localTrackNames.Add("local_0");

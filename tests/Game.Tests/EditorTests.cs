@@ -139,6 +139,25 @@ public class EditorTests
     }
 
     [Fact]
+    public void A_new_track_saved_after_local_9_and_local_10_takes_the_next_number_and_overwrites_neither()
+    {
+        using (var game = StartAfterTutorial())
+        {
+            string tracks = Path.Combine(game.DataDir, "Tracks");
+            Directory.CreateDirectory(tracks);
+            string level = "{\"trackVersion\":1,\"World\":1,\"Blocks\":[]}";
+            File.WriteAllText(Path.Combine(tracks, "local_9.json"), level);
+            File.WriteAllText(Path.Combine(tracks, "local_10.json"), level);
+
+            OpenNewTrackInEditor(game, 1);
+            Assert.True(HostCommands.Tap("SaveLevelButton"));
+            game.RunUntil(() => ShownPopup() == "PopupLevelSaved");
+            Assert.Equal(level, File.ReadAllText(Path.Combine(tracks, "local_10.json")));
+            Assert.Equal(new[] { "Start", "Finish" }, SavedSources(game, "local_11"));
+        }
+    }
+
+    [Fact]
     public void Editing_places_moves_rotates_deletes_and_clears_pieces_and_switches_the_world()
     {
         using (var game = StartAfterTutorial())
