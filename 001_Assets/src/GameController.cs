@@ -248,7 +248,7 @@ public class GameController : Singleton<GameController>
             DataManager.Instance.DownloadPlayerData(delegate(PlayerData result) 
             {
                 if(callback != null)
-                    callback(true);
+                    callback(result != null);
             });
         }
     }

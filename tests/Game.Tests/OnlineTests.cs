@@ -264,7 +264,7 @@ public class OnlineTests : IDisposable
                 bool? saved = null;
                 Singleton<GameController>.Instance.SavePlayerData(true, ok => saved = ok);
                 Until(game, () => saved != null);
-                Assert.True(saved);
+                Assert.False(saved);
                 Assert.Contains(game.Log, l => l.Contains("An error occurred downloading the playerdata!"));
                 var local = JsonUtility.FromJson<PlayerData>(System.IO.File.ReadAllText(System.IO.Path.Combine(game.DataDir, "Player", "PlayerData.txt")));
                 Assert.Equal(1234, (int)local.Experience.data.experience);
