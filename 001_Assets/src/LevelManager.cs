@@ -1287,7 +1287,7 @@ public class LevelManager : SingleSceneSingleton<LevelManager>
 			PlayerData.Achievements.destructablesKilledInRaces = destructablesKilled;
 			
 			double destructablesPercentage = (destructablesKilled / 1000) * 100;
-			AchievementUtil.SetAchievementProgress (UphillRushAchievement.UR_100K, destructablesPercentage, false, didSend => {
+			AchievementUtil.SetAchievementProgress (UphillRushAchievement.UR_Destructables, destructablesPercentage, false, didSend => {
 				if(destructablesPercentage >= 100)
 				{
 					Singleton<GameController>.Instance.SavePlayerData(false);

@@ -1,7 +1,7 @@
 /*
  * The game's achievements. The value is the achievement's id in the data sheet's achievements
  * sheet (DataAchievement.id) and in the player's achievement progress; id 5 (VIP, any purchase)
- * and id 14 (destructibles, checked by number in LevelManager) are fixed by the code.
+ * and id 14 (destructibles, also checked by number in LevelManager) are fixed by the code.
  */
 public enum UphillRushAchievement
 {
@@ -18,5 +18,6 @@ public enum UphillRushAchievement
     UR_Perfectionist = 11,
     UR_100K = 12,
     UR_UGC = 13,
+    UR_Destructables = 14,
     UR_DIY = 15
 }
