@@ -163,12 +163,6 @@ public class PlayerData
 			selectedPowerupCount = secondary.selectedPowerupCount;
 		}
 
-		//significant differences in data, we add instead of overwrite.
-		if (selectedPowerupCount != 0)
-		{
-			toReturn.Powerups.AddPowerupCount(toReturn.selectedPowerupIdentifier, selectedPowerupCount, "Client-Server Merge", "Merge", false, false);
-		}
-
 		// previous powerups
 		if (!string.IsNullOrEmpty(primary.previousRandomPowerupIdentifier))
 		{
@@ -196,6 +190,12 @@ public class PlayerData
 		toReturn.FreeStatUpgrades = PlayerFreeUpgradeModel.Merge (primary.FreeStatUpgrades, secondary.FreeStatUpgrades);
 		toReturn.Chests = PlayerChestDataModel.Merge (primary.Chests, secondary.Chests);
 		toReturn.Powerups = PlayerPowerupModel.Merge (primary.Powerups, secondary.Powerups);
+
+		//significant differences in data, we add instead of overwrite.
+		if (selectedPowerupCount != 0)
+		{
+			toReturn.Powerups.AddPowerupCount(toReturn.selectedPowerupIdentifier, selectedPowerupCount, "Client-Server Merge", "Merge", false, false);
+		}
 
 		//CAP RESTRICTION
 		if (toReturn.Currencies.currencyData.ticketAmount > toReturn.Experience.PlayerMaxTickets) {
