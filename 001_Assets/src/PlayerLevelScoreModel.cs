@@ -238,7 +238,7 @@ public class PlayerLevelScoreModel
 
 	public ObscuredInt GetFinishedLevelCountForWorld(int selectedWorldIndex)
 	{
-		return levelScores.Count;
+		return levelScores.FindAll((PlayerLevelScore score) => DataSheet.Levels.GetWorldIndexForLevelIndex(score.levelIdentifier) == selectedWorldIndex).Count;
 	}
 
 	/// <summary>

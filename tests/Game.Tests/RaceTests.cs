@@ -132,6 +132,8 @@ public class RaceTests : System.IDisposable
         int tickets = Player.Currencies.currencyData.ticketAmount;
         long gold = Player.Currencies.currencyData.goldAmount;
         int xp = Player.Experience.data.experience;
+        // World 2 opened early (as its unlock does) is no level finished in world 1.
+        Player.LevelScores.SetLevelScore(21, 0, 3600, false);
 
         StartLevel(1);
         RunUntilRacing(game);
@@ -145,6 +147,8 @@ public class RaceTests : System.IDisposable
         // The world's all-stars achievement counts the level's three stars.
         Assert.Equal(3 * 100.0 / GameController.DataSheet.Levels.GetTotalStarsForWorld(1),
             (double)Player.Achievements.GetById((int)UphillRushAchievement.UR_World1AllStars).progress, 6);
+        Assert.Equal(100.0 / GameController.DataSheet.Levels.GetLevelCountForWorld(1),
+            (double)Player.Achievements.GetById((int)UphillRushAchievement.UR_World1Complete).progress, 6);
         Assert.True(Player.Experience.data.experience >= xp + GameController.DataSheet.General.GetTotalXPRewardForStars(3, GameMode.Normal));
         Assert.True(Player.Currencies.currencyData.goldAmount >= gold + GameController.DataSheet.General.GetTotalGoldRewardForStars(3, GameMode.Normal));
         Assert.Equal(ChestType.Gold, Player.Chests.Slot0.chestType);
