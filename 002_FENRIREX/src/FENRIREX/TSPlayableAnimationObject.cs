@@ -37,7 +37,7 @@ namespace FENRIREX
 
         internal override bool IsFinished()
         {
-            return animation == null ? true : !animation.isPlaying;     
+            return animation == null ? true : !playAfterTime && !animation.isPlaying;     
         }
     }
 }

@@ -53,9 +53,9 @@ namespace FENRIREX
         {
             if (audioSource != null)
             {
-                return !audioSource.isPlaying;
+                return !playAfterTime && !audioSource.isPlaying;
             }
-            return true;
+            return !playAfterTime;
         }      
     }
     

@@ -18,7 +18,7 @@ namespace FENRIREX
         private bool unscaledTime = false;
 
         private float timeToPlay = 0;
-        private bool playAfterTime = false;
+        protected bool playAfterTime = false;
 
         private bool cachedPlayDirection;
 

@@ -34,7 +34,7 @@ namespace FENRIREX
 
         internal override bool IsFinished()
         {
-            return particleSystem == null ? true : !particleSystem.isPlaying;
+            return particleSystem == null ? true : !playAfterTime && !particleSystem.isPlaying;
         }
     }   
 }

@@ -63,7 +63,7 @@ namespace FENRIREX
             {
                 return true;
             }
-            return tweenFabInstance.IsFinished;
+            return !playAfterTime && tweenFabInstance.IsFinished;
         }
 
         internal TSTweenFab InitTweenFab(TSEffectsGroup owner, TSTweenFab instance)
