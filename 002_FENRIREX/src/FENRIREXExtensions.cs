@@ -130,7 +130,8 @@ public static class FENRIREXExtensions
 
     /// <summary>
     /// Each of otherRect's four edges scores 1 when it lies within rect's span on its axis, borders
-    /// included. A score of 0 means Outside, 4 means Inside, and anything else means Partial. For
+    /// included. A score of 4 means Inside; otherRect sharing no point with rect, borders included,
+    /// is Outside, and anything else, an enclosing otherRect too, is Partial. For
     /// example, rect (0,0,10,10) and other (5,5,10,10) give left 5 and bottom 5 inside and right 15
     /// and top 15 outside, a score of 2, so Partial.
     /// </summary>
@@ -161,7 +162,7 @@ public static class FENRIREXExtensions
             contains += 1;
         }
 
-        if (contains == 0)
+        if (right < rect.x || left > rect.x + rect.width || top < rect.y || bottom > rect.y + rect.height)
         {
             return RectContainResult.Outside;
         }
