@@ -96,9 +96,10 @@ public static class Extensions
     }
 
     /// <summary>
-    /// Returns true when either string is null, or when at some position i the number in primary is
-    /// larger than the one in secondary. Missing and non-numeric parts count as 0. "1.3" vs "1.2"
-    /// gives true at i = 1, and equal strings give false. An empty secondary gives false because
+    /// Returns true when either string is null, or when at the first position i where the numbers
+    /// differ the number in primary is larger than the one in secondary. Missing and non-numeric
+    /// parts count as 0. "1.3" vs "1.2" gives true at i = 1, "1.5" vs "2.0" gives false at i = 0,
+    /// and equal strings give false. An empty secondary gives false because
     /// the inner loop never runs.
     /// </summary>
     public static bool VersionCheck(string primary, string secondary)
@@ -124,6 +125,10 @@ public static class Extensions
                 if (nPrimary > nSecondary)
                 {
                     return true;
+                }
+                if (nPrimary < nSecondary)
+                {
+                    return false;
                 }
             }
         }
