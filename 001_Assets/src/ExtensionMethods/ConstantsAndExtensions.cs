@@ -121,7 +121,7 @@ namespace ExtensionMethods
 
     public static class QuaternionExtension
     {
-        public static void Normalize(this Quaternion m)
+        public static void Normalize(this ref Quaternion m)
         {
             float mAbs = Mathf.Sqrt((m.x * m.x) + (m.y * m.y) + (m.z * m.z) + (m.w * m.w));
             m.x = m.x / mAbs;
